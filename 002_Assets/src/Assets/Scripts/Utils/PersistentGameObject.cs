@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PersistentGameObject : MonoBehaviour 
+{
+	private void Awake()
+	{
+		DontDestroyOnLoad(gameObject);
+	}
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+[RequireComponent( typeof( Team ) )]
+public class UITeam : MonoBehaviour {
+}

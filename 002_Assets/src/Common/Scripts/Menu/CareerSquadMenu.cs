@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class CareerSquadMenu : Menu
+{
+    private void OnBackClick()
+    {
+        MenuHandler.Instance.GotoCareerMenu();
+    }
+}

@@ -1,0 +1,6 @@
+public class CupEndInfoIncident : Incident
+{
+	public CupEndInfoIncident()
+	{
+	}
+}

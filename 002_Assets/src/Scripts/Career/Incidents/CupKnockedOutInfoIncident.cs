@@ -1,0 +1,6 @@
+public class CupKnockedOutInfoIncident : Incident
+{
+	public CupKnockedOutInfoIncident()
+	{
+	}
+}

@@ -1,0 +1,11 @@
+public class GenericTextInfoIncident : Incident
+{
+	public GenericTextInfoIncident()
+	{
+	}
+
+	public override string GetParsedDescriptionString()
+	{
+		return this.IncidentData.description;
+	}
+}

@@ -1,0 +1,11 @@
+public class LeagueRelegationInfoIncident : Incident
+{
+	public LeagueRelegationInfoIncident()
+	{
+	}
+
+	protected override string[] GetStringArgs()
+	{
+		return new string[] {CareerDataManager.GetCompetition(RelevantCompetitionId).name};
+	}
+}

@@ -1,0 +1,13 @@
+public class LowMoneyInfoIncident : Incident
+{
+	public LowMoneyInfoIncident()
+	{
+	}
+
+	protected override void TriggerEvent(IncidentData.EIncidentResponse response)
+	{
+		base.TriggerEvent(response);
+		if (response == IncidentData.EIncidentResponse.Yes)
+			MenuHandler.Instance.GotoCareerShopMenu(0);
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class SubstitutionDoneButton : MonoBehaviour
+{
+    private void OnClick()
+    {
+        MenuSounds.Play(MenuSounds.ESound.ClickBack);
+        MainGUI.Instance.SubstitutionGoBack();
+    }
+}
