@@ -219,13 +219,13 @@ namespace Velverix.Utilities
 				{
 					try 
 					{
-						value = Enum.ToObject(type, Convert.ToInt32(value));
+						info.SetValue(classObject, Enum.ToObject(type, Convert.ToInt32(value)), null);
 					}
 					catch
 					{
 						try
 						{
-							value = Enum.Parse(type, Convert.ToString(value), true);;
+							info.SetValue(classObject, Enum.Parse(type, Convert.ToString(value), true), null);
 						}
 						catch
 						{

@@ -1,0 +1,79 @@
+// Stand-in for UnityEngine.Application: paths (set by Host and tests), log callbacks, LoadLevel through Engine, Quit.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform
+    {
+        LinuxPlayer = 13,
+        Android = 11
+    }
+
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        private static LogCallback s_logCallback;
+        private static readonly List<string> s_openedUrls = new List<string>();
+
+        public static string dataPath { get; set; }
+        public static string persistentDataPath { get; set; }
+        public static bool isEditor { get { return false; } }
+        public static bool isPlaying { get { return true; } }
+        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        public static int targetFrameRate { get; set; }
+
+        // The URLs the game asked to open, in order (no browser here).
+        public static List<string> OpenedUrls { get { return s_openedUrls; } }
+
+        public static event LogCallback logMessageReceived;
+
+        public static void RegisterLogCallback(LogCallback handler)
+        {
+            s_logCallback = handler;
+        }
+
+        internal static void ClearLogCallbacks()
+        {
+            s_logCallback = null;
+            logMessageReceived = null;
+        }
+
+        internal static void RaiseLog(string condition, string stackTrace, LogType type)
+        {
+            LogCallback callback = s_logCallback;
+            if (callback != null)
+            {
+                callback(condition, stackTrace, type);
+            }
+            if (logMessageReceived != null)
+            {
+                logMessageReceived(condition, stackTrace, type);
+            }
+        }
+
+        public static void OpenURL(string url)
+        {
+            s_openedUrls.Add(url);
+            Debug.Log("OpenURL: " + url);
+        }
+
+        public static void LoadLevel(string name)
+        {
+            Engine.RequestLoad(name);
+        }
+
+        public static void LoadLevel(int index)
+        {
+            Engine.RequestLoad(Engine.SceneName(index));
+        }
+
+        public static string loadedLevelName { get { return Engine.LoadedSceneName; } }
+        public static int loadedLevel { get { return Engine.SceneIndex(Engine.LoadedSceneName); } }
+
+        public static void Quit()
+        {
+            Engine.Quit();
+        }
+    }
+}

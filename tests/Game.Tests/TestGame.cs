@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is one process-wide world: tests take turns.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    public static class TestGame
+    {
+        // A fresh world: no objects, time at zero, an empty save folder.
+        public static void Reset()
+        {
+            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Application.persistentDataPath);
+            Application.dataPath = Host.Program.FindDataPath();
+            Engine.Reset();
+        }
+
+        public static T Field<T>(object target, string name)
+        {
+            return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+        }
+    }
+
+    // A small HTTP server on 127.0.0.1 standing in for the game's server and the mail service.
+    public sealed class LocalServer : IDisposable
+    {
+        private readonly HttpListener m_listener = new HttpListener();
+        public readonly List<string> Bodies = new List<string>();
+        public readonly List<string> Authorizations = new List<string>();
+        public int Status = 200;
+        public string Answer = "{}";
+
+        public LocalServer()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Url = "http://127.0.0.1:" + port + "/";
+            m_listener.Prefixes.Add(Url);
+            m_listener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        public string Url { get; private set; }
+
+        private void Serve()
+        {
+            while (m_listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = m_listener.GetContext();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                using (StreamReader reader = new StreamReader(context.Request.InputStream))
+                {
+                    string body = reader.ReadToEnd();
+                    lock (Bodies)
+                    {
+                        Authorizations.Add(context.Request.Headers["Authorization"]);
+                        Bodies.Add(body);
+                    }
+                }
+                byte[] answer = Encoding.UTF8.GetBytes(Answer);
+                context.Response.StatusCode = Status;
+                context.Response.OutputStream.Write(answer, 0, answer.Length);
+                context.Response.Close();
+            }
+        }
+
+        public void Dispose()
+        {
+            m_listener.Close();
+        }
+    }
+}
