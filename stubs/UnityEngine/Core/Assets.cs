@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine's assets: Mesh, Material, Shader, Texture2D, TextAsset and ScriptableObject keep their
-// data; Graphics draws nothing; Resources.Load reads text assets from <Application.dataPath>/Resources.
+// Stand-in for UnityEngine's assets: Mesh, Shader, TextAsset and ScriptableObject keep their data (textures and
+// materials: Rendering.cs); Graphics draws nothing; Resources.Load reads text assets from <Application.dataPath>/Resources.
 using System;
 using System.IO;
 using System.Text;
@@ -84,78 +84,11 @@ namespace UnityEngine
         }
     }
 
-    public class Material : Object
-    {
-        public Shader shader;
-        public Color color = Color.white;
-        public Texture mainTexture;
-
-        public Material(string contents)
-        {
-            shader = new Shader(contents);
-        }
-
-        public Material(Shader shader)
-        {
-            this.shader = shader;
-        }
-
-        public Material(Material source)
-        {
-            shader = source.shader;
-            color = source.color;
-            mainTexture = source.mainTexture;
-        }
-
-        public bool SetPass(int pass)
-        {
-            return true;
-        }
-    }
-
     public static class Graphics
     {
         public static void DrawMeshNow(Mesh mesh, Matrix4x4 matrix)
         {
         }
-    }
-
-    public class Texture : Object
-    {
-        public FilterMode filterMode;
-        public TextureWrapMode wrapMode;
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
-    }
-
-    public class Texture2D : Texture
-    {
-        private Color[] m_pixels;
-
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-            m_pixels = new Color[width * height];
-        }
-
-        public Color[] GetPixels()
-        {
-            return (Color[])m_pixels.Clone();
-        }
-
-        public void SetPixels(Color[] colors)
-        {
-            m_pixels = (Color[])colors.Clone();
-        }
-
-        public void Apply()
-        {
-        }
-    }
-
-    public class RenderTexture : Texture
-    {
     }
 
     public class TextAsset : Object

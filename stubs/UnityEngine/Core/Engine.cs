@@ -144,7 +144,14 @@ namespace UnityEngine
             Time.timeScale = 1f;
             Application.ClearLogCallbacks();
             PlayerPrefs.Reload();
+            if (AfterReset != null)
+            {
+                AfterReset();
+            }
         }
+
+        // Raised at the end of Reset, for stand-ins that keep static state (their services' answers and events).
+        public static event Action AfterReset;
 
         // ---- scenes ----
 
