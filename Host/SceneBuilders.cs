@@ -3,13 +3,17 @@ using UnityEngine;
 
 namespace Host
 {
-    public static class SceneBuilders
+    public static partial class SceneBuilders
     {
         // Menus_XPlatform: the menu camera and the persistent services.
         public static void BuildMenus()
         {
             CreateCamera("Main Camera");
+            CreateDatabaseManager();
         }
+
+        // The DatabaseManager with its three databases (SceneBuilders.Database.cs).
+        static partial void CreateDatabaseManager();
 
         // Game_XPlatform: the match camera and the match objects.
         public static void BuildGame()

@@ -122,7 +122,7 @@ public class ColorSettings : MonoBehaviour
 
     public void Save(System.Action<bool> onDone)
     {
-        Velverix.Old.AskServer.SetColorSettings(m_settings.ToJSON(),
+        Velverix.Utilities.AskServer.SetColorSettings(m_settings.ToJSON(),
             onDone,
             (string error) => { 
                 Debug.LogError("Failed to save settings!");

@@ -358,6 +358,20 @@ namespace Velverix.Utilities
             Instance.StartCoroutine(RequestImageRoutine(targetUrl, form, includeLogin, targetTexture, onResponse, onError));
         }
 
+        // The game's settings rows (game_settings) from the server.
+        public static void GetGameSettings(System.Action<List<object>> onResponse, System.Action<string> onError = null)
+        {
+            Request("game_settings", false, (List<Dictionary<string, object>> rows) => onResponse(rows.ConvertAll(row => (object)row)), onError);
+        }
+
+        // Stores the game's colour settings (JSON) on the server.
+        public static void SetColorSettings(string json, System.Action<bool> onDone, System.Action<string> onError = null)
+        {
+            WWWForm form = new WWWForm();
+            form.AddField("colors", json);
+            Request("color_settings", form, true, (Dictionary<string, object> response) => onDone(true), onError);
+        }
+
         public static void Request(string targetUrl, WWWForm form, bool includeLogin, System.Action<Dictionary<string, object>> onResponse, System.Action<string> onError = null)
         {
             Instance.StartCoroutine(RequestJSONRoutine(targetUrl, form, includeLogin, onResponse, onError));

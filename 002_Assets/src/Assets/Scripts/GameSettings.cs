@@ -1333,7 +1333,7 @@ public class GameSettings : MonoBehaviour
 		float maxWait = 5.0f;
 		bool loadedFromLocal = false;
 		bool loadingSettings = true;
-		Velverix.Old.AskServer.GetGameSettings((List<object> dataList) => {loadingSettings = false; OnData(dataList);}, (string error) => 
+		Velverix.Utilities.AskServer.GetGameSettings((List<object> dataList) => {loadingSettings = false; OnData(dataList);}, (string error) => 
 		{
 			if (!loadedFromLocal)
 			{		

@@ -108,7 +108,7 @@ public class PlayerTeam : FullTeamData
       foreach (PlayerData player in Players)
       {
          // get earliest player available but not suspended/ injured
-         if (player.StartPosition == EFormationPosition.Substitute && player.DynamicInfo.Card == SoccerDefines.ECardType.None && !player.DynamicInfo.IsInjured)
+         if (player.StartPosition == EFormationPosition.Substitute && player.DynamicInfo.Card == FoulCheck.ECardType.None && !player.DynamicInfo.IsInjured)
          {
             // best option if a valid GK (outfield player who can play GK is second best)
             if (player.BestPosition == EFormationPosition.GK)
@@ -141,7 +141,7 @@ public class PlayerTeam : FullTeamData
       foreach (PlayerData player in Players)
       {
          // get earliest player available but not suspended/ injured
-         if (player.StartPosition == EFormationPosition.Substitute && player.DynamicInfo.Card == SoccerDefines.ECardType.None && !player.DynamicInfo.IsInjured)
+         if (player.StartPosition == EFormationPosition.Substitute && player.DynamicInfo.Card == FoulCheck.ECardType.None && !player.DynamicInfo.IsInjured)
          {
             // best option if not a GK
             if (player.BestPosition != EFormationPosition.GK)

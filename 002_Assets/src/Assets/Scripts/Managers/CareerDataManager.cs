@@ -327,7 +327,7 @@ public class CareerDataManager : MemoryCacher
         {
             DatabaseManager.Instance.m_dynamicDatabase.BeginTransaction();
             DatabaseManager.Instance.DeleteTeamCompMappings();
-            DatabaseManager.Instance.InsertObjects<TeamCompetitionMapping>(Instance.mappings);
+            DatabaseManager.Instance.InsertObjects(Instance.mappings);
             DatabaseManager.Instance.m_dynamicDatabase.Commit();
         }
     }

@@ -25,7 +25,7 @@ public class CompetitionResults {
 				CompetitionResults results = new CompetitionResults {
 					competitionId = competition.CompetitionData.id,
 					countryId = competition.CompetitionData.countryId,
-					position = competition.CompetitionType == CompetitionType.LEAGUE ? competition.GetTeamLeagueRank (CareerManager.PlayerTeamId) : 1,
+					position = competition.CompetitionType == CompetitionDefines.ECompetitionType.League ? competition.GetTeamLeagueRank (CareerManager.PlayerTeamId) : 1,
 					numTeams = competition.GetNoOfTeamsInRound (),
 					isVisibleToUser = competition.CompetitionData.isVisibleToUser,
 					seasonNumber = CareerManager.PlayerData.seasonNumber

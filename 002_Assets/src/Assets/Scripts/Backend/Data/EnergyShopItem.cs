@@ -1,0 +1,10 @@
+/// <summary>
+/// An energy item: energy for the team, full energy or injury protection for some rounds.
+/// </summary>
+public class EnergyShopItem : RealShopItem
+{
+    public float energyGain { get; set; }
+    public int fullEnergyBoostNumRounds { get; set; }
+    public int injuryProtectionNumRounds { get; set; }
+    public bool immediateUse { get; set; }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A team made up to fill a competition, kept in the save's FillerTeamData table.
+/// </summary>
+public class FillerTeamData : FullTeamData
+{
+}
