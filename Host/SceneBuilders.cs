@@ -1,4 +1,5 @@
 // The scenes, built in code: each builder creates the objects that scene holds for the game's code to run.
+using System;
 using UnityEngine;
 
 namespace Host
@@ -8,7 +9,44 @@ namespace Host
         // Menus_XPlatform: the menu camera and the persistent services.
         public static void BuildMenus()
         {
+            Debug.Log("Scene " + Scenes.MenuSceneName + " started");
             CreateCamera("Main Camera");
+            BuildMenuServices();
+        }
+
+        // The start's persistent objects: the language loader and, in the persistent handler group, the sound manager
+        // with the menu sounds, the loading screen and the application tunnel. A second group (the menu scene loaded
+        // again) destroys itself with all it holds.
+        public static void BuildMenuServices()
+        {
+            new GameObject("LanguageLoader").AddComponent<LanguageLoader>();
+
+            GameObject group = new GameObject("HandlerGroupPersistent");
+            group.SetActive(false);
+            group.AddComponent<HandlerGroupPersistent>();
+            AddChild(group, "SoundManager").AddComponent<SoundManager>();
+            MenuSounds menuSounds = AddChild(group, "MenuSounds").AddComponent<MenuSounds>();
+            menuSounds.m_sounds = Array.ConvertAll((MenuSounds.ESound[])Enum.GetValues(typeof(MenuSounds.ESound)), sound => CreateSound(menuSounds.gameObject, sound.ToString()));
+            menuSounds.m_buttonSounds = new[] { CreateSound(menuSounds.gameObject, "button") };
+            LoadingScene loadingScene = AddChild(group, "LoadingScene").AddComponent<LoadingScene>();
+            loadingScene.m_label = AddChild(loadingScene.gameObject, "Label").AddComponent<UILabel>();
+            AddChild(group, "ApplicationTunnel").AddComponent<ApplicationTunnel>();
+            group.SetActive(true);
+        }
+
+        // A sound of half a second (the stand-in's clips hold no samples).
+        private static PlayableSoundObject CreateSound(GameObject parent, string name)
+        {
+            PlayableSoundObject sound = AddChild(parent, name).AddComponent<PlayableSoundObject>();
+            sound.m_audioClip = AudioClip.Create(name, 22050, 1, 44100, false);
+            return sound;
+        }
+
+        private static GameObject AddChild(GameObject parent, string name)
+        {
+            GameObject go = new GameObject(name);
+            go.transform.parent = parent.transform;
+            return go;
         }
 
         // Game_XPlatform: the match camera and the match objects.
