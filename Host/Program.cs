@@ -8,12 +8,17 @@ using UnityEngine;
 
 namespace Host
 {
-    public static class Program
+    public static partial class Program
     {
         public static int Main(string[] args)
         {
             float seconds = 5f;
             string dataPath = Environment.GetEnvironmentVariable("GAME_DATA");
+            string careerTeam = null;
+            int rounds = 1;
+            bool match = false;
+            string home = null;
+            string away = null;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--seconds" && i + 1 < args.Length)
@@ -24,18 +29,52 @@ namespace Host
                 {
                     dataPath = args[++i];
                 }
+                else if (args[i] == "--career" && i + 1 < args.Length)
+                {
+                    careerTeam = args[++i];
+                }
+                else if (args[i] == "--rounds" && i + 1 < args.Length)
+                {
+                    rounds = int.Parse(args[++i], CultureInfo.InvariantCulture);
+                }
+                else if (args[i] == "--match")
+                {
+                    match = true;
+                    if (i + 2 < args.Length && !args[i + 1].StartsWith("--"))
+                    {
+                        home = args[++i];
+                        away = args[++i];
+                    }
+                }
                 else
                 {
-                    Console.Error.WriteLine("usage: Host [--seconds N] [--data DIR]");
+                    Console.Error.WriteLine("usage: Host [--seconds N] [--data DIR] [--career TEAM [--rounds N]] [--match [HOME AWAY]]");
                     return 2;
                 }
             }
 
             Start(dataPath);
-            Engine.RunSeconds(seconds);
+            if (careerTeam != null)
+            {
+                RunCareer(careerTeam, rounds);
+            }
+            else if (match)
+            {
+                RunMatch(home, away);
+            }
+            else
+            {
+                Engine.RunSeconds(seconds);
+            }
             Console.WriteLine("Ran " + Time.frameCount + " frames, " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s of game time" + (Engine.QuitRequested ? ", quit by the game." : "."));
             return 0;
         }
+
+        // A new career for the team, then the rounds played as the career menu's next button does (Program.Career.cs).
+        static partial void RunCareer(string teamName, int rounds);
+
+        // A quick match between two teams (default the first two), played to the end (Program.Match.cs).
+        static partial void RunMatch(string homeTeam, string awayTeam);
 
         // Sets the paths, registers the scenes and loads the first one; the frame loop is the caller's.
         public static void Start(string persistentDataPath)
