@@ -140,7 +140,7 @@ public class Prime31TwitterManager : ITwitterManager {
         } else {
             TwitterCombo.postStatusUpdate(TwitterTools.ClampTwitterStatus(status, true), pathToImage);
         }
-        if (m_onPostStatusHandler != null) m_onPostStatusHandler(true);
+        if ((m_onPostStatusHandler = onDone) != null) m_onPostStatusHandler(true);
     }
 
     private void RegisterTwitterEvents() {

@@ -1,0 +1,8 @@
+/// <summary>
+/// Banner ad sizes
+/// </summary>
+public enum EAdBannerType
+{
+    Standard,
+    Smart
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// The kinds of ads an ad network can show
+/// </summary>
+public enum EAdNetworkCapability
+{
+    Banners,
+    Interstitials,
+    BannersAndInterstitials
+}
