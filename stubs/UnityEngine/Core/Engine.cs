@@ -303,6 +303,10 @@ namespace UnityEngine
                 {
                     Wake((MonoBehaviour)c);
                 }
+                else if (c is AudioSource && ((AudioSource)c).playOnAwake && ((AudioSource)c).clip != null)
+                {
+                    ((AudioSource)c).Play(); // a playOnAwake source starts as its object becomes active
+                }
             }
             foreach (Transform child in go.transform.m_children.ToArray())
             {

@@ -202,13 +202,15 @@ namespace UnityEngine
             return clone;
         }
 
-        private static void CopySerializedFields(Object source, Object target, Dictionary<Object, Object> map)
+        private static void CopySerializedFields(object source, object target, Dictionary<Object, Object> map)
         {
-            for (Type type = source.GetType(); type != null && type.Assembly != typeof(Object).Assembly; type = type.BaseType)
+            for (Type type = source.GetType(); type != null && type != typeof(Object); type = type.BaseType)
             {
+                bool engine = type.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    bool serialized = (field.IsPublic && !field.IsNotSerialized) || field.IsDefined(typeof(SerializeField), true);
+                    // The engine's own components keep their public settings (a copy's mesh is its own, as MeshFilter.mesh is).
+                    bool serialized = engine ? field.IsPublic && field.FieldType != typeof(Mesh) : (field.IsPublic && !field.IsNotSerialized) || field.IsDefined(typeof(SerializeField), true);
                     if (serialized && !field.IsInitOnly)
                     {
                         field.SetValue(target, CopyValue(field.GetValue(source), map));
@@ -243,6 +245,14 @@ namespace UnityEngine
                 {
                     copy.Add(CopyValue(item, map));
                 }
+                return copy;
+            }
+            // A [Serializable] class of the game's is copied as Unity copies it, its object references mapped.
+            Type valueType = value != null ? value.GetType() : null;
+            if (valueType != null && valueType.IsClass && valueType.IsSerializable && valueType.Assembly != typeof(object).Assembly && !(value is Delegate))
+            {
+                object copy = valueType.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(valueType) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(valueType);
+                CopySerializedFields(value, copy, map);
                 return copy;
             }
             return value;

@@ -57,11 +57,11 @@ INSERT INTO "DivisionEnergyUsage" (id,starterUsage,substituteUsage,weeklyRecover
 (2,18.0,5.0,15.0),
 (3,20.0,6.0,15.0),
 (4,10.0,3.0,20.0);
-CREATE TABLE "StadiumData" ("id" integer PRIMARY KEY, "tierMin" integer, "tierMax" integer, "crowdFullnessMin" float, "crowdFullnessMax" float, "bannerAmount" integer, "visualChanges" integer);
+CREATE TABLE "StadiumData" ("id" integer PRIMARY KEY, "tierMin" integer, "tierMax" integer, "crowdFullnessMin" float, "crowdFullnessMax" float, "bannerAmount" float, "visualChanges" integer);
 INSERT INTO "StadiumData" (id,tierMin,tierMax,crowdFullnessMin,crowdFullnessMax,bannerAmount,visualChanges) VALUES
-(1,3,4,0.7,1.0,12,7),
-(2,1,2,0.3,0.7,6,1),
-(3,2,3,0.6,0.95,8,3);
+(1,3,4,0.7,1.0,1.0,2),
+(2,1,2,0.3,0.7,0.5,0),
+(3,2,3,0.6,0.95,0.75,1);
 CREATE TABLE "SimulationData" ("id" integer PRIMARY KEY, "baseRollValue" integer, "goalChanceMin" integer, "goalChanceMax" integer, "homeAdvantage" float);
 INSERT INTO "SimulationData" (id,baseRollValue,goalChanceMin,goalChanceMax,homeAdvantage) VALUES
 (1,100,5,25,0.1);

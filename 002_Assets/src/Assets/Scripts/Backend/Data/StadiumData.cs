@@ -5,13 +5,14 @@ using SimpleSQL;
 /// </summary>
 public class StadiumData
 {
-    [System.Flags]
+    /// <summary>
+    /// How the home team's shirt colour dyes the stadium.
+    /// </summary>
     public enum EVisualChanges
     {
-        None = 0,
-        Floodlights = 1,
-        Roof = 2,
-        Scoreboard = 4
+        None,
+        StadiumColor,
+        StadiumColorAndSeatColor
     }
 
     [PrimaryKey]
@@ -20,12 +21,12 @@ public class StadiumData
     public int tierMax { get; set; }
     public float crowdFullnessMin { get; set; }
     public float crowdFullnessMax { get; set; }
-    public int bannerAmount { get; set; }
+    public float bannerAmount { get; set; }
     public EVisualChanges visualChanges { get; set; }
 
     public int GetNumTiers()
     {
-        return UnityEngine.Random.Range(tierMin, tierMax + 1);
+        return UnityEngine.Random.Range(tierMin, UnityEngine.Mathf.Max(tierMin, tierMax) + 1);
     }
 
     public float GetCrowdFullness()
@@ -33,7 +34,7 @@ public class StadiumData
         return UnityEngine.Random.Range(crowdFullnessMin, crowdFullnessMax);
     }
 
-    public int GetBannerAmount()
+    public float GetBannerAmount()
     {
         return bannerAmount;
     }

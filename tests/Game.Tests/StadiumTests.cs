@@ -1,0 +1,148 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class StadiumTests
+    {
+        private static readonly Rect PitchRect = new Rect(-500f, -300f, 1000f, 600f);
+
+        // The menu scene's databases and colours, then a match's TeamManager with the two teams from the static data.
+        private static TeamManager BootMatch(int homeId, int awayId)
+        {
+            TestGame.Reset();
+            UIGraphicsFXSpinSelect.SelectedType = UIGraphicsFXSpinSelect.EType.Normal;
+            Host.SceneBuilders.BuildMenus();
+            Engine.Step();
+            new GameObject("ColorSettings").AddComponent<ColorSettings>().LoadSettings(ok => Assert.True(ok));
+            GameObject go = new GameObject("TeamManager");
+            go.SetActive(false);
+            TeamManager teams = go.AddComponent<TeamManager>();
+            teams.m_spriteKitManager = go.AddComponent<SpriteKitManager>();
+            teams.m_team1 = new GameObject("HomeTeam").AddComponent<Team>();
+            teams.m_team2 = new GameObject("AwayTeam").AddComponent<Team>();
+            go.SetActive(true);
+            teams.m_team1.Setup(DatabaseManager.Instance.GetFullTeamData(homeId));
+            teams.m_team2.Setup(DatabaseManager.Instance.GetFullTeamData(awayId));
+            teams.m_useStadiumOverrides = true;
+            teams.m_stadiumHeight = 2;
+            teams.m_crowdFullness = 0.5f;
+            return teams;
+        }
+
+        private static List<StadiumBillboardSection> Billboards(ArenaBuilder arena)
+        {
+            List<StadiumBillboardSection> boards = new List<StadiumBillboardSection>();
+            arena.m_stadiumBuilders.ForEach(stand => boards.AddRange(stand.GetBillboardSections()));
+            return boards;
+        }
+
+        [Fact]
+        public void ArenaBuildsTheStadiumDataTiersAroundThePitch()
+        {
+            TeamManager teams = BootMatch(1, 2);
+            teams.m_bannerFullness = 1f;
+            ArenaBuilder arena = Host.SceneBuilders.BuildArena(new GameObject("Pitch").AddComponent<UIPitch>(), PitchRect);
+
+            // Two seat tiers of three sections on a side; the entry stand's centre tier stands for its first.
+            Assert.Equal(6, arena.m_stadiumBuilders[0].GetSeatSections().Count);
+            Assert.True(arena.m_arenaBounds.Contains(new Vector3(PitchRect.xMin, PitchRect.yMin)) && arena.m_arenaBounds.Contains(new Vector3(PitchRect.xMax, PitchRect.yMax)));
+            Assert.All(Billboards(arena), board => Assert.All(board.m_billboards, b => Assert.True(b.sprite.gameObject.activeSelf && b.sprite.CurrentSprite.name.StartsWith("stadium_billboard_"))));
+
+            teams = BootMatch(1, 2);
+            teams.m_bannerFullness = 0f;
+            arena = Host.SceneBuilders.BuildArena(new GameObject("Pitch").AddComponent<UIPitch>(), PitchRect);
+            Assert.NotEmpty(Billboards(arena));
+            Assert.All(Billboards(arena), board => Assert.All(board.m_billboards, b => Assert.False(b.sprite.gameObject.activeSelf)));
+
+            // Reduced graphics: no tiers but the west stand's one, its billboards removed, no crowd.
+            BootMatch(1, 2);
+            UIGraphicsFXSpinSelect.SelectedType = UIGraphicsFXSpinSelect.EType.Reduced;
+            arena = Host.SceneBuilders.BuildArena(new GameObject("Pitch").AddComponent<UIPitch>(), PitchRect);
+            UIGraphicsFXSpinSelect.SelectedType = UIGraphicsFXSpinSelect.EType.Normal;
+            Assert.Empty(arena.m_stadiumBuilders[0].GetSeatSections());
+            Assert.Equal(3, arena.m_stadiumBuilders[3].GetSeatSections().Count);
+            Assert.All(Billboards(arena), board => Assert.Empty(board.m_billboards));
+            Assert.Equal(0, arena.NumSpectators);
+        }
+
+        [Fact]
+        public void KitColoursFollowTheTeamsAndNeverClash()
+        {
+            TeamManager teams = BootMatch(1, 6);
+            Color color = new Color(0.2f, 0.6f, 0.4f);
+            Color back = new HSBColor(color).ToColor();
+            Assert.True(Mathf.Abs(back.r - color.r) < 0.01f && Mathf.Abs(back.g - color.g) < 0.01f && Mathf.Abs(back.b - color.b) < 0.01f);
+
+            // A palette of the shirt's hue band, the skin's and a grey outside every band: only the bands change.
+            Texture2D palette = new Texture2D(3, 1, TextureFormat.ARGB32, false, true);
+            palette.SetPixels(new[] { PaletteColorizer.GetColorFromType(ESpriteKitColorType.Shirt).ToColor(), PaletteColorizer.GetColorFromType(ESpriteKitColorType.Skin).ToColor(), Color.grey });
+            Dictionary<ESpriteKitColorType, ColorDefinition> colors = new Dictionary<ESpriteKitColorType, ColorDefinition>();
+            teams.GetSpriteKitTeamColors(teams.HomeTeam.Info, true, false, colors);
+            colors[ESpriteKitColorType.Shirt] = ColorSettings.Current.GetShirtColor("blue");
+            Color[] recoloured = PaletteColorizer.CreatePalette(palette, colors).GetPixels();
+            Assert.Equal(260, new HSBColor(recoloured[0]).HueDegree, 1f);
+            Assert.Equal(240, new HSBColor(recoloured[1]).HueDegree, 1f);
+            Assert.True(Mathf.Abs(recoloured[2].r - 0.5f) < 0.01f && recoloured[2].r == recoloured[2].g && recoloured[2].g == recoloured[2].b);
+
+            // The away team plays in red as the home team does: it gets another shirt colour in a plain kit.
+            Dictionary<ESpriteKitColorType, ColorDefinition> away = new Dictionary<ESpriteKitColorType, ColorDefinition>();
+            teams.GetSpriteKitTeamColors(teams.AwayTeam.Info, false, true, away);
+            Assert.NotEqual("red", away[ESpriteKitColorType.Shirt].name);
+            Assert.Equal(away[ESpriteKitColorType.Shirt].name, teams.AwayTeam.Info.awayKitShirt);
+            Assert.False(teams.m_spriteKitManager.DoesColorMatch(away[ESpriteKitColorType.Shirt], ColorSettings.Current.GetShirtColor("red")));
+        }
+
+        [Fact]
+        public void CrowdFillsHomeAwayAndCentreSectionsByFullness()
+        {
+            BootMatch(1, 2);
+            ArenaBuilder arena = Host.SceneBuilders.BuildArena(new GameObject("Pitch").AddComponent<UIPitch>(), PitchRect);
+
+            List<StadiumSection> seats = new List<StadiumSection>();
+            arena.m_stadiumBuilders.ForEach(stand => seats.AddRange(stand.GetSeatSections()));
+            Assert.Equal(seats.Count * 60, arena.NumSpectators);
+            Dictionary<StadiumSection.ESide, List<int>> crowds = new Dictionary<StadiumSection.ESide, List<int>>();
+            foreach (StadiumSection seat in seats)
+            {
+                tk2dSprite crowd = seat.m_seatParent.GetComponentInChildren<tk2dSprite>();
+                // Six sections cut from the generated atlas: the centre, three home and two away crowds.
+                Assert.Equal(6, crowd.Collection.spriteDefinitions.Count);
+                if (seat.IsEntry)
+                {
+                    Assert.Equal("crowd_0", crowd.CurrentSprite.name);
+                    continue;
+                }
+                if (!crowds.ContainsKey(seat.Side))
+                {
+                    crowds[seat.Side] = new List<int>();
+                }
+                crowds[seat.Side].Add(crowd.spriteId);
+            }
+            Assert.All(crowds[StadiumSection.ESide.North], id => Assert.InRange(id, 1, 3));
+            Assert.True(crowds[StadiumSection.ESide.West].TrueForAll(id => id >= 4) != crowds[StadiumSection.ESide.East].TrueForAll(id => id >= 4));
+        }
+
+        [Fact]
+        public void WeatherSpawnsItsEffectAndItsSoundPausesWithTheGame()
+        {
+            BootMatch(1, 2);
+            Host.SceneBuilders.CreateWeatherManager();
+            WeatherManager.Setup(1);
+            Assert.Equal(1f, WeatherManager.FrictionFactor);
+            Assert.Null(GameObject.Find("Rain(Clone)"));
+
+            WeatherManager.ForceWeatherOn = true;
+            WeatherManager.Setup(1);
+            WeatherManager.ForceWeatherOn = false;
+            AudioSource rain = GameObject.Find("Rain(Clone)").GetComponentInChildren<AudioSource>();
+            Assert.Equal(1.3f, WeatherManager.FrictionFactor, 3);
+            Assert.True(rain.isPlaying);
+            Pause.OnPause(true);
+            Assert.False(rain.isPlaying);
+            Pause.OnPause(false);
+            Assert.True(rain.isPlaying);
+        }
+    }
+}
