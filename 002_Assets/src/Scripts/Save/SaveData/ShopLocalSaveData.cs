@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using SimpleSQL;
 using UnityEngine;
-using UniqueHelpers;
-using Velverix.Old;
 
 public class ShopLocalSaveData : SaveData
 {
@@ -58,7 +56,7 @@ public class ShopLocalSaveData : SaveData
 
             Hashtable dataTable = null;
 
-            if (DataFiller.ConvertToHashtable(data, out dataTable))
+            if (ServerData.ConvertToHashtable(data, out dataTable))
             {
                 string encodedData = MiniJSON.jsonEncode(dataTable);
                 saveData[data.TransactionID] = encodedData;
@@ -79,7 +77,7 @@ public class ShopLocalSaveData : SaveData
             Hashtable data = (Hashtable)MiniJSON.jsonDecode(encodedData);
             TransactionData dataFromTable = new TransactionData();
 
-            if (DataFiller.Fill(dataFromTable, data))
+            if (ServerData.FillData(dataFromTable, data))
             {
                 IAPTransaction transaction = null;
 				transaction = new IAPTransaction(dataFromTable.ProductID, dataFromTable.PackageName,

@@ -180,7 +180,7 @@ public class UICoachShopComponent : UIShopComponentBase<CoachShopItem, StaffItem
         {
             m_shopPopup.ChangeMessage(LanguageManager.Instance.GetTextValue("Career.Shop.Coach.Popup.Title"),
                                          LanguageManager.Instance.GetTextValue("Career.Shop.Coach.Popup.CannotAfford"), 
-                                         showOkButton: true);
+                                         isDismissable: true);
             m_shopPopup.ActivateShopLink();
         }
         else
@@ -195,8 +195,8 @@ public class UICoachShopComponent : UIShopComponentBase<CoachShopItem, StaffItem
                             {
                                 BuyIngameCoach(careerData, managerData);
                             }, 
-                            hasCancel: true,
-                            onCancel:()=>
+                            enableCancelButton: true,
+                            onCancelClick:()=>
                             {
                                 ClearActiveRow();
                             });
@@ -227,8 +227,8 @@ public class UICoachShopComponent : UIShopComponentBase<CoachShopItem, StaffItem
                                             {
                                                 BuyRealMoneyCoach(careerData);
                                             }, 
-                                            hasCancel: true,
-                                            onCancel:()=>
+                                            enableCancelButton: true,
+                                            onCancelClick:()=>
                                             {
                                                 ClearActiveRow();
                                             });
@@ -238,8 +238,8 @@ public class UICoachShopComponent : UIShopComponentBase<CoachShopItem, StaffItem
                                 BuyRealMoneyCoach(careerData);
                             }
                         }, 
-                        hasCancel: true,
-                        onCancel: ()=>
+                        enableCancelButton: true,
+                        onCancelClick: ()=>
                         {
                             m_shopPopup.Close();
                             ClearActiveRow();

@@ -26,4 +26,9 @@ public class Coach
     public ECoachType coachType { get; set; }
     public ECoachLevel coachLevel { get; set; }
     public int gamesHired { get; set; }
+
+    public static string GetTranslatedTypeName(ECoachType type)
+    {
+        return LanguageManager.Instance.GetTextValue("Career.Coach.Type." + type);
+    }
 }

@@ -9,4 +9,8 @@ public class CoachShopItem : RealShopItem
     /// The coach's bonus (percent) while hired.
     /// </summary>
     public int bonus { get; set; }
+    /// <summary>
+    /// For how many games the coach is hired.
+    /// </summary>
+    public int gamesHired { get; set; }
 }

@@ -7,4 +7,12 @@ public class EnergyShopItem : RealShopItem
     public int fullEnergyBoostNumRounds { get; set; }
     public int injuryProtectionNumRounds { get; set; }
     public bool immediateUse { get; set; }
+
+    /// <summary>
+    /// Gives the team the item's energy.
+    /// </summary>
+    public void ApplyTeamModifications(PlayerTeam team)
+    {
+        team.IncreaseTeamEnergy(energyGain * 0.01f);
+    }
 }

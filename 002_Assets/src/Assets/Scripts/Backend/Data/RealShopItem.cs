@@ -35,4 +35,24 @@ public class RealShopItem
     {
         get { return !string.IsNullOrEmpty(Identifier); }
     }
+
+    /// <summary>
+    /// The store's product for a real-money item, once the shop has fetched it.
+    /// </summary>
+    [Ignore]
+    public IAPProductDesc IAPProductDesc { get; private set; }
+
+    /// <summary>
+    /// A real-money item the store has no product for (no connection).
+    /// </summary>
+    [Ignore]
+    public bool IsOffline
+    {
+        get { return HasIndetifier && IAPProductDesc == null; }
+    }
+
+    public void SetIAPProduct(IAPProductDesc product)
+    {
+        IAPProductDesc = product;
+    }
 }
