@@ -107,6 +107,7 @@ namespace Game.Tests
             CareerPlayerData career = CareerManager.PlayerData;
             Assert.Equal(1, career.SkillsCoach.CoachData.coachDBId);
             Assert.Equal(10000, career.ManagerData.money);
+            Assert.Equal(10000, DatabaseManager.Instance.m_dynamicDatabase.Query<ManagerData>("SELECT * FROM ManagerData")[0].money);
             Assert.DoesNotContain(Rows<StaffItemRow>(page), r => r.RowItem.id == 1);
 
             // Too dear: refused with the popup.

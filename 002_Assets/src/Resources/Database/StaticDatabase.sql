@@ -839,13 +839,13 @@ INSERT INTO "EnergyShopItem" (id,itemName,description,spriteName,price,androidId
 CREATE TABLE "CoachShopItem" ("id" integer PRIMARY KEY, "itemName" varchar, "description" varchar, "spriteName" varchar, "price" integer, "androidIdentifier" varchar, "appleIdentifier" varchar, "coachType" integer, "coachLevel" integer, "bonus" integer, "gamesHired" integer);
 INSERT INTO "CoachShopItem" (id,itemName,description,spriteName,price,androidIdentifier,appleIdentifier,coachType,coachLevel,bonus,gamesHired) VALUES
 (1,'Attacking coach','Improves shooting and passing.','coach_off',10000,'','',0,0,5,10),
-(2,'Attacking coach','Improves shooting and passing.','coach_off',25000,'','',0,1,10,20),
+(2,'Attacking coach','Improves shooting and passing.','coach_off',25000,'','',0,1,10,10),
 (3,'Defensive coach','Improves tackling and strength.','coach_def',10000,'','',1,0,5,10),
-(4,'Defensive coach','Improves tackling and strength.','coach_def',25000,'','',1,1,10,20),
+(4,'Defensive coach','Improves tackling and strength.','coach_def',25000,'','',1,1,10,10),
 (5,'Fitness coach','Faster energy recovery.','coach_fit',12000,'','',2,0,10,10),
-(6,'Fitness coach','Faster energy recovery.','coach_fit',30000,'','',2,1,20,20),
+(6,'Fitness coach','Faster energy recovery.','coach_fit',30000,'','',2,1,20,10),
 (7,'Accountant','More money from every match.','coach_fin',15000,'','',3,0,5,10),
-(8,'Expert coach','The best coach money can buy.','coach_exp',0,'coach_expert','com.sportsgame.coachexpert',0,2,20,30);
+(8,'Expert coach','The best coach money can buy.','coach_exp',0,'coach_expert','com.sportsgame.coachexpert',0,2,20,10);
 CREATE TABLE "CashShopItem" ("id" integer PRIMARY KEY, "itemName" varchar, "description" varchar, "spriteName" varchar, "price" integer, "androidIdentifier" varchar, "appleIdentifier" varchar, "amount" integer);
 INSERT INTO "CashShopItem" (id,itemName,description,spriteName,price,androidIdentifier,appleIdentifier,amount) VALUES
 (1,'Bag of cash','50,000 in game money.','cash_small',0,'cash_small','com.sportsgame.cashsmall',50000),
