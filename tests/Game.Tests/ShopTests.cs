@@ -154,40 +154,38 @@ namespace Game.Tests
         public void RealMoneyPackIsGrantedOnlyWhenPaid()
         {
             Boot(5000);
-            GoogleIAB.Catalogue["energy_crate"] = new GoogleSkuInfo { productId = "energy_crate", title = "Energy Crate", description = "", price = "$2.99", priceCurrencyCode = "USD" };
+            GoogleIAB.Catalogue["cash_small"] = new GoogleSkuInfo { productId = "cash_small", title = "Bag of cash", description = "", price = "$1.99", priceCurrencyCode = "USD" };
             // Signature verification needs the game's public key; the test's own, for this run only.
             GameSettings.Current.androidPublicShopKey = "test-key";
             try
             {
-                EnergyItemButton itemButton;
-                UIEnergyShopComponent page = BuildEnergyPage(out itemButton);
+                UICashShopComponent page = BuildPage<UICashShopComponent, ShopItemRowBase<CashShopItem>>();
                 page.ShowInstant();
-                Engine.RunUntil(() => page.m_shop.CurrentState == EShopState.ReadyToUse && Rows<EnergyItemRow>(page).Count == DatabaseManager.Instance.GetEnergyShopItems().Count, 120);
-                EnergyItemRow crate = Rows<EnergyItemRow>(page).First(r => r.RowItem.id == 5);
-                Assert.Equal("$2.99", crate.RowItem.IAPProductDesc.Price);
+                Engine.RunUntil(() => Rows<ShopItemRowBase<CashShopItem>>(page).Count > 0, 120);
+                ShopItemRowBase<CashShopItem> pack = Rows<ShopItemRowBase<CashShopItem>>(page).First(r => r.RowItem.Identifier == "cash_small");
+                Assert.Equal("$1.99", pack.RowItem.IAPProductDesc.Price);
 
+                // Unpaid: refused, nothing granted or stored.
                 CareerPlayerData career = CareerManager.PlayerData;
                 List<IAPTransaction> stored = null;
-                Tap(crate.gameObject);
+                Tap(pack.gameObject);
                 Tap(page.m_buyButton);
-                Tap(page.m_shopPopup.m_okButton);
                 Engine.RunUntil(() => page.m_shop.CurrentState == EShopState.ReadyToUse, 60);
                 Assert.Equal("The purchase failed.", page.m_shopPopup.m_messageLabel.text);
-                Assert.Null(career.FindInventoryItem(5));
                 Assert.Equal(5000, career.ManagerData.money);
                 page.m_shop.GetStoredPurchaseHistory(t => stored = t);
                 Assert.Empty(stored);
 
+                // Paid: granted once and the transaction stored.
                 GoogleIAB.PaysPurchases = true;
-                Tap(crate.gameObject);
+                Tap(pack.gameObject);
                 Tap(page.m_buyButton);
-                Tap(page.m_shopPopup.m_okButton);
-                Engine.Run(30);
-                Assert.Equal(1, career.FindInventoryItem(5).count);
-                Assert.Equal(5000, career.ManagerData.money);
+                Engine.Run(60);
+                Assert.Equal(5000 + pack.RowItem.amount, career.ManagerData.money);
                 page.m_shop.GetStoredPurchaseHistory(t => stored = t);
-                Assert.Equal("energy_crate", Assert.Single(stored).ProductID);
-                Assert.Contains(Assert.Single(stored).TransactionIdentifier, System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "ShopSaves.sav")));
+                IAPTransaction transaction = Assert.Single(stored);
+                Assert.Equal("cash_small", transaction.ProductID);
+                Assert.Contains(transaction.TransactionIdentifier, System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "ShopSaves.sav")));
             }
             finally
             {
