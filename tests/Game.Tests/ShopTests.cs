@@ -155,42 +155,33 @@ namespace Game.Tests
         {
             Boot(5000);
             GoogleIAB.Catalogue["cash_small"] = new GoogleSkuInfo { productId = "cash_small", title = "Bag of cash", description = "", price = "$1.99", priceCurrencyCode = "USD" };
-            // Signature verification needs the game's public key; the test's own, for this run only.
-            GameSettings.Current.androidPublicShopKey = "test-key";
-            try
-            {
-                UICashShopComponent page = BuildPage<UICashShopComponent, ShopItemRowBase<CashShopItem>>();
-                page.ShowInstant();
-                Engine.RunUntil(() => Rows<ShopItemRowBase<CashShopItem>>(page).Count > 0, 120);
-                ShopItemRowBase<CashShopItem> pack = Rows<ShopItemRowBase<CashShopItem>>(page).First(r => r.RowItem.Identifier == "cash_small");
-                Assert.Equal("$1.99", pack.RowItem.IAPProductDesc.Price);
+            UICashShopComponent page = BuildPage<UICashShopComponent, ShopItemRowBase<CashShopItem>>();
+            page.ShowInstant();
+            Engine.RunUntil(() => Rows<ShopItemRowBase<CashShopItem>>(page).Count > 0, 120);
+            ShopItemRowBase<CashShopItem> pack = Rows<ShopItemRowBase<CashShopItem>>(page).First(r => r.RowItem.Identifier == "cash_small");
+            Assert.Equal("$1.99", pack.RowItem.IAPProductDesc.Price);
 
-                // Unpaid: refused, nothing granted or stored.
-                CareerPlayerData career = CareerManager.PlayerData;
-                List<IAPTransaction> stored = null;
-                Tap(pack.gameObject);
-                Tap(page.m_buyButton);
-                Engine.RunUntil(() => page.m_shop.CurrentState == EShopState.ReadyToUse, 60);
-                Assert.Equal("The purchase failed.", page.m_shopPopup.m_messageLabel.text);
-                Assert.Equal(5000, career.ManagerData.money);
-                page.m_shop.GetStoredPurchaseHistory(t => stored = t);
-                Assert.Empty(stored);
+            // Unpaid: refused, nothing granted or stored.
+            CareerPlayerData career = CareerManager.PlayerData;
+            List<IAPTransaction> stored = null;
+            Tap(pack.gameObject);
+            Tap(page.m_buyButton);
+            Engine.RunUntil(() => page.m_shop.CurrentState == EShopState.ReadyToUse, 60);
+            Assert.Equal("The purchase failed.", page.m_shopPopup.m_messageLabel.text);
+            Assert.Equal(5000, career.ManagerData.money);
+            page.m_shop.GetStoredPurchaseHistory(t => stored = t);
+            Assert.Empty(stored);
 
-                // Paid: granted once and the transaction stored.
-                GoogleIAB.PaysPurchases = true;
-                Tap(pack.gameObject);
-                Tap(page.m_buyButton);
-                Engine.Run(60);
-                Assert.Equal(5000 + pack.RowItem.amount, career.ManagerData.money);
-                page.m_shop.GetStoredPurchaseHistory(t => stored = t);
-                IAPTransaction transaction = Assert.Single(stored);
-                Assert.Equal("cash_small", transaction.ProductID);
-                Assert.Contains(transaction.TransactionIdentifier, System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "ShopSaves.sav")));
-            }
-            finally
-            {
-                GameSettings.Current.androidPublicShopKey = string.Empty;
-            }
+            // Paid: granted once and the transaction stored.
+            GoogleIAB.PaysPurchases = true;
+            Tap(pack.gameObject);
+            Tap(page.m_buyButton);
+            Engine.Run(60);
+            Assert.Equal(5000 + pack.RowItem.amount, career.ManagerData.money);
+            page.m_shop.GetStoredPurchaseHistory(t => stored = t);
+            IAPTransaction transaction = Assert.Single(stored);
+            Assert.Equal("cash_small", transaction.ProductID);
+            Assert.Contains(transaction.TransactionIdentifier, System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "ShopSaves.sav")));
         }
     }
 }

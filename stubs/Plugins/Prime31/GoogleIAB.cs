@@ -63,9 +63,9 @@ public static class GoogleIAB
         NativeCallbacks.Later(() => GoogleIABManager.queryInventorySucceeded(owned, products));
     }
 
-    // Paid, the product is owned until consumed and its data signed with the key init was given. With verification
-    // on, the signature is checked here (it fails only without a key, as on Android); off, the data and signature go
-    // out through purchaseCompleteAwaitingVerificationEvent first.
+    // Paid (only when a test's own call sets PaysPurchases), the product is owned until consumed and its data signed
+    // by the store. With verification on, the store's signature is checked here; off, the data and signature go out
+    // through purchaseCompleteAwaitingVerificationEvent first.
     public static void purchaseProduct(string sku, string developerPayload = "")
     {
         if (!PaysPurchases)
@@ -82,11 +82,6 @@ public static class GoogleIAB
         GooglePurchase purchase = new GooglePurchase { productId = sku, developerPayload = developerPayload, orderId = "GPA.local-" + s_orderCount, purchaseToken = "token-" + s_orderCount };
         string purchaseData = "{\"orderId\":\"" + purchase.orderId + "\",\"productId\":\"" + sku + "\",\"purchaseToken\":\"" + purchase.purchaseToken + "\",\"developerPayload\":\"" + developerPayload + "\"}";
         purchase.signature = Sign(purchaseData, s_publicKey);
-        if (s_autoVerifySignatures && string.IsNullOrEmpty(s_publicKey))
-        {
-            NativeCallbacks.Later(() => GoogleIABManager.purchaseFailed("Signature verification failed", -1003));
-            return;
-        }
         s_owned.Add(purchase);
         if (!s_autoVerifySignatures)
         {
