@@ -13,6 +13,7 @@ namespace Host
             CreateCamera("Main Camera");
             CreateDatabaseManager();
             BuildMenuServices();
+            CreateMenus();
         }
 
         // The start's persistent objects: the language loader and, in the persistent handler group, the sound manager
@@ -52,6 +53,9 @@ namespace Host
 
         // The DatabaseManager with its three databases (SceneBuilders.Database.cs).
         static partial void CreateDatabaseManager();
+
+        // The MenuHandler and its main menu (SceneBuilders.Menus.cs).
+        static partial void CreateMenus();
 
         // Game_XPlatform: the match camera and the match objects.
         public static void BuildGame()

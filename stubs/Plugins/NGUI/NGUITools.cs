@@ -47,6 +47,11 @@ public static class NGUITools
         return AddChild(parent, prefab).GetComponent<T>();
     }
 
+    public static T AddChild<T>(GameObject parent, T prefab) where T : Component
+    {
+        return AddChild(parent, prefab.gameObject).GetComponent<T>();
+    }
+
     // The camera that draws the layer (its culling mask holds it).
     public static Camera FindCameraForLayer(int layer)
     {

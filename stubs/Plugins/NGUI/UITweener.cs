@@ -70,6 +70,14 @@ public abstract class UITweener : MonoBehaviour
         enabled = true;
     }
 
+    // Back to the start of its direction, to play again.
+    public void ResetToBeginning()
+    {
+        m_started = false;
+        m_factor = m_direction > 0f ? 0f : 1f;
+        Sample(m_factor, false);
+    }
+
     private void Update()
     {
         if (!m_started)

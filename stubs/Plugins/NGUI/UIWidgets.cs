@@ -1,4 +1,4 @@
-// Stand-in for NGUI's widgets (UIRect, UIWidget, UILabel, UISprite, UIPanel, UIRoot, UIGrid, UIFont, UICamera):
+// Stand-in for NGUI's widgets (UIRect, UIWidget, UILabel, UISprite, UIPanel, UIRoot, UIFont, UICamera):
 // they keep their values and draw nothing; a label's printed size is measured as monospaced text.
 using System;
 using UnityEngine;
@@ -12,6 +12,13 @@ public abstract class UIRect : MonoBehaviour
     public abstract float alpha { get; set; }
 
     public Transform cachedTransform { get { return transform; } }
+
+    public GameObject cachedGameObject { get { return gameObject; } }
+
+    // NGUI's per-frame update of anchors and geometry; nothing to draw in the stand-in.
+    public void Update()
+    {
+    }
 
     // The target and its left, bottom, right and top offsets (absolute, then relative to the target's size).
     public void SetAnchor(GameObject go, int left, int bottom, int right, int top, float relLeft, float relBottom, float relRight, float relTop)
@@ -45,15 +52,28 @@ public class UIWidget : UIRect
         width = w;
         height = h;
     }
+
+    // Pixel-perfect size comes from the atlas or font; the stand-in has none, so the size stays.
+    public virtual void MakePixelPerfect()
+    {
+    }
 }
 
 public class UILabel : UIWidget
 {
+    public enum Effect
+    {
+        None,
+        Shadow,
+        Outline
+    }
+
     public delegate void OnTextChanged();
 
     private string m_text = string.Empty;
 
     public int fontSize = 16;
+    public Effect effectStyle = Effect.None;
     public OnTextChanged onTextChanged;
 
     public string text
@@ -111,6 +131,7 @@ public class UIPanel : UIRect
     public UIDrawCall.Clipping clipping = UIDrawCall.Clipping.None;
     public Vector4 baseClipRegion = new Vector4(0f, 0f, 300f, 200f);
     public Vector2 clipSoftness = new Vector2(4f, 4f);
+    public Vector2 clipOffset;
 
     public override float alpha
     {
@@ -118,10 +139,12 @@ public class UIPanel : UIRect
         set { m_alpha = Mathf.Clamp01(value); }
     }
 
-    // Not anchored to a moving target: the final region is the base one.
-    public Vector4 finalClipRegion { get { return baseClipRegion; } }
+    // The base region moved by the clip offset (a scroll view moves it against its content).
+    public Vector4 finalClipRegion { get { return new Vector4(baseClipRegion.x + clipOffset.x, baseClipRegion.y + clipOffset.y, baseClipRegion.z, baseClipRegion.w); } }
 
     public float width { get { return finalClipRegion.z; } }
+
+    public float height { get { return finalClipRegion.w; } }
 }
 
 public class UIDrawCall
@@ -150,12 +173,6 @@ public class UIRoot : MonoBehaviour
     public int maximumHeight = 1536;
 }
 
-public class UIGrid : MonoBehaviour
-{
-    public delegate void OnReposition();
-
-    public OnReposition onReposition;
-}
 
 public class UIFont : MonoBehaviour
 {
@@ -163,6 +180,9 @@ public class UIFont : MonoBehaviour
 
 public class UICamera : MonoBehaviour
 {
+    // The object under the touch; no touch reaches the stand-in's widgets.
+    public static GameObject hoveredObject;
+
     // The first camera that carries a UICamera.
     public static Camera mainCamera
     {

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Velverix.Log;
 using Velverix.Utilities;
 using UnityEngine;
 

@@ -97,7 +97,7 @@ public class UINewCareerSettings : MenuComponent
 			}
 		}
 		
-		ColorSettings settings = ColorSettings.Current;
+		ColorSettings.Settings settings = ColorSettings.Current;
 		if (settings != null)
 		{
 			List<ColorDefinition> colors = settings.CareerHomeColors;

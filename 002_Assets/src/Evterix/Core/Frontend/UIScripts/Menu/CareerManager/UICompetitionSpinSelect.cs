@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Core.Career;
-using Core.City;
 
 public class UICompetitionSpinSelect : UISpinSelect
 {

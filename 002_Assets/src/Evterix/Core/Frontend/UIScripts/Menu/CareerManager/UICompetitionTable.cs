@@ -255,8 +255,8 @@ public class UICompetitionTable : UITableBase<StandingsEntry>
                 continue;
             }
 
-            CompetitionPromotionMapping promotionMapping = competition.PromotionsFrom.Find(p => ((p.qualificationTypeId > 0 && p.qualificationTypeId == rank) ||
-                                                                                                (p.qualificationTypeId < 0 && p.qualificationTypeId == rank - (standings.Count + 1))));
+            CompetitionPromotionMapping promotionMapping = competition.PromotionsFrom.Find(p => ((p.qualificationTypeId > 0 && (int)p.qualificationTypeId == rank) ||
+                                                                                                (p.qualificationTypeId < 0 && (int)p.qualificationTypeId == rank - (standings.Count + 1))));
 
             GameObject newRow = NGUITools.AddChild(m_uiGrid.gameObject, m_leagueTableRow.gameObject);
             newRow.SetActive(true);
