@@ -73,7 +73,8 @@ public class UIFormationRow : MonoBehaviour
     {
         int from = m_energySprite.width;
         SetEnergyWidth(PlayerInfo.DynamicInfo.GetEnergyPercentage());
-        TweenWidth(from, m_energySprite.width, duration);
+        StopAllCoroutines();
+        StartCoroutine(GrowRoutine(from, m_energySprite.width, duration));
     }
 
     private void SetEnergyWidth(float percentage)
@@ -85,13 +86,7 @@ public class UIFormationRow : MonoBehaviour
         m_energySprite.SetDimensions(Mathf.RoundToInt(m_energyWidth * Mathf.Clamp01(percentage / 100f)), m_energySprite.height);
     }
 
-    private void TweenWidth(int from, int to, float duration)
-    {
-        StopAllCoroutines();
-        StartCoroutine(TweenWidthRoutine(from, to, duration));
-    }
-
-    private System.Collections.IEnumerator TweenWidthRoutine(int from, int to, float duration)
+    private System.Collections.IEnumerator GrowRoutine(int from, int to, float duration)
     {
         for (float time = 0f; time < duration; time += Time.deltaTime)
         {
