@@ -14,6 +14,7 @@ namespace Host
             CreateDatabaseManager();
             BuildMenuServices();
             CreateServices();
+            CreateMenus();
         }
 
         // The start's persistent objects: the language loader and, in the persistent handler group, the sound manager
@@ -56,6 +57,9 @@ namespace Host
 
         // The outside services (SceneBuilders.Services.cs).
         static partial void CreateServices();
+
+        // The MenuHandler and its main menu (SceneBuilders.Menus.cs).
+        static partial void CreateMenus();
 
         // Game_XPlatform: the match camera and the match objects.
         public static void BuildGame()
