@@ -6,10 +6,10 @@ CREATE TABLE "CompetitionData" ("id" integer PRIMARY KEY, "name" varchar, "short
 INSERT INTO "CompetitionData" (id,name,shortName,countryId,competitionTypeId,competitionLevelId,competitionLocaleId,leagueRank,numTeams,groups,legs,startWeek,duration,firstMeetLastMode,skipFirstSeason,isVisibleToUser,currencyEarningsId,experienceEarningsId,energyUsageId,stadiumDataId) VALUES
 (1,'English Premier Division','Premier',1,1,1,1,1,8,0,2,3,14,0,0,1,1,1,1,1),
 (2,'English First Division','First Div.',1,1,1,1,2,8,0,2,3,14,0,0,1,2,2,2,2),
-(3,'English Cup','Cup',1,2,1,1,0,16,0,1,5,4,0,0,1,3,3,3,3),
+(3,'English Cup','Cup',1,2,1,2,0,16,0,1,5,4,0,0,1,3,3,3,3),
 (4,'Spanish Primera Liga','Primera',2,1,1,1,1,8,0,2,3,14,0,0,1,1,1,1,1),
 (5,'Spanish Segunda Liga','Segunda',2,1,1,1,2,8,0,2,3,14,0,0,1,2,2,2,2),
-(6,'Spanish Copa','Copa',2,2,1,1,0,16,0,1,5,4,0,0,1,3,3,3,3),
+(6,'Spanish Copa','Copa',2,2,1,2,0,16,0,1,5,4,0,0,1,3,3,3,3),
 (7,'Preseason Tournament','Preseason',0,3,1,4,0,4,0,1,1,2,0,0,1,4,4,4,2);
 CREATE TABLE "CompetitionPromotionMapping" ("id" integer PRIMARY KEY, "promoteFromCompId" integer, "promoteToCompId" integer, "qualificationTypeId" integer, "fillerTeamCount" integer, "displayTableLine" integer);
 INSERT INTO "CompetitionPromotionMapping" (id,promoteFromCompId,promoteToCompId,qualificationTypeId,fillerTeamCount,displayTableLine) VALUES
@@ -39,14 +39,14 @@ INSERT INTO "CompetitionAISettings" (leagueRankId,decisionInterval,instantDecisi
 (0,0.5,20.0),
 (1,0.35,35.0),
 (2,0.5,20.0);
-CREATE TABLE "DivisionCurrencyEarnings" ("id" integer PRIMARY KEY, "win" integer, "draw" integer, "loss" integer, "goal" integer, "positionBonus" integer);
-INSERT INTO "DivisionCurrencyEarnings" (id,win,draw,loss,goal,positionBonus) VALUES
+CREATE TABLE "DivisionCurrencyEarnings" ("id" integer PRIMARY KEY, "matchEarnings" integer, "winBonus" integer, "drawBonus" integer, "goal" integer, "positionBonus" integer);
+INSERT INTO "DivisionCurrencyEarnings" (id,matchEarnings,winBonus,drawBonus,goal,positionBonus) VALUES
 (1,6000,2500,1000,500,4000),
 (2,3000,1200,500,250,2000),
 (3,4000,1500,500,300,0),
 (4,1000,500,200,100,0);
-CREATE TABLE "DivisionExperienceEarnings" ("id" integer PRIMARY KEY, "win" integer, "draw" integer, "loss" integer);
-INSERT INTO "DivisionExperienceEarnings" (id,win,draw,loss) VALUES
+CREATE TABLE "DivisionExperienceEarnings" ("id" integer PRIMARY KEY, "matchExp" integer, "goalBonusExp" integer, "cleanSheetBonusExp" integer);
+INSERT INTO "DivisionExperienceEarnings" (id,matchExp,goalBonusExp,cleanSheetBonusExp) VALUES
 (1,120,50,20),
 (2,80,35,15),
 (3,100,40,15),
@@ -747,6 +747,12 @@ INSERT INTO "YouthPlayerData" (id,teamId,firstName,lastName,shirtName,shirtNumbe
 (28,0,'Alejandro','Delgado','Delgado',0,19,16300,1,3,4,3,4,4,3,3,6,3,3,'CF','','fair','red','black',0),
 (29,0,'Oliver','Walker','Walker',0,21,13700,1,6,4,2,2,2,3,5,4,2,2,'CF','','tan','black','black',0),
 (30,0,'Alejandro','Blanco','Blanco',0,28,12600,1,2,3,4,3,2,2,3,5,3,3,'GK','','fair','black','black',0);
+CREATE TABLE "DerbyTeamInfo" ("countryId" integer, "firstTeamId" integer, "secondTeamId" integer);
+INSERT INTO "DerbyTeamInfo" (countryId,firstTeamId,secondTeamId) VALUES
+(1,1,2),
+(1,9,10),
+(2,17,18),
+(2,25,26);
 CREATE TABLE "TeamNames" ("competitionId" integer, "name" varchar);
 INSERT INTO "TeamNames" (competitionId,name) VALUES
 (3,'Milton Colliery'),

@@ -293,7 +293,7 @@ public class PlayerTeam : FullTeamData
          headerText = LanguageManager.Instance.GetTextValue("Incident.SellPlayer.Header"),
          description = LanguageManager.Instance.GetTextValue("Incident.SellPlayer.Body"),
          yesNoPrompt = true
-      }));
+      }, -1));
    }
 
    /// <summary>

@@ -241,7 +241,7 @@ public class CupCompetition : Competition
 			foreach (CompetitionPromotionMapping promoteFrom in PromotionsTo)
 			{
 				testBool = true;
-				switch (promoteFrom.qualificationTypeId)
+				switch ((int)promoteFrom.qualificationTypeId)
 				{
 					case 100:
 						testBool = false;
@@ -312,7 +312,7 @@ public class CupCompetition : Competition
 				foreach (CompetitionPromotionMapping promoteFrom in PromotionsTo)
 				{
 					testBool = true;
-					switch (promoteFrom.qualificationTypeId)
+					switch ((int)promoteFrom.qualificationTypeId)
 					{
 						case 100:
 							testBool = false;
@@ -402,7 +402,7 @@ public class CupCompetition : Competition
 		{
 			foreach (CompetitionPromotionMapping promoteFrom in PromotionsTo)
 			{
-				switch (promoteFrom.qualificationTypeId)
+				switch ((int)promoteFrom.qualificationTypeId)
 				{
 					case 100:
 						teamComps = CareerDataManager.GetTeamsOfOngoingCompetition(promoteFrom.promoteFromCompId);

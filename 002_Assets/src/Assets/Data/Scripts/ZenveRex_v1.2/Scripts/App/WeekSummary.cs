@@ -185,7 +185,7 @@ public class WeekSummary : MonoBehaviour
 				var currentStandings = competition.TeamPools[0].Standings.GetSortedStandings();
 				var possList = competition.PromotionsFrom.FindAll(p => p.qualificationTypeId < 0);
 				possList.Sort((p1, p2) => p1.qualificationTypeId.CompareTo(p2.qualificationTypeId));
-				StandingsEntry regEntry = currentStandings[currentStandings.Count - Mathf.Abs(possList[0].qualificationTypeId) - 1];
+				StandingsEntry regEntry = currentStandings[currentStandings.Count - Mathf.Abs((int)possList[0].qualificationTypeId) - 1];
 				StandingsEntry lastEntry = currentStandings[currentStandings.Count - 1];
 
 				if (lastEntry.Points + 3 * competition.GetNumLeagueMatchesRemaining(week, false) < regEntry.Points)

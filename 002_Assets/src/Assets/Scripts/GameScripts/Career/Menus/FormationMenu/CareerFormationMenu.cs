@@ -349,7 +349,7 @@ public class CareerFormationMenu : Menu
 
         foreach (UIFormationRow row in m_playerRows)
         {
-            if (row.PlayerInfo.DynamicInfo.IsInjured || row.PlayerInfo.DynamicInfo.Card != EMatchCard.NONE)
+            if (row.PlayerInfo.DynamicInfo.IsInjured || row.PlayerInfo.DynamicInfo.Card != FoulCheck.ECardType.None)
             {
                 injuredRows.Add(row);
             }
@@ -546,7 +546,7 @@ public class CareerFormationMenu : Menu
     string GetMainHeader(Team homeTeam, Team awayTeam)
     {
         Competition comp = CareerManager.GetCurrentCompetition();
-        if (comp.CompetitionType == ECompetitionType.LEAGUE && comp.CompetitionLocale == ECompetitionLocale.DOMESTIC)
+        if (comp.CompetitionType == CompetitionDefines.ECompetitionType.League && comp.CompetitionLocale == CompetitionDefines.ECompetitionLocale.Nation)
         {
             return string.Format("{0} ({2}) VS {1} ({3})", homeTeam.Info.name, awayTeam.Info.name, AddOrdinal(comp.GetTeamLeagueRank(homeTeam.Info.id)), AddOrdinal(comp.GetTeamLeagueRank(awayTeam.Info.id)));
         }
