@@ -33,7 +33,7 @@ namespace Game.Tests
         {
             StartCareer();
             Assert.Equal("English First Division", CareerManager.PlayerLeague.Name);
-            Assert.Equal(3, CareerManager.GetCompetitions(1).Count);
+            Assert.Equal(6, CareerManager.GetCompetitions(1).Count);
             Assert.Equal(14, CareerManager.PlayerLeague.Fixtures.Count);
             Assert.Equal(4, CareerManager.GetCurrentRound().MatchUps.Count);
             Assert.Equal(10000, CareerManager.PlayerData.ManagerData.money);
@@ -47,7 +47,7 @@ namespace Game.Tests
 
             Assert.True(CareerManager.LoadCareer(slot));
             Assert.Equal("Test Rovers", CareerManager.PlayerTeamName);
-            Assert.Equal(3, CareerManager.GetCompetitions(1).Count);
+            Assert.Equal(6, CareerManager.GetCompetitions(1).Count);
             Assert.Equal(14, CareerManager.PlayerLeague.Fixtures.Count);
             Assert.Equal(firstWeek, CareerManager.GetCurrentRound().weekNum);
             Assert.Equal(10000, CareerManager.PlayerData.ManagerData.money);
@@ -60,7 +60,8 @@ namespace Game.Tests
             Host.Program.AnswerIncidents();
             Assert.True(CareerManager.GetCurrentRound().weekNum < 0);
 
-            Fixtures cupRound = CareerManager.GetCompetitions(1).Find(c => c is CupCompetition).Fixtures.Values[0];
+            Fixtures cupRound = CareerManager.GetCompetitions(1).Find(c => c.Name == "English Cup").Fixtures.Values[0];
+            Fixtures cupFinal = CareerManager.GetCompetitions(1).Find(c => c.Name == "English Cup Final").Fixtures.Values[0];
             List<int> upperTable = null;
             List<StandingsEntry> lowerTable = null;
             while (CareerManager.PlayerData.seasonNumber == 1)
@@ -77,6 +78,9 @@ namespace Game.Tests
             Assert.True(cupRound.roundOver);
             Assert.Equal(8, cupRound.MatchUps.Count);
             Assert.All(cupRound.MatchUps, m => Assert.True(m.GetWinningTeam() > 0));
+            Assert.True(cupFinal.roundOver);
+            Assert.Single(cupFinal.MatchUps);
+            Assert.Equal(CareerManager.PlayerTeamId, cupFinal.MatchUps[0].GetWinningTeam());
             Assert.All(lowerTable, e => Assert.Equal(e.wins * GameGlobals.PointsWin + e.draws * GameGlobals.PointsDraw, e.points));
             Assert.All(lowerTable, e => Assert.Equal(14, e.played));
             Assert.Equal(14, lowerTable.Find(e => e.teamId == CareerManager.PlayerTeamId).wins);

@@ -6,25 +6,37 @@ CREATE TABLE "CompetitionData" ("id" integer PRIMARY KEY, "name" varchar, "short
 INSERT INTO "CompetitionData" (id,name,shortName,countryId,competitionTypeId,competitionLevelId,competitionLocaleId,leagueRank,numTeams,groups,legs,startWeek,duration,firstMeetLastMode,skipFirstSeason,isVisibleToUser,currencyEarningsId,experienceEarningsId,energyUsageId,stadiumDataId) VALUES
 (1,'English Premier Division','Premier',1,1,1,1,1,8,0,2,3,14,0,0,1,1,1,1,1),
 (2,'English First Division','First Div.',1,1,1,1,2,8,0,2,3,14,0,0,1,2,2,2,2),
-(3,'English Cup','Cup',1,2,1,2,0,16,0,1,5,4,0,0,1,3,3,3,3),
+(3,'English Cup Final','Cup Final',1,2,1,2,0,2,0,1,14,1,0,0,1,3,3,3,3),
 (4,'Spanish Primera Liga','Primera',2,1,1,1,1,8,0,2,3,14,0,0,1,1,1,1,1),
 (5,'Spanish Segunda Liga','Segunda',2,1,1,1,2,8,0,2,3,14,0,0,1,2,2,2,2),
-(6,'Spanish Copa','Copa',2,2,1,2,0,16,0,1,5,4,0,0,1,3,3,3,3),
-(7,'Preseason Tournament','Preseason',0,3,1,4,0,4,0,1,1,2,0,0,1,4,4,4,2);
+(6,'Spanish Copa Final','Copa Final',2,2,1,2,0,2,0,1,14,1,0,0,1,3,3,3,3),
+(7,'Preseason Tournament','Preseason',0,3,1,4,0,4,0,1,1,2,0,0,1,4,4,4,2),
+(8,'English Cup Semi-finals','Cup SF',1,2,1,2,0,4,0,1,11,1,0,0,1,3,3,3,3),
+(9,'English Cup Quarter-finals','Cup QF',1,2,1,2,0,8,0,1,8,1,0,0,1,3,3,3,3),
+(10,'English Cup','Cup',1,2,1,2,0,16,0,1,5,1,0,0,1,3,3,3,3),
+(11,'Spanish Copa Semi-finals','Copa SF',2,2,1,2,0,4,0,1,11,1,0,0,1,3,3,3,3),
+(12,'Spanish Copa Quarter-finals','Copa QF',2,2,1,2,0,8,0,1,8,1,0,0,1,3,3,3,3),
+(13,'Spanish Copa','Copa',2,2,1,2,0,16,0,1,5,1,0,0,1,3,3,3,3);
 CREATE TABLE "CompetitionPromotionMapping" ("id" integer PRIMARY KEY, "promoteFromCompId" integer, "promoteToCompId" integer, "qualificationTypeId" integer, "fillerTeamCount" integer, "displayTableLine" integer);
 INSERT INTO "CompetitionPromotionMapping" (id,promoteFromCompId,promoteToCompId,qualificationTypeId,fillerTeamCount,displayTableLine) VALUES
 (1,2,1,1,0,1),
 (2,1,2,-1,0,2),
 (3,1,1,101,0,0),
 (4,2,2,101,0,0),
-(5,1,3,100,0,0),
-(6,2,3,100,0,0),
+(5,1,10,100,0,0),
+(6,2,10,100,0,0),
 (7,5,4,1,0,1),
 (8,4,5,-1,0,2),
 (9,4,4,101,0,0),
 (10,5,5,101,0,0),
-(11,4,6,100,0,0),
-(12,5,6,100,0,0);
+(11,4,13,100,0,0),
+(12,5,13,100,0,0),
+(13,10,9,100,0,0),
+(14,9,8,100,0,0),
+(15,8,3,100,0,0),
+(16,13,12,100,0,0),
+(17,12,11,100,0,0),
+(18,11,6,100,0,0);
 CREATE TABLE "LowestDivisionMapping" ("countryId" integer, "competitionId" integer);
 INSERT INTO "LowestDivisionMapping" (countryId,competitionId) VALUES
 (1,2),

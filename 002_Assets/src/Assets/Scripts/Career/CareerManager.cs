@@ -529,12 +529,15 @@ public static class CareerManager
         s_competitions.Sort((c1, c2) =>
         {
             int result = (c1 is PreseasonCompetition ? 0 : 1).CompareTo(c2 is PreseasonCompetition ? 0 : 1);
-            return result != 0 ? result : ((int)c1.CompetitionType).CompareTo((int)c2.CompetitionType);
+            if (result == 0)
+                result = ((int)c1.CompetitionType).CompareTo((int)c2.CompetitionType);
+            return result != 0 ? result : c1.CompetitionData.id.CompareTo(c2.CompetitionData.id);
         });
     }
 
     /// <summary>
-    /// Sets up the season's competitions of the player's country: leagues first, then the cups they feed.
+    /// Sets up the season's competitions of the player's country: leagues first, then the cups they feed (a cup's
+    /// later rounds, listed first, wait for the winners of the rounds before).
     /// </summary>
     private static void SetupSeason(bool isFirstSeason)
     {

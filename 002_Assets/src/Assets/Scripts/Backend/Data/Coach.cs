@@ -26,4 +26,12 @@ public class Coach
     public ECoachType coachType { get; set; }
     public ECoachLevel coachLevel { get; set; }
     public int gamesHired { get; set; }
+
+    /// <summary>
+    /// The kind of coach in the player's language.
+    /// </summary>
+    public static string GetTranslatedTypeName(ECoachType type)
+    {
+        return LanguageManager.Instance.GetTextValue("Coach.Type." + type);
+    }
 }
