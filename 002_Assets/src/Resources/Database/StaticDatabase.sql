@@ -836,7 +836,18 @@ INSERT INTO "IncidentData" (id,incidentType,visualStyle,levelPreReq,headerText,d
 (17,14,0,0,'Shop news','New energy drinks are in the club shop.','','',0,-1,0,0.0,0.0,'',-1,0.0,0,0,0),
 (18,15,1,0,'Disciplinary hearing','A player is banned for {0} rounds after a red card review.','','',0,-1,2,0.0,0.0,'',-1,0.0,0,0,0),
 (19,1,1,1,'Television deal','A broadcaster offers {1} if the club plays as {0}. Accept?','','',1,-1,0,20000,0,'Network United',-1,0.0,0,0,0),
-(20,10,2,1,'Prize money','A share of the television money: {0}.','','',0,-1,0,15000,0.0,'',-1,0.0,0,0,0);
+(20,10,2,1,'Prize money','A share of the television money: {0}.','','',0,-1,0,15000,0.0,'',-1,0.0,0,0,0),
+(101,106,0,0,'A new season','Season {0} begins in the {1}.','','',0,-1,0,0,0,'',-1,0.0,0,0,0),
+(102,115,1,0,'Preseason friendlies','The board has arranged preseason friendlies. Play them?','','',1,-1,0,0,0,'',-1,0.0,0,0,0),
+(103,109,2,0,'The league is over','The team finished {0} in the {1} and earns {2}.','','',0,-1,0,0,0,'',-1,0.0,0,0,0),
+(104,107,2,0,'Promoted!','Next season the team plays in the {0}.','','',0,-1,0,0,0,'',-1,0.0,0,0,0),
+(105,108,2,0,'Relegated','Next season the team plays in the {0}.','','',0,-1,0,0,0,'',-1,0.0,0,0,0),
+(106,111,2,0,'Cup draw','The team meets {0} in the {1}.','','',0,-1,0,0,0,'',-1,0.0,0,0,0),
+(107,112,2,0,'Cup winners!','The team has won the {0} and earns {1}.','','',0,-1,0,0,0,'',-1,0.0,0,0,0),
+(108,113,2,0,'Out of the cup','The team is out of the {0}.','','',0,-1,0,0,0,'',-1,0.0,0,0,0),
+(109,100,0,0,'Money is short','The club is running low on money.','','',0,-1,0,0,0,'',-1,0.0,0,0,0),
+(110,118,1,0,'Losing streak','The board is worried about the run of defeats.','','',0,-1,0,0,0,'',-1,0.0,0,0,0),
+(111,119,0,0,'Level up','The manager reaches level {0}: {1}. {2}','','',0,-1,0,0,0,'',-1,0.0,0,0,0);
 CREATE TABLE "PlayerSkillModifierData" ("id" integer PRIMARY KEY, "incidentLink" integer, "skill" varchar, "modifier" integer);
 INSERT INTO "PlayerSkillModifierData" (id,incidentLink,skill,modifier) VALUES
 (1,8,'speed',1),

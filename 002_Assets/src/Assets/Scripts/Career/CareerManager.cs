@@ -164,6 +164,8 @@ public static class CareerManager
             {
                 competition.PostSetup();
                 s_competitions.Add(competition);
+                if (competition.Fixtures.Count > 0 && competition.IsOver)
+                    s_endedCompetitions.Add(competition);
             }
         }
         SortCompetitions();

@@ -7,7 +7,8 @@ using UnityEngine;
 /// </summary>
 public class ManagerData
 {
-    public const int MaxLevel = 50;
+    // the last level with a manager nickname (Manager.NickName.Level1..25)
+    public const int MaxLevel = 25;
 
     [PrimaryKey]
     public int id { get; set; }
