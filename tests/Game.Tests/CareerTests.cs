@@ -6,8 +6,14 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class CareerTests
+    public class CareerTests : System.IDisposable
     {
+        // No career is left behind for the other tests.
+        public void Dispose()
+        {
+            CareerManager.LeaveCareer();
+        }
+
         // The menu scene as Host builds it and a new career started as Host's --career does.
         private static void StartCareer()
         {
