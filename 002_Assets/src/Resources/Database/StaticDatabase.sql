@@ -6,25 +6,37 @@ CREATE TABLE "CompetitionData" ("id" integer PRIMARY KEY, "name" varchar, "short
 INSERT INTO "CompetitionData" (id,name,shortName,countryId,competitionTypeId,competitionLevelId,competitionLocaleId,leagueRank,numTeams,groups,legs,startWeek,duration,firstMeetLastMode,skipFirstSeason,isVisibleToUser,currencyEarningsId,experienceEarningsId,energyUsageId,stadiumDataId) VALUES
 (1,'English Premier Division','Premier',1,1,1,1,1,8,0,2,3,14,0,0,1,1,1,1,1),
 (2,'English First Division','First Div.',1,1,1,1,2,8,0,2,3,14,0,0,1,2,2,2,2),
-(3,'English Cup','Cup',1,2,1,1,0,16,0,1,5,4,0,0,1,3,3,3,3),
+(3,'English Cup Final','Cup Final',1,2,1,2,0,2,0,1,14,1,0,0,1,3,3,3,3),
 (4,'Spanish Primera Liga','Primera',2,1,1,1,1,8,0,2,3,14,0,0,1,1,1,1,1),
 (5,'Spanish Segunda Liga','Segunda',2,1,1,1,2,8,0,2,3,14,0,0,1,2,2,2,2),
-(6,'Spanish Copa','Copa',2,2,1,1,0,16,0,1,5,4,0,0,1,3,3,3,3),
-(7,'Preseason Tournament','Preseason',0,3,1,4,0,4,0,1,1,2,0,0,1,4,4,4,2);
+(6,'Spanish Copa Final','Copa Final',2,2,1,2,0,2,0,1,14,1,0,0,1,3,3,3,3),
+(7,'Preseason Tournament','Preseason',0,3,1,4,0,4,0,1,1,2,0,0,1,4,4,4,2),
+(8,'English Cup Semi-finals','Cup SF',1,2,1,2,0,4,0,1,11,1,0,0,1,3,3,3,3),
+(9,'English Cup Quarter-finals','Cup QF',1,2,1,2,0,8,0,1,8,1,0,0,1,3,3,3,3),
+(10,'English Cup','Cup',1,2,1,2,0,16,0,1,5,1,0,0,1,3,3,3,3),
+(11,'Spanish Copa Semi-finals','Copa SF',2,2,1,2,0,4,0,1,11,1,0,0,1,3,3,3,3),
+(12,'Spanish Copa Quarter-finals','Copa QF',2,2,1,2,0,8,0,1,8,1,0,0,1,3,3,3,3),
+(13,'Spanish Copa','Copa',2,2,1,2,0,16,0,1,5,1,0,0,1,3,3,3,3);
 CREATE TABLE "CompetitionPromotionMapping" ("id" integer PRIMARY KEY, "promoteFromCompId" integer, "promoteToCompId" integer, "qualificationTypeId" integer, "fillerTeamCount" integer, "displayTableLine" integer);
 INSERT INTO "CompetitionPromotionMapping" (id,promoteFromCompId,promoteToCompId,qualificationTypeId,fillerTeamCount,displayTableLine) VALUES
 (1,2,1,1,0,1),
 (2,1,2,-1,0,2),
 (3,1,1,101,0,0),
 (4,2,2,101,0,0),
-(5,1,3,100,0,0),
-(6,2,3,100,0,0),
+(5,1,10,100,0,0),
+(6,2,10,100,0,0),
 (7,5,4,1,0,1),
 (8,4,5,-1,0,2),
 (9,4,4,101,0,0),
 (10,5,5,101,0,0),
-(11,4,6,100,0,0),
-(12,5,6,100,0,0);
+(11,4,13,100,0,0),
+(12,5,13,100,0,0),
+(13,10,9,100,0,0),
+(14,9,8,100,0,0),
+(15,8,3,100,0,0),
+(16,13,12,100,0,0),
+(17,12,11,100,0,0),
+(18,11,6,100,0,0);
 CREATE TABLE "LowestDivisionMapping" ("countryId" integer, "competitionId" integer);
 INSERT INTO "LowestDivisionMapping" (countryId,competitionId) VALUES
 (1,2),
@@ -39,14 +51,14 @@ INSERT INTO "CompetitionAISettings" (leagueRankId,decisionInterval,instantDecisi
 (0,0.5,20.0),
 (1,0.35,35.0),
 (2,0.5,20.0);
-CREATE TABLE "DivisionCurrencyEarnings" ("id" integer PRIMARY KEY, "win" integer, "draw" integer, "loss" integer, "goal" integer, "positionBonus" integer);
-INSERT INTO "DivisionCurrencyEarnings" (id,win,draw,loss,goal,positionBonus) VALUES
+CREATE TABLE "DivisionCurrencyEarnings" ("id" integer PRIMARY KEY, "matchEarnings" integer, "winBonus" integer, "drawBonus" integer, "goal" integer, "positionBonus" integer);
+INSERT INTO "DivisionCurrencyEarnings" (id,matchEarnings,winBonus,drawBonus,goal,positionBonus) VALUES
 (1,6000,2500,1000,500,4000),
 (2,3000,1200,500,250,2000),
 (3,4000,1500,500,300,0),
 (4,1000,500,200,100,0);
-CREATE TABLE "DivisionExperienceEarnings" ("id" integer PRIMARY KEY, "win" integer, "draw" integer, "loss" integer);
-INSERT INTO "DivisionExperienceEarnings" (id,win,draw,loss) VALUES
+CREATE TABLE "DivisionExperienceEarnings" ("id" integer PRIMARY KEY, "matchExp" integer, "goalBonusExp" integer, "cleanSheetBonusExp" integer);
+INSERT INTO "DivisionExperienceEarnings" (id,matchExp,goalBonusExp,cleanSheetBonusExp) VALUES
 (1,120,50,20),
 (2,80,35,15),
 (3,100,40,15),
@@ -747,6 +759,12 @@ INSERT INTO "YouthPlayerData" (id,teamId,firstName,lastName,shirtName,shirtNumbe
 (28,0,'Alejandro','Delgado','Delgado',0,19,16300,1,3,4,3,4,4,3,3,6,3,3,'CF','','fair','red','black',0),
 (29,0,'Oliver','Walker','Walker',0,21,13700,1,6,4,2,2,2,3,5,4,2,2,'CF','','tan','black','black',0),
 (30,0,'Alejandro','Blanco','Blanco',0,28,12600,1,2,3,4,3,2,2,3,5,3,3,'GK','','fair','black','black',0);
+CREATE TABLE "DerbyTeamInfo" ("countryId" integer, "firstTeamId" integer, "secondTeamId" integer);
+INSERT INTO "DerbyTeamInfo" (countryId,firstTeamId,secondTeamId) VALUES
+(1,1,2),
+(1,9,10),
+(2,17,18),
+(2,25,26);
 CREATE TABLE "TeamNames" ("competitionId" integer, "name" varchar);
 INSERT INTO "TeamNames" (competitionId,name) VALUES
 (3,'Milton Colliery'),
@@ -818,7 +836,18 @@ INSERT INTO "IncidentData" (id,incidentType,visualStyle,levelPreReq,headerText,d
 (17,14,0,0,'Shop news','New energy drinks are in the club shop.','','',0,-1,0,0.0,0.0,'',-1,0.0,0,0,0),
 (18,15,1,0,'Disciplinary hearing','A player is banned for {0} rounds after a red card review.','','',0,-1,2,0.0,0.0,'',-1,0.0,0,0,0),
 (19,1,1,1,'Television deal','A broadcaster offers {1} if the club plays as {0}. Accept?','','',1,-1,0,20000,0,'Network United',-1,0.0,0,0,0),
-(20,10,2,1,'Prize money','A share of the television money: {0}.','','',0,-1,0,15000,0.0,'',-1,0.0,0,0,0);
+(20,10,2,1,'Prize money','A share of the television money: {0}.','','',0,-1,0,15000,0.0,'',-1,0.0,0,0,0),
+(101,106,0,0,'A new season','Season {0} begins in the {1}.','','',0,-1,0,0,0,'',-1,0.0,0,0,0),
+(102,115,1,0,'Preseason friendlies','The board has arranged preseason friendlies. Play them?','','',1,-1,0,0,0,'',-1,0.0,0,0,0),
+(103,109,2,0,'The league is over','The team finished {0} in the {1} and earns {2}.','','',0,-1,0,0,0,'',-1,0.0,0,0,0),
+(104,107,2,0,'Promoted!','Next season the team plays in the {0}.','','',0,-1,0,0,0,'',-1,0.0,0,0,0),
+(105,108,2,0,'Relegated','Next season the team plays in the {0}.','','',0,-1,0,0,0,'',-1,0.0,0,0,0),
+(106,111,2,0,'Cup draw','The team meets {0} in the {1}.','','',0,-1,0,0,0,'',-1,0.0,0,0,0),
+(107,112,2,0,'Cup winners!','The team has won the {0} and earns {1}.','','',0,-1,0,0,0,'',-1,0.0,0,0,0),
+(108,113,2,0,'Out of the cup','The team is out of the {0}.','','',0,-1,0,0,0,'',-1,0.0,0,0,0),
+(109,100,0,0,'Money is short','The club is running low on money.','','',0,-1,0,0,0,'',-1,0.0,0,0,0),
+(110,118,1,0,'Losing streak','The board is worried about the run of defeats.','','',0,-1,0,0,0,'',-1,0.0,0,0,0),
+(111,119,0,0,'Level up','The manager reaches level {0}: {1}. {2}','','',0,-1,0,0,0,'',-1,0.0,0,0,0);
 CREATE TABLE "PlayerSkillModifierData" ("id" integer PRIMARY KEY, "incidentLink" integer, "skill" varchar, "modifier" integer);
 INSERT INTO "PlayerSkillModifierData" (id,incidentLink,skill,modifier) VALUES
 (1,8,'speed',1),
