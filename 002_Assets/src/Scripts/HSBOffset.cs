@@ -18,4 +18,21 @@ public struct HSBOffset
     {
         return string.Format("{{\"hueOffset\":{0},\"saturationOffset\":{1},\"brightnessOffset\":{2}}}", HueOffset, SaturationOffset, BrightnessOffset);
     }
+
+    /// <summary>
+    /// Moves the colour by the offset: hue in degrees (wrapping round), saturation and brightness in percent.
+    /// </summary>
+    public void OffsetHSBColor(ref HSBColor color)
+    {
+        color.HueDegree = ((color.HueDegree + HueOffset) % 360 + 360) % 360;
+        color.SaturationPercent += SaturationOffset;
+        color.BrightnessPercent += BrightnessOffset;
+    }
+
+    public UnityEngine.Color OffsetColor(UnityEngine.Color color)
+    {
+        HSBColor hsb = new HSBColor(color);
+        OffsetHSBColor(ref hsb);
+        return hsb.ToColor();
+    }
 }

@@ -209,6 +209,7 @@ namespace UnityEngine
         public Vector3 right
         {
             get { return rotation * Vector3.right; }
+            set { rotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(value.y, value.x) * Mathf.Rad2Deg); }
         }
 
         public Vector3 up

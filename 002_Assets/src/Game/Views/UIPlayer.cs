@@ -713,7 +713,7 @@ public class UIPlayer : AnimationController
 			shadow = m_diveShadowSprite;
 			m_shadowSprite.gameObject.SetActive(false);
 
-			if (m_player.Physics.CurrentHeightStatus != Player.HeightStatus.Ground)
+			if (m_player.Physics.CurrentHeightStatus != PlayerMovement.EPlayerHeight.Grounded)
 			{
 				offset = m_diveShadowDisplacement;
 			}

@@ -4,7 +4,7 @@ using System;
 /// <summary>
 /// Player class.
 /// </summary>
-public class Player : MonoBehaviour
+public partial class Player : MonoBehaviour
 {
     #region Const members
     private const int c_goalShotTests = 4;

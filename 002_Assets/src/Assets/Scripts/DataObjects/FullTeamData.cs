@@ -84,4 +84,129 @@ public class FullTeamData : TeamData
         data.SetPitchIndices(m_players);
         data.Save();
     }
+
+    #region Line-up
+    private static bool IsAvailable(PlayerData player)
+    {
+        return !player.DynamicInfo.IsInjured && !player.DynamicInfo.IsBanned;
+    }
+
+    private List<PlayerData> GetStarters()
+    {
+        return m_players.FindAll(p => p.DynamicInfo.PitchIndex != EPitchIndex.Benched);
+    }
+
+    /// <summary>
+    /// Fills the formation's slots (those the starters hold now): with the best fit and fittest players when
+    /// bestSetup, else as the squad lines up by default (start positions). onlyReplaceUnavailable keeps the
+    /// line-up and only swaps injured or banned starters for substitutes.
+    /// </summary>
+    public void DoAutoBestSetup(bool bestSetup, bool onlyReplaceUnavailable)
+    {
+        List<PlayerData> starters = GetStarters();
+        starters.Sort((a, b) => a.DynamicInfo.PitchIndex.CompareTo(b.DynamicInfo.PitchIndex));
+        List<PlayerData> free = m_players.FindAll(p => IsAvailable(p) && (!onlyReplaceUnavailable || p.DynamicInfo.PitchIndex == EPitchIndex.Benched));
+
+        foreach (PlayerData starter in starters)
+        {
+            if (onlyReplaceUnavailable && IsAvailable(starter))
+            {
+                continue;
+            }
+
+            EPitchIndex slot = starter.DynamicInfo.PitchIndex;
+            EFormationPosition position = starter.DynamicInfo.CurrentPosition;
+            starter.DynamicInfo.PitchIndex = EPitchIndex.Benched;
+            starter.DynamicInfo.CurrentPosition = EFormationPosition.Benched;
+
+            PlayerData chosen = null;
+            foreach (PlayerData candidate in free)
+            {
+                if (chosen == null || Fit(candidate, position, bestSetup) > Fit(chosen, position, bestSetup))
+                {
+                    chosen = candidate;
+                }
+            }
+            if (chosen != null)
+            {
+                free.Remove(chosen);
+                chosen.DynamicInfo.PitchIndex = slot;
+                chosen.DynamicInfo.CurrentPosition = position;
+            }
+        }
+    }
+
+    private static float Fit(PlayerData player, EFormationPosition position, bool bestSetup)
+    {
+        bool keeper = position == EFormationPosition.GK;
+        float fit = (player.StartPosition == EFormationPosition.GK) == keeper ? 1000f : 0f;
+        if (bestSetup)
+        {
+            fit += (player.BestPosition == position ? 100f : 0f) + player.GetSkillSum() * player.DynamicInfo.GetEnergyPercentage();
+        }
+        else
+        {
+            fit += (player.StartPosition == position ? 100f : 0f) + player.GetSkillSum() * 0.01f;
+        }
+        return fit;
+    }
+
+    /// <summary>
+    /// Gives players without a shirt name their last name.
+    /// </summary>
+    public void FillNames()
+    {
+        foreach (PlayerData player in m_players)
+        {
+            if (string.IsNullOrEmpty(player.shirtName))
+            {
+                player.shirtName = player.lastName;
+            }
+        }
+    }
+
+    public PlayerData GetRandomPlayer(bool onlyStarters, bool allowGoalKeeper, PlayerData exclude)
+    {
+        List<PlayerData> candidates = m_players.FindAll(p => p != exclude
+            && (!onlyStarters || p.DynamicInfo.PitchIndex != EPitchIndex.Benched)
+            && (allowGoalKeeper || p.StartPosition != EFormationPosition.GK));
+        return candidates.Count > 0 ? candidates.RandomElement() : null;
+    }
+
+    /// <summary>
+    /// The team's level on the skill scale (1 to GameGlobals.SkillMax): its players' (or starters') mean skill.
+    /// </summary>
+    public int GetTeamSkillLevel(bool onlyStarters = false)
+    {
+        List<PlayerData> players = onlyStarters ? GetStarters() : m_players;
+        if (players.Count == 0)
+        {
+            return 1;
+        }
+        float sum = 0f;
+        foreach (PlayerData player in players)
+        {
+            sum += player.GetSkillSum() / 10f;
+        }
+        return UnityEngine.Mathf.Clamp(UnityEngine.Mathf.RoundToInt(sum / players.Count), 1, GameGlobals.SkillMax);
+    }
+
+    /// <summary>
+    /// The starters' mean energy, 0 to 100.
+    /// </summary>
+    public float GetTeamStart11EnergyLevel()
+    {
+        List<PlayerData> starters = GetStarters();
+        if (starters.Count == 0)
+        {
+            return 0f;
+        }
+        float sum = 0f;
+        foreach (PlayerData player in starters)
+        {
+            sum += player.DynamicInfo.GetEnergyPercentage();
+        }
+        return sum / starters.Count * 100f;
+    }
+    #endregion
 }

@@ -73,4 +73,17 @@ public class TeamFormationData
         }
         s_cache[teamId + "_" + formationType] = this;
     }
+
+    /// <summary>
+    /// Puts the team's players in their saved slots; players the data does not name go to the bench.
+    /// </summary>
+    public void UpdateTeamFromData(Team team)
+    {
+        Dictionary<int, EPitchIndex> indices = GetPitchIndices();
+        foreach (PlayerData player in team.Info.Players)
+        {
+            EPitchIndex index;
+            player.DynamicInfo.PitchIndex = indices.TryGetValue(player.id, out index) ? index : EPitchIndex.Benched;
+        }
+    }
 }

@@ -125,7 +125,7 @@ public class UIGoalKeeper : MonoBehaviour {
 		if (initial) {
 			m_diveState = UIPlayer.EDiveState.Crouch;
 		} else if (height == 0.0f || hasBall) {
-			m_diveState = (hasBall ? UIPlayer.EDiveState.Catch : UIPlayer.EDiveState.Miss);
+			m_diveState = (hasBall ? UIPlayer.EDiveState.OnGroundWithBall : UIPlayer.EDiveState.OnGroundWithoutBall);
 		} else {
 			m_diveState = UIPlayer.EDiveState.Low;
 			

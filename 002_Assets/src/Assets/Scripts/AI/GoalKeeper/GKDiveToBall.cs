@@ -220,8 +220,8 @@ public class GKDiveToBall : IState<GoalKeeperAI.EGoalKeeperState>
 		}
 		
         var diveDirection = m_diveDirection.x > 0
-			? (int)UIPlayer.EDirection.DivingRight
-			: (int)UIPlayer.EDirection.DivingLeft;
+			? (int)UIPlayer.EDirection.East
+			: (int)UIPlayer.EDirection.West;
 		
         m_goalKeeperAI.GoalKeeperUI.SetDiveDirection((UIPlayer.EDirection)diveDirection); 
 

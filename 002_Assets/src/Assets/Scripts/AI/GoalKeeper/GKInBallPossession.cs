@@ -49,7 +49,7 @@ public class GKInBallPossession : IState<GoalKeeperAI.EGoalKeeperState>
 		if( !m_goalKeeperAI.Goal.PenaltyArea.Contains(ball.Position) )
 		{
             Vector2 pitchCenter = GameGlobals.Pitch.CenterPoint;
-            m_goalKeeperAI.Player.RequestShoot((pitchCenter - m_goalKeeperAI.Physics.Position).normalized,pitchCenter,Ball.EShotForce.High);
+            m_goalKeeperAI.Player.RequestShoot((pitchCenter - m_goalKeeperAI.Physics.Position).normalized,pitchCenter,Ball.EShotForce.High,0);
 		}
 		else
 		{

@@ -104,7 +104,7 @@ public class TeamInfo
 	{
 		Dictionary< string, object > data = new Dictionary<string, object>();
 		TeamInfo newInfo = null;
-		if (DataFiller.ToDictionary(teamBase, ref data, false))
+		if (DataFiller.ToDictionary(teamBase, out data, false))
 		{
 			newInfo = new TeamInfo(data,teamBase.players);
 			newInfo.name = teamName;

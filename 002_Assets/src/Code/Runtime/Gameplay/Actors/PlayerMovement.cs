@@ -1,7 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using UnityEngine;
-using Velverix.AI.Pathfinding;
+//using Velverix.AI.Pathfinding;
 using Random = UnityEngine.Random;
 
 

@@ -101,7 +101,7 @@ public class FreeKickAI : PassActionAI
 		
 		Vector2 shootDirection = (goalFrameMiddle - m_player.Physics.Position).normalized;
 		Single curveAngle = UnityEngine.Random.Range (-GameSettings.Current.maxShotCurveAngleLimit, GameSettings.Current.maxShotCurveAngleLimit) * 0.5f;
-		Ball.EShotForce forceLevel = UnityEngine.Random.Range (0f, 1f) < 0.5f ? Ball.EShotForce.High : Ball.EShotForce.Medium;
+		Ball.EShotForce forceLevel = UnityEngine.Random.Range (0f, 1f) < 0.5f ? Ball.EShotForce.High : Ball.EShotForce.Middle;
 		
 		if (shootDirection.sqrMagnitude > 0) {
 			m_player.RequestShoot (shootDirection, goalFrameMiddle, forceLevel, curveAngle);

@@ -518,7 +518,7 @@ public class PlayerAI : MonoBehaviour
 		Vector2 shootDirection = GameGlobals.Pitch.CenterPoint - m_player.Physics.Position;
 		Vector2 shotTarget = GameGlobals.Pitch.CenterPoint + shootDirection * 10.0f;
 		
-		m_player.RequestShoot (shootDirection, shotTarget, forceLevel);
+		m_player.RequestShoot (shootDirection, shotTarget, forceLevel,0);
 	}
 	
 	public static Vector2 DetermineDribbleDirection (Player selectedPlayer, Rect pitchBounds, Boolean threatAhead, Single avoidDistance = -1)

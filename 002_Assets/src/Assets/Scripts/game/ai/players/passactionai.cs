@@ -96,7 +96,7 @@ public class PassActionAI : TemporaryPlayerAI
 		if (PlayerController.HasInstance && PlayerController.Instance.InputTimer != null)
 		{
 			Debug.Log("PassActionAI - Refresh InputTimer");
-			PlayerController.Instance.InputTimer.InputReceived(PlayerController.EInputType.Tap);
+			PlayerController.Instance.InputTimer.InputReceived(PlayerController.EInputType.Tap,Vector2.zero);
 		}
 	}
 
@@ -125,7 +125,7 @@ public class PassActionAI : TemporaryPlayerAI
 		if (PlayerController.HasInstance && PlayerController.Instance.InputTimer != null)
 		{
 			Debug.Log("PassActionAI - Refresh InputTimer");
-			PlayerController.Instance.InputTimer.InputReceived(PlayerController.EInputType.Hold);
+			PlayerController.Instance.InputTimer.InputReceived(PlayerController.EInputType.Hold,Vector2.zero);
 		}
 	}
 
@@ -181,7 +181,7 @@ public class PassActionAI : TemporaryPlayerAI
 		Player intendedReceiver = null;
 		if (Random.Range(0f, 1f) <= 0.35f)
 		{
-			team.FindPass(m_player, false, out intendedReceiver);
+			team.FindPass(m_player, false, out intendedReceiver,false);
 		}
 		if (intendedReceiver == null)
 		{
