@@ -30,26 +30,29 @@ public class CollisionBehaviour : MonoBehaviour
 	public bool Sliding { get { return Player.IsSliding; } }
 
 	/// <summary>
-	/// Touching the ball: a loose ball is taken, unless it comes too fast for his technique and was not meant
-	/// for him; then it bounces off him.
+	/// Touching the ball: a loose ball is taken, unless it comes too fast for his technique and was not meant for him;
+	/// then it bounces off him. A ball the man on it does not touch is taken from him, else he is tackled.
 	/// </summary>
 	public void CollisionWithBall()
 	{
 		Ball ball = Ball.Instance;
 		Player player = Player;
 
-		if (ball.PlayerInPossession != null || player.InteractionCooldown > 0f || player.FellOver || player.IsBenched)
+		if (ball.PlayerInPossession == player || player.InteractionCooldown > 0f || player.FellOver || player.IsBenched)
 		{
 			return;
 		}
 
-		if (ball.IsVelocityTooHigh(player) && !player.IsReceivingPass)
+		if (ball.IsLoose && ball.IsVelocityTooHigh(player) && !player.IsReceivingPass)
 		{
 			Bounce(ball, player, false);
 			return;
 		}
 
-		ball.TrySnatchBall(player);
+		if (!ball.TrySnatchBall(player) && ball.PlayerInPossession != null)
+		{
+			CollisionWithPlayerInPossession(ball.PlayerInPossession);
+		}
 	}
 
 	/// <summary>

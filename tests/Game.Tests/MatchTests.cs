@@ -1,0 +1,153 @@
+using System.Collections.Generic;
+using System.IO;
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class MatchTests
+    {
+        private static readonly string[] s_positions = { "GK", "LB", "LCB", "RCB", "RB", "LM", "LCM", "RCM", "RM", "LCF", "RCF" };
+
+        // After the menu scene's services, two AI teams of eleven in 4-4-2 on the pitch with the ball, as the match
+        // scene holds them.
+        private static TeamManager StartMatch()
+        {
+            TestGame.Reset();
+            SceneBuilders.BuildMenus();
+            if (GameSettings.Current == null)
+            {
+                new GameObject("GameSettings").AddComponent<GameSettings>();
+            }
+            if (ColorSettings.Current == null)
+            {
+                new GameObject("ColorSettings").AddComponent<ColorSettings>();
+            }
+            Engine.Step();
+            SceneBuilders.CreateMatchObjects();
+            TeamManager manager = TeamManager.Instance;
+            manager.PlayerTeamUnderAIControl = true;
+            manager.Setup(CreateTeam(1), CreateTeam(2));
+            FormationDataHandler.UpdateTeamPlayers(manager.m_team1, EFormationType.T442);
+            FormationDataHandler.UpdateTeamPlayers(manager.m_team2, EFormationType.T442);
+            manager.PrepareForGame(EFormationType.T442);
+            manager.StartGame(null);
+            Engine.Step();
+            return manager;
+        }
+
+        private static FullTeamData CreateTeam(int id)
+        {
+            FullTeamData team = new FullTeamData { id = id, name = "Team " + id, aiZoneRadius = 8f, aiZoneMaxDefenders = 2 };
+            foreach (System.Reflection.PropertyInfo kit in typeof(FullTeamData).GetProperties())
+            {
+                if (kit.Name.Contains("Kit"))
+                {
+                    kit.SetValue(team, kit.Name.EndsWith("Kit") ? "plain" : "black");
+                }
+            }
+            for (int i = 0; i < s_positions.Length; ++i)
+            {
+                team.Players.Add(new PlayerData { id = id * 100 + i, teamId = id, firstName = "P", lastName = "N" + id + i, shirtNumber = i + 1,
+                    speed = 5, strength = 5, stamina = 5, tackling = 5, technique = 5, passing = 5, shooting = 5, heading = 5, mentality = 5, flair = 5,
+                    formationData = s_positions[i], startPosition = s_positions[i], skinColor = "light", hairColor = "bald", bootsColor = "black" });
+            }
+            return team;
+        }
+
+        private static void Freeze(TeamManager manager)
+        {
+            manager.DeactivateTeamAIs();
+            foreach (Player player in manager.m_team1.AllFieldPlayers) player.Stop(true);
+            foreach (Player player in manager.m_team2.AllFieldPlayers) player.Stop(true);
+        }
+
+        // The players stand still: their AIs off.
+        private static void StopPlayers(TeamManager manager)
+        {
+            foreach (Player player in manager.m_team1.AllFieldPlayers) player.PlayerAI.enabled = false;
+            foreach (Player player in manager.m_team2.AllFieldPlayers) player.PlayerAI.enabled = false;
+        }
+
+        // The ball played from a point by the given player, in flight with the given velocity; BallOut watching again.
+        private static void Play(Player toucher, Vector2 from, Vector3 velocity)
+        {
+            Ball ball = Ball.Instance;
+            GameGlobals.BallOut.TurnChecksOnOff(true, false);
+            ball.SetPosition(from);
+            ball.AssignPlayerInPossession(toucher);
+            ball.AssignPlayerInPossession(null);
+            ball.SetVelocity3D(velocity);
+        }
+
+        // Job 1: a shot travels, rises and falls and slows, and bounces off a post; a ball over the goal line between
+        // the posts is a goal for the attackers, wide of them a goal kick or a corner by who touched it last, over a
+        // touch line a throw-in for the other side.
+        [Fact]
+        public void BallFlightAndBallOut()
+        {
+            TeamManager manager = StartMatch();
+            Object.FindObjectOfType<CollisionChecker>().enabled = false;
+            Ball ball = Ball.Instance;
+            Team left = manager.m_team1, right = manager.m_team2;
+            Player attacker = left.FieldPlayers[9], defender = right.FieldPlayers[0];
+            string last = null;
+            GameGlobals.BallOut.EventGoalMade += (team, player) => last = "goal " + team.name;
+            GameGlobals.BallOut.EventCornerKick += (team, pos) => last = "corner " + team.name;
+            GameGlobals.BallOut.EventGoalKick += (team, pos, area) => last = "goal kick " + team.name;
+            GameGlobals.BallOut.EventThrowIn += (team, pos) => last = "throw-in " + team.name;
+            GameGlobals.BallOut.EventHitPost += direction => last = "post";
+
+            Play(attacker, new Vector2(32.5f, 50f), new Vector3(0f, 20f, 8f));
+            float maxHeight = 0f;
+            Engine.RunUntil(() => { maxHeight = Mathf.Max(maxHeight, ball.Height); return ball.Height == 0f && maxHeight > 0f; }, 300);
+            Assert.True(maxHeight > 1f && ball.Position.y > 55f && ball.Velocity.y < 20f);
+
+            string[] expected = { "post", "goal " + left.name, "goal kick " + right.name, "corner " + left.name, "throw-in " + right.name };
+            Vector2[] from = { new Vector2(36f, 97f), new Vector2(32.5f, 97f), new Vector2(20f, 97f), new Vector2(20f, 97f), new Vector2(62f, 50f) };
+            Vector3[] velocity = { new Vector3(0f, 15f), new Vector3(0f, 15f), new Vector3(0f, 15f), new Vector3(0f, 15f), new Vector3(10f, 0f) };
+            for (int i = 0; i < expected.Length; ++i)
+            {
+                last = null;
+                Play(i == 3 ? defender : attacker, from[i], velocity[i]);
+                Engine.RunUntil(() => last != null, 600);
+                Assert.Equal(expected[i], last);
+                Assert.True(i > 0 || ball.Velocity.y < 0f);
+            }
+        }
+    
+        // Job 2: a player reaching a loose ball takes it; a tackle takes it off the man on the ball; a slide into a man
+        // from behind is a foul: EventFoulOccurred with its card and a free kick (a penalty inside the area).
+        [Fact]
+        public void PossessionTacklesAndFouls()
+        {
+            TeamManager manager = StartMatch();
+            StopPlayers(manager);
+            Ball ball = Ball.Instance;
+            Player a = manager.m_team1.FieldPlayers[4], b = manager.m_team2.FieldPlayers[4];
+            List<string> fouls = new List<string>();
+            GameGlobals.FoulCheck.EventFoulOccurred += (fouler, victim, type, card, position) => fouls.Add(fouler.PlayerName + " " + victim.PlayerName + " " + type + " " + card);
+
+            a.Physics.Teleport(new Vector2(3f, 50f));
+            Play(b, new Vector2(3f, 47f), new Vector3(0f, 8f));
+            Engine.RunUntil(() => ball.PlayerInPossession != null, 120);
+            Assert.Equal(a, ball.PlayerInPossession);
+
+            b.Physics.Teleport(ball.Position + new Vector2(0.3f, 0f));
+            Engine.RunUntil(() => ball.PlayerInPossession == b, 600);
+            Assert.Equal(b, ball.PlayerInPossession);
+            Assert.Empty(fouls);
+
+            b.Stop(true);
+            b.Physics.UpdateFacingDirection(b.Physics.Position - new Vector2(0f, 5f));
+            ball.SetPosition(b.Physics.Position - new Vector2(0f, 0.5f));
+            a.Physics.Teleport(b.Physics.Position + new Vector2(0f, 2.5f));
+            a.SetSliding(true);
+            a.Physics.SetVelocity(new Vector2(0f, -12f));
+            Engine.RunUntil(() => fouls.Count > 0, 60);
+            Assert.Equal(new[] { a.PlayerName + " " + b.PlayerName + " FreeKick RedCard" }, fouls);
+            Assert.True(b.FellOver);
+        }
+    }
+}
