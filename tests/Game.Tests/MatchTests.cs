@@ -10,20 +10,16 @@ namespace Game.Tests
     {
         private static readonly string[] s_positions = { "GK", "LB", "LCB", "RCB", "RB", "LM", "LCM", "RCM", "RM", "LCF", "RCF" };
 
-        // After the menu scene's services, two AI teams of eleven in 4-4-2 on the pitch with the ball, as the match
-        // scene holds them.
+        // After the menu scene's services and the game's settings, two AI teams of eleven in 4-4-2 on the pitch with the
+        // ball, as the match scene holds them, lined up for the kick-off; their AIs off.
         private static TeamManager StartMatch()
         {
             TestGame.Reset();
             SceneBuilders.BuildMenus();
-            if (GameSettings.Current == null)
-            {
-                new GameObject("GameSettings").AddComponent<GameSettings>();
-            }
-            if (ColorSettings.Current == null)
-            {
-                new GameObject("ColorSettings").AddComponent<ColorSettings>();
-            }
+            GameSettings gameSettings = Object.FindObjectOfType<GameSettings>() ?? new GameObject("GameSettings").AddComponent<GameSettings>();
+            gameSettings.LoadSettings(done => { });
+            ColorSettings colors = Object.FindObjectOfType<ColorSettings>() ?? new GameObject("ColorSettings").AddComponent<ColorSettings>();
+            colors.LoadSettings(done => { });
             Engine.Step();
             SceneBuilders.CreateMatchObjects();
             TeamManager manager = TeamManager.Instance;
@@ -33,6 +29,15 @@ namespace Game.Tests
             FormationDataHandler.UpdateTeamPlayers(manager.m_team2, EFormationType.T442);
             manager.PrepareForGame(EFormationType.T442);
             manager.StartGame(null);
+            Engine.Step();
+            // Each man to his place in the shape for the ball on the centre spot, the keepers on their lines.
+            manager.ActivateTeamAIs(true);
+            foreach (Team team in new[] { manager.m_team1, manager.m_team2 })
+            {
+                foreach (Player player in team.FieldPlayers) player.Physics.Teleport(player.Physics.CurrentDesiredPosition);
+                team.GoalKeeper.Physics.Teleport(team.GoalCenterPos + GameGlobals.Pitch.GetGoalLineCenter(!team.IsLeftSide).normalized);
+            }
+            manager.DeactivateTeamAIs();
             Engine.Step();
             return manager;
         }
@@ -148,6 +153,87 @@ namespace Game.Tests
             Engine.RunUntil(() => fouls.Count > 0, 60);
             Assert.Equal(new[] { a.PlayerName + " " + b.PlayerName + " FreeKick RedCard" }, fouls);
             Assert.True(b.FellOver);
+        }
+    
+        // Job 3: without the ball the team's shape follows the ball's cell through the formation roles; with it, a
+        // forward before the goal shoots at it; the goalkeeper dives for a shot on target.
+        [Fact]
+        public void AIDecisions()
+        {
+            TeamManager manager = StartMatch();
+            Ball ball = Ball.Instance;
+            Team left = manager.m_team1;
+            manager.ActivateTeamAIs(true);
+
+            float[] shape = new float[2];
+            for (int side = 0; side < 2; ++side)
+            {
+                ball.SetPosition(new Vector2(side == 0 ? 5f : 60f, 50f));
+                Engine.Step();
+                foreach (Player player in left.FieldPlayers) shape[side] += player.Physics.CurrentDesiredPosition.x;
+            }
+            Assert.True(shape[1] - shape[0] > 3f * left.FieldPlayers.Count);
+
+            Player forward = left.FieldPlayers[9];
+            Vector2 target = Vector2.zero;
+            Ball.EventBallShot += (shooter, position, direction, force) => target = TestGame.Field<Vector2>(shooter, "m_shotTarget");
+            forward.Physics.Teleport(new Vector2(32.5f, 80f));
+            ball.SetPosition(new Vector2(32.5f, 80.5f));
+            Engine.RunUntil(() => target != Vector2.zero, 300);
+            Assert.Equal(GameGlobals.Pitch.RightGoal.GoalLineCenterPoint.y, target.y);
+
+            Player keeper = manager.m_team2.GoalKeeper;
+            Play(forward, new Vector2(29f, 88f), new Vector3(2f, 20f, 2f));
+            Engine.RunUntil(() => keeper.IsDiving, 120);
+            Assert.True(keeper.IsDiving);
+        }
+    
+        // Job 4: a (ground) pass to a teammate beyond the second-last defender in the opponents' half is offside once he
+        // has the ball.
+        [Fact]
+        public void OffsideOnPass()
+        {
+            TeamManager manager = StartMatch();
+            StopPlayers(manager);
+            Ball ball = Ball.Instance;
+            Player passer = manager.m_team1.FieldPlayers[6], receiver = manager.m_team1.FieldPlayers[9];
+            Player offside = null;
+            GameGlobals.OffsideCheck.EventOffsideOffense += (player, position) => offside = player;
+
+            passer.Physics.Teleport(new Vector2(32.5f, 73f));
+            receiver.Physics.Teleport(new Vector2(32.5f, 90f));
+            receiver.Physics.SetDesiredPosition(new Vector2(32.5f, 90f), true);
+            ball.SetPosition(new Vector2(32.5f, 73.5f));
+            Engine.Step();
+            ball.AssignPlayerInPossession(passer);
+            passer.RequestPass(receiver);
+            passer.UpdateCollisionStates(true);
+            Engine.RunUntil(() => offside != null, 300);
+            Assert.Equal(receiver, offside);
+            Assert.Equal(receiver, ball.PlayerInPossession);
+        }
+
+        // Job 5: a .TAC file (name, a junk byte, 35 ball cells for each of ten players, trailing bytes) read into its
+        // formation: one player cell per ball cell, high nibble x, low nibble y.
+        [Fact]
+        public void TacticFileIntoFormation()
+        {
+            TestGame.Reset();
+            List<byte> data = new List<byte>(System.Text.Encoding.ASCII.GetBytes("4-4-2(D)"));
+            data.Add(0);
+            for (int player = 0; player < 10; ++player)
+            {
+                for (int cell = 0; cell < 35; ++cell) data.Add((byte)((player << 4) | (cell % 16)));
+            }
+            data.AddRange(new byte[] { 7, 7 });
+            string path = Path.Combine(Application.persistentDataPath, "test.TAC");
+            File.WriteAllBytes(path, data.ToArray());
+
+            Formation formation = TACParser.LoadTacticFile(path);
+            Assert.Equal(EFormationType.T442D, formation.Type);
+            Assert.Equal(35, formation.CellMapping.Count);
+            Assert.Equal(new Cell(9, 33 % 16), formation.CellMapping[33][9]);
+            Assert.Equal(new Cell(2, 4), TACParser.LoadTacticAsset(new TextAsset(data.ToArray())).CellMapping[4][2]);
         }
     }
 }

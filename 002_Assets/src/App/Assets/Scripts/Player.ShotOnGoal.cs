@@ -6,9 +6,9 @@ public partial class Player
     /// Tries c_goalShotTests points across the middle of the goal mouth (c_shootingConeMinPercentage of its width),
     /// starting at a random one; true with the first that no opponent is likely to block.
     /// </summary>
-    public bool ShotOnGoalPossible( Vector2 from, bool rightGoal, out Vector2 target, float shotForce)
+    public bool ShotOnGoalPossible( Vector2 from, bool leftGoal, out Vector2 target, float shotForce)
     {
-        Goal goal = rightGoal ? GameGlobals.Pitch.RightGoal : GameGlobals.Pitch.LeftGoal;
+        Goal goal = leftGoal ? GameGlobals.Pitch.LeftGoal : GameGlobals.Pitch.RightGoal;
         float halfCone = goal.GoalFrame.width * 0.5f * c_shootingConeMinPercentage;
         int first = UnityEngine.Random.Range( 0, c_goalShotTests);
 
