@@ -30,11 +30,5 @@ public class Coach
     public static string GetTranslatedTypeName(ECoachType type)
     {
         return LanguageManager.Instance.GetTextValue("Career.Coach.Type." + type);
-    /// <summary>
-    /// The kind of coach in the player's language.
-    /// </summary>
-    public static string GetTranslatedTypeName(ECoachType type)
-    {
-        return LanguageManager.Instance.GetTextValue("Coach.Type." + type);
     }
 }
