@@ -14,16 +14,6 @@ public struct HSBOffset
         BrightnessOffset = brightnessOffset;
     }
 
-    /// <summary>
-    /// Moves the colour by this offset: hue turns round the wheel, saturation and brightness stay within 0-100.
-    /// </summary>
-    public void OffsetHSBColor(ref HSBColor color)
-    {
-        color.HueDegree += HueOffset;
-        color.SaturationPercent += SaturationOffset;
-        color.BrightnessPercent += BrightnessOffset;
-    }
-
     public string ToJSON()
     {
         return string.Format("{{\"hueOffset\":{0},\"saturationOffset\":{1},\"brightnessOffset\":{2}}}", HueOffset, SaturationOffset, BrightnessOffset);
