@@ -40,7 +40,7 @@ public class LearnPass : TutorialSequenceBase
 			TimeHandler.SetTimeScale(2.0f);
 
 			m_secondPlayer = TutorialGameManager.Instance.GetNewPlayer(true, true);
-			m_secondPlayer.TutorialSkillChange();
+			m_secondPlayer.TutorialSkillChange(false);
 
 			m_cameraFollow.SetTarget(m_secondPlayer.transform);
 			TutorialGameManager.Instance.MovePlayerFromTo(m_secondPlayer, GameGlobals.Pitch.CenterPoint - new Vector2(20, -15), GameGlobals.Pitch.CenterPoint - m_startOffset, delegate(Player runner)

@@ -28,7 +28,7 @@ public class LearnTakeControl : TutorialSequenceBase
 
 		TutorialGameManager.Instance.ResetSkillOnAllFieldPlayers();
 
-		TutorialGameManager.Instance.CameraFollowTarget.SetStateToArenaView();
+		TutorialGameManager.Instance.CameraFollowTarget.SetStateToArenaView(false);
 		TutorialGameManager.Instance.PlayerTeam.SetIsOffense(false);
 			
 		TutorialGameManager.Instance.MovePlayerFromTo(m_player, null, GameGlobals.Pitch.CenterPoint - new Vector2(10, -5), delegate(Player runner)
