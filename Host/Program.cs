@@ -76,6 +76,9 @@ namespace Host
         // A quick match between two teams (default the first two), played to the end (Program.Match.cs).
         static partial void RunMatch(string homeTeam, string awayTeam);
 
+        // The tutorial's scene, loadable on its own (SceneBuilders.Tutorial.cs).
+        static partial void RegisterTutorialScene();
+
         // Sets the paths, registers the scenes and loads the first one; the frame loop is the caller's.
         public static void Start(string persistentDataPath)
         {
@@ -84,6 +87,7 @@ namespace Host
             Directory.CreateDirectory(Application.persistentDataPath);
             Engine.RegisterScene(Scenes.MenuSceneName, SceneBuilders.BuildMenus);
             Engine.RegisterScene(Scenes.GameSceneName, SceneBuilders.BuildGame);
+            RegisterTutorialScene();
             Engine.LoadScene(Scenes.MenuSceneName);
         }
 
