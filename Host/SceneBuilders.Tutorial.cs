@@ -79,7 +79,8 @@ namespace Host
             return step;
         }
 
-        // A team whose player prefab holds what a footballer needs to run (no art).
+        // A team whose player prefab holds what a footballer needs to run (no art); the match scene's player
+        // prefab, once SceneBuilders.Match.cs has one, should take its place.
         private static Team CreateTutorialTeam(GameObject parent, string name)
         {
             Team team = AddChild(parent, name).AddComponent<Team>();
@@ -87,11 +88,17 @@ namespace Host
             GameObject prefab = AddChild(team.gameObject, "PlayerPrefab");
             prefab.SetActive(false);
             prefab.AddComponent<BoxCollider>();
+            prefab.AddComponent<MeshRenderer>();
+            tk2dSprite sprite = prefab.AddComponent<tk2dSprite>();
+            prefab.AddComponent<tk2dSpriteAnimator>();
             prefab.AddComponent<PlayerMovement>();
             prefab.AddComponent<Player>();
             prefab.AddComponent<PlayerAI>();
             prefab.AddComponent<CollisionBehaviour>();
-            prefab.AddComponent<UIPlayer>();
+            UIPlayer ui = prefab.AddComponent<UIPlayer>();
+            ui.m_mainSprite = sprite;
+            ui.m_shadowSprite = AddChild(prefab, "Shadow").AddComponent<tk2dSprite>();
+            ui.m_uihair = AddChild(prefab, "Hair").AddComponent<UIHair>();
             team.m_playerPrefab = prefab;
             return team;
         }

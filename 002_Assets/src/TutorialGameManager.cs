@@ -19,6 +19,7 @@ public class TutorialGameManager : MonoBehaviour
 
 	SequenceOverseer m_sequenceOverseer;
 	CameraFollowTarget m_cameraFollowTarget;
+	TutorialSequenceBase m_ballOutStep;
 	int m_nextStep = 0;
 
 	static TutorialGameManager s_instance = null;
@@ -117,6 +118,21 @@ public class TutorialGameManager : MonoBehaviour
 
 	void Update ()
 	{
+		// A step whose ball went out, and that the ball out did not complete, starts again.
+		if (m_ballOutStep != null)
+		{
+			TutorialSequenceBase step = m_ballOutStep;
+			m_ballOutStep = null;
+
+			if (m_sequenceOverseer.ActiveSequence == step && !step.IsStepCompleted)
+			{
+				GameGlobals.BallOut.TurnChecksOnOff(true);
+
+				step.Deactivate();
+				step.Activate(true, null);
+			}
+		}
+
 		if (!m_sequenceOverseer.IsRunningAnySequence && m_nextStep < m_steps.Length)
 		{
 			m_sequenceOverseer.StartSequence(m_steps[m_nextStep++]);
@@ -275,20 +291,10 @@ public class TutorialGameManager : MonoBehaviour
 	#endregion
 
 	#region Ball out
-	// A step whose ball went out (not into the goal) starts again.
+	// Checked the next frame, once the goal's handlers have run.
 	void OnBallOut (BallOut.EBallOutType type)
 	{
-		TutorialSequenceBase step = m_sequenceOverseer.ActiveSequence as TutorialSequenceBase;
-
-		if (type == BallOut.EBallOutType.GoalMade || step == null || step.IsStepCompleted)
-		{
-			return;
-		}
-
-		GameGlobals.BallOut.TurnChecksOnOff(true);
-
-		step.Deactivate();
-		step.Activate(true, null);
+		m_ballOutStep = m_sequenceOverseer.ActiveSequence as TutorialSequenceBase;
 	}
 
 	void OnGoalMade (Team team, Player player)

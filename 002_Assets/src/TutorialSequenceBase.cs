@@ -8,7 +8,7 @@ using System.Collections.Generic;
 /// </summary>
 public abstract class TutorialSequenceBase : Sequence
 {
-	public Vector2 m_startOffset = new Vector2(10, 0);
+	public Vector2 m_startOffset = new Vector2(5, -15);
 	public Vector2 m_ballOffset = new Vector2(-10, 0);
 	public GameObject m_visualInstruction;
 

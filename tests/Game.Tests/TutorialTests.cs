@@ -16,7 +16,12 @@ namespace Game.Tests
 
         private static void Tap(Vector2 world)
         {
-            EasyTouch.FeedTouchDown(0, Pixels(world));
+            TapPixels(Pixels(world));
+        }
+
+        private static void TapPixels(Vector2 pixels)
+        {
+            EasyTouch.FeedTouchDown(0, pixels);
             Engine.Step();
             EasyTouch.FeedTouchUp(0);
             Engine.Step();
@@ -111,10 +116,10 @@ namespace Game.Tests
             // Dribble: a tap away from the target point does nothing, one on it dribbles there.
             Assert.True(waitingFor(typeof(LearnDribble)));
             LearnDribble dribble = (LearnDribble)step();
-            Vector2 targetPoint = MathHelper.ConvertScreenPosToWorld(dribble.m_targetPoint.transform.position);
-            Tap(targetPoint + new Vector2(0f, -40f));
+            Vector3 targetPoint = dribble.m_targetPoint.transform.position;
+            TapPixels(Camera.main.WorldToScreenPoint(targetPoint + new Vector3(0f, 100f, 0f)));
             Assert.False(dribble.IsStepCompleted);
-            Tap(targetPoint);
+            TapPixels(Camera.main.WorldToScreenPoint(targetPoint));
 
             // Pass: a tap on the teammate who ran in.
             Assert.True(waitingFor(typeof(LearnPass)));
