@@ -1,7 +1,6 @@
 // The tutorial (training) on the menu's pitch: its objects, buildable into the menu scene or loaded alone as
 // the "Tutorial" scene. The tutorial starts by itself until PlayerPrefs "tutorial_completed" is set, then
 // only its free play runs.
-using System;
 using UnityEngine;
 
 namespace Host
@@ -14,33 +13,24 @@ namespace Host
         public static void BuildTutorialScene()
         {
             Debug.Log("Scene " + TutorialSceneName + " started");
-            CreateCamera("Main Camera").gameObject.AddComponent<CameraFollowTarget>();
+            CreateCamera("Main Camera");
             CreateDatabaseManager();
             BuildMenuServices();
             BuildTutorial();
         }
 
-        // Touch input, the pitch with its ball and two teams (all benched), and the TutorialGameManager with the
-        // steps in the order they run: take control, dribble, pass, shoot, tackle, completed, free play.
+        // Touch input, the match's playing objects (SceneBuilders.MatchObjects.cs: pitch, ball, rules with the player
+        // controller, the team manager), the camera's follower, and the TutorialGameManager with the steps in the order
+        // they run: take control, dribble, pass, shoot, tackle, completed, free play.
         public static TutorialGameManager BuildTutorial()
         {
             new GameObject("EasyTouch").AddComponent<EasyTouch>();
-            GameObject input = new GameObject("Input");
-            input.AddComponent<InputWrapper>();
-            input.AddComponent<InputTimer>();
-            input.AddComponent<PlayerController>();
-
-            GameObject pitch = new GameObject("Pitch");
-            pitch.AddComponent<Pitch>();
-            pitch.AddComponent<UIPitch>();
-            GameObject ball = new GameObject("Ball");
-            ball.AddComponent<Ball>();
-            ball.AddComponent<BallOut>();
-            new GameObject("CollisionChecker").AddComponent<CollisionChecker>();
-
-            TeamManager teamManager = new GameObject("TeamManager").AddComponent<TeamManager>();
-            teamManager.m_team1 = CreateTutorialTeam(teamManager.gameObject, "Team1");
-            teamManager.m_team2 = CreateTutorialTeam(teamManager.gameObject, "Team2");
+            new GameObject("InputWrapper").AddComponent<InputWrapper>();
+            CreateMatchObjects();
+            if (Camera.main.GetComponent<CameraFollowTarget>() == null)
+            {
+                Camera.main.gameObject.AddComponent<CameraFollowTarget>();
+            }
 
             GameObject root = new GameObject("Tutorial");
             root.SetActive(false);
@@ -77,30 +67,6 @@ namespace Host
             hand.m_infoLabel = AddChild(step.m_visualInstruction, "Label").AddComponent<UILabel>();
             step.m_visualInstruction.SetActive(false);
             return step;
-        }
-
-        // A team whose player prefab holds what a footballer needs to run (no art); the match scene's player
-        // prefab, once SceneBuilders.Match.cs has one, should take its place.
-        private static Team CreateTutorialTeam(GameObject parent, string name)
-        {
-            Team team = AddChild(parent, name).AddComponent<Team>();
-            team.m_playerParent = AddChild(team.gameObject, "Players");
-            GameObject prefab = AddChild(team.gameObject, "PlayerPrefab");
-            prefab.SetActive(false);
-            prefab.AddComponent<BoxCollider>();
-            prefab.AddComponent<MeshRenderer>();
-            tk2dSprite sprite = prefab.AddComponent<tk2dSprite>();
-            prefab.AddComponent<tk2dSpriteAnimator>();
-            prefab.AddComponent<PlayerMovement>();
-            prefab.AddComponent<Player>();
-            prefab.AddComponent<PlayerAI>();
-            prefab.AddComponent<CollisionBehaviour>();
-            UIPlayer ui = prefab.AddComponent<UIPlayer>();
-            ui.m_mainSprite = sprite;
-            ui.m_shadowSprite = AddChild(prefab, "Shadow").AddComponent<tk2dSprite>();
-            ui.m_uihair = AddChild(prefab, "Hair").AddComponent<UIHair>();
-            team.m_playerPrefab = prefab;
-            return team;
         }
     }
 
