@@ -27,9 +27,25 @@ namespace Host
             new GameObject("EasyTouch").AddComponent<EasyTouch>();
             new GameObject("InputWrapper").AddComponent<InputWrapper>();
             CreateMatchObjects();
-            if (Camera.main.GetComponent<CameraFollowTarget>() == null)
+            // Screen units per metre of the pitch (set by no game code).
+            if (GameGlobals.ToScreenXFactor == 0f)
             {
-                Camera.main.gameObject.AddComponent<CameraFollowTarget>();
+                GameGlobals.ToScreenXFactor = GameGlobals.ToScreenYFactor = 10f;
+            }
+            // All players start benched here, and benching shows the hair: the hair attached to the player's sprite.
+            UIPlayer prefab = TeamManager.Instance.m_team1.m_playerPrefab.GetComponent<UIPlayer>();
+            if (prefab.m_uihair == null)
+            {
+                UIHair hair = prefab.m_uihair = AddChild(prefab.gameObject, "UIHair").AddComponent<UIHair>();
+                hair.m_uiPlayer = prefab;
+                hair.m_hairAttachPoint = prefab.gameObject.AddComponent<tk2dSpriteAttachPoint>();
+                hair.m_hairAttachPoint.attachPoints.Add(prefab.m_hairMainSprite.transform);
+                prefab.m_hairMainSprite.gameObject.AddComponent<MeshRenderer>();
+            }
+            // The steps take the tapped player from the touch's picked object: a collider the size of the sprite.
+            if (prefab.GetComponent<BoxCollider>() == null)
+            {
+                prefab.gameObject.AddComponent<BoxCollider>().size = new Vector3(10f, 16f, 1f);
             }
 
             GameObject root = new GameObject("Tutorial");
@@ -37,6 +53,10 @@ namespace Host
             root.AddComponent<SequenceOverseer>();
             TutorialGameManager manager = root.AddComponent<TutorialGameManager>();
             manager.m_gameSettings = root.AddComponent<GameSettings>();
+            if (ColorSettings.Current == null)
+            {
+                root.AddComponent<ColorSettings>().LoadSettings(done => { });
+            }
             manager.m_teamParent = AddChild(root, "Players").transform;
             manager.m_buttons = new GameObject[0];
             manager.m_tutorialButton = AddChild(root, "TutorialButton");
@@ -55,6 +75,12 @@ namespace Host
                 AddStep<FreePlay>(root, "FreePlay")
             };
             root.SetActive(true);
+            manager.m_gameSettings.LoadSettings(done => { });
+            if (Camera.main.GetComponent<CameraFollowTarget>() == null)
+            {
+                Camera.main.gameObject.AddComponent<tk2dCamera>();
+                Camera.main.gameObject.AddComponent<CameraFollowTarget>();
+            }
             return manager;
         }
 

@@ -21,6 +21,7 @@ public class TutorialGameManager : MonoBehaviour
 	CameraFollowTarget m_cameraFollowTarget;
 	TutorialSequenceBase m_ballOutStep;
 	int m_nextStep = 0;
+	bool m_isRunning = false;
 
 	static TutorialGameManager s_instance = null;
 
@@ -92,12 +93,19 @@ public class TutorialGameManager : MonoBehaviour
 
 	void Start ()
 	{
+		m_gameSettings.LoadSettings(OnSettingsLoaded);
+	}
+
+	// With the game's settings: both teams on the bench, then the steps.
+	void OnSettingsLoaded (bool done)
+	{
 		TeamManager teams = TeamManager.Instance;
 		teams.LoadFormations();
 		teams.LoadTeams(1);
 		teams.Setup(teams.TeamInfos[0].GetFullTeamData(), teams.TeamInfos[1].GetFullTeamData(), true);
 		teams.PrepareForGame(EFormationType.T442, true);
 		teams.StartGame(m_teamParent, true);
+		teams.ActivateTeamAIs();
 
 		GameGlobals.BallOut.EventBallOut += OnBallOut;
 		GameGlobals.BallOut.EventGoalMade += OnGoalMade;
@@ -114,10 +122,17 @@ public class TutorialGameManager : MonoBehaviour
 		{
 			FadeButtons(true);
 		}
+
+		m_isRunning = true;
 	}
 
 	void Update ()
 	{
+		if (!m_isRunning)
+		{
+			return;
+		}
+
 		// A step whose ball went out, and that the ball out did not complete, starts again.
 		if (m_ballOutStep != null)
 		{
@@ -142,7 +157,8 @@ public class TutorialGameManager : MonoBehaviour
 
 	#region Players
 	/// <summary>
-	/// Brings a benched player of the player's team (or of the opponents) onto the field.
+	/// Brings a benched player of the player's team (run by his TutorialTeammateAI, off until a step turns it on)
+	/// or of the opponents (run by his PlayerAI) onto the field.
 	/// </summary>
 	public Player GetNewPlayer (bool playerTeam = true, bool resetSkill = false)
 	{
@@ -160,7 +176,7 @@ public class TutorialGameManager : MonoBehaviour
 		team.AllFieldPlayers.Add(player);
 
 		player.UnbenchPlayer();
-		player.PlayerAI.enabled = false;
+		player.PlayerAI.enabled = !playerTeam;
 
 		if (resetSkill)
 		{
@@ -235,10 +251,16 @@ public class TutorialGameManager : MonoBehaviour
 	{
 		foreach (Vector2 waypoint in waypoints)
 		{
-			player.Physics.SetDesiredPosition(waypoint, true);
-
-			while (player != null && player.Physics.RunTowardsDesiredPosition())
+			// Set again each frame: the team's AI moves the desired positions with the ball.
+			while (player != null)
 			{
+				player.Physics.SetDesiredPosition(waypoint, true);
+
+				if (!player.Physics.RunTowardsDesiredPosition())
+				{
+					break;
+				}
+
 				yield return null;
 			}
 		}
