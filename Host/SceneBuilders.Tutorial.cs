@@ -62,12 +62,13 @@ namespace Host
             manager.m_tutorialButton = AddChild(root, "TutorialButton");
             manager.m_tutorialButton.SetActive(false);
 
+            // The dribble's target and the tackle's goal, in screen units (ten to the metre).
             LearnDribble dribble = AddStep<LearnDribble>(root, "LearnDribble");
             dribble.m_targetPoint = AddChild(root, "DribbleTarget");
-            dribble.m_targetPoint.transform.localPosition = new Vector3(0f, 200f, 0f);
+            dribble.m_targetPoint.transform.localPosition = new Vector3(300f, 400f, 0f);
             LearnTackle tackle = AddStep<LearnTackle>(root, "LearnTackle");
             tackle.m_goalTarget = AddChild(root, "TackleTarget").transform;
-            tackle.m_goalTarget.localPosition = new Vector3(0f, -300f, 0f);
+            tackle.m_goalTarget.localPosition = new Vector3(325f, 50f, 0f);
             manager.m_steps = new TutorialSequenceBase[]
             {
                 AddStep<LearnTakeControl>(root, "LearnTakeControl"), dribble, AddStep<LearnPass>(root, "LearnPass"),

@@ -68,14 +68,17 @@ namespace Game.Tests
             Ball.EventBallPassed += (from, to, point) => kicks.Add("pass " + from.name + ">" + (to != null ? to.name : "point"));
             Ball.EventBallShot += (shooter, position, direction, force) => kicks.Add("shot " + force);
 
+            // A finger held on the pitch: the carrier dribbles toward it.
             Vector2 target = carrier.Physics.Position + new Vector2(0f, 8f);
-            Hold(target, 30);
-            Assert.True((carrier.Physics.Position - target).magnitude < 6f);
+            Hold(target, 90);
+            Assert.True((carrier.Physics.Position - target).magnitude < 5f);
+            Assert.Same(carrier, Ball.Instance.PlayerInPossession);
 
             // A tap on a teammate passes to him; a tap on the other while the ball is on its way is his first-time pass on.
             Tap(mates[0].Physics.Position);
             Assert.True(Engine.RunUntil(() => kicks.Count > 0, 120));
             Assert.Equal("pass " + carrier.name + ">" + mates[0].name, kicks[0]);
+            Engine.Run(20);
             Tap(mates[1].Physics.Position);
             Assert.True(Engine.RunUntil(() => kicks.Count > 1, 600));
             Assert.Equal("pass " + mates[0].name + ">" + mates[1].name, kicks[1]);
@@ -119,6 +122,7 @@ namespace Game.Tests
             Vector3 targetPoint = dribble.m_targetPoint.transform.position;
             TapPixels(Camera.main.WorldToScreenPoint(targetPoint + new Vector3(0f, 100f, 0f)));
             Assert.False(dribble.IsStepCompleted);
+            Engine.Run(30);
             TapPixels(Camera.main.WorldToScreenPoint(targetPoint));
 
             // Pass: a tap on the teammate who ran in.
