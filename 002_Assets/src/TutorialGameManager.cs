@@ -112,7 +112,11 @@ public class TutorialGameManager : MonoBehaviour
 
 		HideAllInstructions();
 
-		if (PlayerPrefs.GetInt(TutorialCompleted.TutorialCompleteKey, 0) == 1)
+		if (m_nextStep == m_steps.Length)
+		{
+			// Closed before the settings came.
+		}
+		else if (PlayerPrefs.GetInt(TutorialCompleted.TutorialCompleteKey, 0) == 1)
 		{
 			// Only the free play, the last step.
 			m_nextStep = m_steps.Length - 1;
