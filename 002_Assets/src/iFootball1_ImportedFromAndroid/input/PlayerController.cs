@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Holds the player the user controls: the player-controlled team's man on the ball, or one assigned. Under AI
-/// control (TeamManager.IsPlayerUnderAIControl) it controls no one. Touches themselves come through InputWrapper.
+/// control (TeamManager.IsPlayerUnderAIControl) it controls no one. Touches come through InputWrapper: taps pass, tackle or dribble, swipes shoot, holds and drags dribble;
+/// input made while the ball is on its way becomes a first-time action through InputTimer.
 /// </summary>
 [RequireComponent(typeof(InputTimer))]
 public class PlayerController : MonoBehaviour
@@ -202,4 +203,114 @@ public class PlayerController : MonoBehaviour
 		}
 		return picked;
 	}
+
+	#region Input
+	private Player m_firstTimeTarget;
+	private Vector2 m_firstTimePoint;
+
+	private void OnEnable()
+	{
+		InputWrapper.EventTap += OnTap;
+		InputWrapper.EventSwipeEnd += OnSwipeEnd;
+		InputWrapper.EventHold += OnHoldGesture;
+		InputWrapper.EventDrag += OnDragGesture;
+		Ball.EventBallPossessionChanged += OnReceived;
+	}
+
+	private void OnDisable()
+	{
+		InputWrapper.EventTap -= OnTap;
+		InputWrapper.EventSwipeEnd -= OnSwipeEnd;
+		InputWrapper.EventHold -= OnHoldGesture;
+		InputWrapper.EventDrag -= OnDragGesture;
+		Ball.EventBallPossessionChanged -= OnReceived;
+	}
+
+	private void LateUpdate()
+	{
+		if (m_controlledPlayer != null && Ball.HasInstance && Ball.Instance.PlayerInPossession == m_controlledPlayer)
+		{
+			m_controlledPlayer.UpdateControlledPlayerBehavior();
+		}
+	}
+
+	private bool InputActive { get { return TeamManager.HasInstance && !TeamManager.Instance.IsPlayerUnderAIControl(); } }
+	private bool HasBall { get { return m_controlledPlayer != null && Ball.Instance.PlayerInPossession == m_controlledPlayer; } }
+
+	private void OnTap(Gesture gesture)
+	{
+		if (!InputActive) return;
+		Vector2? point; bool goToBall;
+		Player picked = GetPickedPlayer(gesture, out point, out goToBall);
+		Player owner = Ball.Instance.PlayerInPossession;
+		Team pcTeam = TeamManager.Instance.PlayerControlledTeam;
+		if (HasBall)
+		{
+			if (picked != null && picked != m_controlledPlayer) m_controlledPlayer.RequestPass(picked);
+			else m_controlledPlayer.SetDribbleDestination(point.Value);
+		}
+		else if (owner != null && owner.Team != pcTeam)
+		{
+			if ((owner.Physics.Position - point.Value).sqrMagnitude <= c_pickRadius * c_pickRadius)
+			{
+				Player defender = pcTeam.FindClosestPlayer(owner.Physics.Position);
+				if (defender != null)
+				{
+					AssignControlledPlayer(defender);
+					defender.SetDefending(owner);
+				}
+			}
+		}
+		else if (owner == null)
+		{
+			m_inputTimer.InputReceived(EInputType.Tap, point.Value - (Vector2)Ball.Instance.Position);
+			m_firstTimeTarget = picked;
+			m_firstTimePoint = point.Value;
+		}
+	}
+
+	private void OnSwipeEnd(Gesture gesture, Vector2 start, Vector2 end, Vector2 direction, float time, float curve)
+	{
+		if (!InputActive) return;
+		Vector2 swipe = end - start;
+		if (HasBall)
+		{
+			Team opponents = TeamManager.Instance.GetOpposingTeam(m_controlledPlayer.Team);
+			m_controlledPlayer.RequestShoot(direction, opponents.GoalCenterPos, CalculateSwipeForceFactorFromSpeed(swipe.magnitude / Mathf.Max(time, 0.01f)), curve);
+		}
+		else if (Ball.Instance.IsLoose)
+		{
+			m_inputTimer.InputReceived(EInputType.Swipe, swipe.normalized, swipe.magnitude, curve);
+		}
+	}
+
+	private void OnHoldGesture(Gesture gesture) { DribbleTo(gesture); }
+	private void OnDragGesture(Gesture gesture, float distance, Vector2 direction) { DribbleTo(gesture); }
+
+	private void DribbleTo(Gesture gesture)
+	{
+		if (InputActive && HasBall) m_controlledPlayer.SetDribbleDestination(MathHelper.ConvertInputPosToWorld(gesture));
+	}
+
+	private void OnReceived(Player player, Player previous)
+	{
+		if (player == null || !CanControl(player)) return;
+		Vector2 dir; float stamp;
+		EActionType action = m_inputTimer.PerformSpecialAction(player, out dir, out stamp);
+		if (action == EActionType.FirstTimePass && m_firstTimeTarget != null && m_firstTimeTarget != player) player.RequestPass(m_firstTimeTarget, true);
+		else if (action == EActionType.FirstTimeShot)
+		{
+			Team opponents = TeamManager.Instance.GetOpposingTeam(player.Team);
+			player.RequestShoot(dir, opponents.GoalCenterPos, CalculateSwipeForceFactorFromSpeed(m_inputTimer.LastSwipeStrength), m_inputTimer.LastSwipeCurveAngle, true);
+		}
+		else if (action == EActionType.FirstTimeDribble) player.SetDribbleDestination(m_firstTimePoint);
+		else if (action == EActionType.HeadingPass && m_firstTimeTarget != null && m_firstTimeTarget != player) player.RequestHeadingPass(m_firstTimeTarget);
+		else if (action == EActionType.Heading)
+		{
+			Team opponents = TeamManager.Instance.GetOpposingTeam(player.Team);
+			player.RequestHeadingShot(dir, opponents.GoalCenterPos, CalculateSwipeForceFactorFromSpeed(m_inputTimer.LastSwipeStrength), m_inputTimer.LastSwipeCurveAngle);
+		}
+		m_firstTimeTarget = null;
+	}
+	#endregion
 }
