@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Velverix.Requests;
 using Velverix.Utilities;
-using DevMode;
 
 public class IntroSequence : Sequence
 {

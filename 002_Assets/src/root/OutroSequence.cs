@@ -1,4 +1,3 @@
-using Velverix.Requests;
 using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;

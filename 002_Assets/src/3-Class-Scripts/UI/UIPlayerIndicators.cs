@@ -122,7 +122,7 @@ public class UIPlayerIndicators : UIPlayerIndicatorBase
 	        }
 	        else if (m_showIndicatorDuringSequence)
 	        {
-		        bestPlayer = TeamManager.Instance.PlayerControlledTeam.FindClosestPlayer(Ball.Instance.Position, pickOnlyPicker: false, excludedPlayers: null, fastList: false, excludeDisabled: true);
+		        bestPlayer = TeamManager.Instance.PlayerControlledTeam.FindClosestPlayer(Ball.Instance.Position, false, null, false, true);
 				if(bestPlayer != null && m_showOnlyIfNotGK && bestPlayer.IsGoalKeeper)
 				{
 					bestPlayer = null;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using AI;
 using System.Collections;
 
 public class MainGUI : MonoBehaviour 

@@ -57,11 +57,11 @@ public class PenaltyShootoutSequence : PenaltyShotSequence
         m_leftSideGoal = m_params.TargetGoal == GameGlobals.Pitch.LeftGoal;
         m_homeTeamStarted = m_params.Team == m_homeTeam;
 
-        m_homeTeam.SetReceiver();
-        m_awayTeam.SetReceiver();
+        m_homeTeam.SetReceiver(null);
+        m_awayTeam.SetReceiver(null);
 
-        m_homeTeam.SetForbiddenArea();
-        m_awayTeam.SetForbiddenArea();
+        m_homeTeam.SetForbiddenArea(null);
+        m_awayTeam.SetForbiddenArea(null);
 
         Ball.Instance.ReleaseBall();
         Ball.Instance.SetPosition(m_params.Position, true);

@@ -42,8 +42,8 @@ public class PenaltyShotSequence : Sequence
 		Team kickingTeam = m_params.Team;
 		Team opposingTeam = TeamManager.Instance.GetOpposingTeam(kickingTeam);
 
-		kickingTeam.SetReceiver();
-		opposingTeam.SetReceiver();
+		kickingTeam.SetReceiver(null);
+		opposingTeam.SetReceiver(null);
 
 		Ball.Instance.ReleaseBall();
 		Ball.Instance.SetPosition(m_params.Position, true);
@@ -65,7 +65,7 @@ public class PenaltyShotSequence : Sequence
         opposingTeam.SetForbiddenArea(m_params.PenaltyArea);
 
         m_shooter = SelectShooter();
-        m_shooter.Physics.SetForbiddenArea();
+        m_shooter.Physics.SetForbiddenArea(null);
         m_shooter.Physics.SetDesiredPosition(new Vector2(
             m_params.Position.x,
             opposingTeam.IsLeftSide ? m_params.PenaltyArea.yMax : m_params.PenaltyArea.yMin
@@ -105,11 +105,11 @@ public class PenaltyShotSequence : Sequence
 		Destroy(m_shooterAI);
 		m_shooterAI = null;
 
-        m_params.Team.SetForbiddenArea();
+        m_params.Team.SetForbiddenArea(null);
 
 		if (TeamManager.HasInstance)
         {
-            TeamManager.Instance.GetOpposingTeam(m_params.Team).SetForbiddenArea();
+            TeamManager.Instance.GetOpposingTeam(m_params.Team).SetForbiddenArea(null);
         }
 
 		if (PlayerController.HasInstance)

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using Velverix.Common.Data;
 
 public class UIGoalPopup : MonoBehaviour
 {

@@ -220,7 +220,7 @@ public class GoalCelebrationSequence : PostponableSequence
 
         foreach (KeyValuePair<Player, Vector4> celeb in m_celebratoryCharacters)
         {
-            celeb.Key.Physics.SetForbiddenArea();
+            celeb.Key.Physics.SetForbiddenArea(null);
             celeb.Key.Stop(false);
         }
 

@@ -55,10 +55,10 @@ public class GoalKickSequence : PostponableSequence
     {
         Destroy(m_eventAI);
         m_eventAI = null;
-        m_params.Team.SetForbiddenArea();
+        m_params.Team.SetForbiddenArea(null);
         if (TeamManager.HasInstance)
         {
-            TeamManager.Instance.GetOpposingTeam(m_params.Team).SetForbiddenArea();
+            TeamManager.Instance.GetOpposingTeam(m_params.Team).SetForbiddenArea(null);
         }
 
         if (PlayerController.HasInstance)

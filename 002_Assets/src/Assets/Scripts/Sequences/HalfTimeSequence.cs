@@ -244,10 +244,10 @@ public class HalfTimeSequence : Sequence
         m_kickOffPlayer = leftTeam.FindClosestPlayer(GameGlobals.Pitch.CenterPoint, false, null, true);
         m_kickOffSupportPlayer = leftTeam.FindClosestPlayer(GameGlobals.Pitch.CenterPoint, false, m_kickOffPlayer, true);
         Vector2 kickOffFace = GameGlobals.Pitch.CenterPoint + new Vector2(3f, m_kickOffSupportPlayer.IsOnLeftSide ? -2 : 2);
-        m_kickOffPlayer.Physics.SetForbiddenArea();
+        m_kickOffPlayer.Physics.SetForbiddenArea(null);
         m_kickOffPlayer.Physics.SetDesiredPosition(GameGlobals.Pitch.CenterPoint - new Vector2(1f, 0), false);
         m_kickOffPlayer.Physics.UpdateFacingDirection(kickOffFace);
-        m_kickOffSupportPlayer.Physics.SetForbiddenArea();
+        m_kickOffSupportPlayer.Physics.SetForbiddenArea(null);
         m_kickOffSupportPlayer.Physics.SetDesiredPosition(kickOffFace, false);
 
         // Move the right team players if they are to close to the center circle.

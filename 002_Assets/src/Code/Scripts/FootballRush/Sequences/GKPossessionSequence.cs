@@ -273,7 +273,7 @@ public class GKPossessionSequence : Sequence
         }
         else
         {
-            animation = UIPlayer.GetAnimation(isRunning ? UIPlayer.EAnimationGroup.Catch : UIPlayer.EAnimationGroup.Idle, direction);
+            animation = UIPlayer.GetAnimation(isRunning ? UIPlayer.EAnimationGroup.Run : UIPlayer.EAnimationGroup.Idle, direction);
             if (m_ballIsHidden)
             {
                 HideBall(false);

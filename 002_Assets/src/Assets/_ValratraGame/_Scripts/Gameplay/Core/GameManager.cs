@@ -893,7 +893,7 @@ public class GameManager : MonoBehaviour {
 
     private void OnSequenceActivated(ESequenceType type)
     {
-        StaticAdHandler.HideBannerAd();
+        StaticAdHandler.HideBannerAd(null);
         if (type == ESequenceType.PenaltyShootout)
         {
             m_state = EGameState.PenaltyShootout;
@@ -902,7 +902,7 @@ public class GameManager : MonoBehaviour {
 
     private void OnSequenceDeactivated(ESequenceType type)
     {
-        StaticAdHandler.HideBannerAd();
+        StaticAdHandler.HideBannerAd(null);
         if (type == ESequenceType.KickOff)
         {
             if (m_state == EGameState.FirstPeriodNotStarted ||
