@@ -57,7 +57,11 @@ namespace Host
         public static void BuildGame()
         {
             CreateCamera("Main Camera");
+            BuildMatch();
         }
+
+        // The match's objects (SceneBuilders.Match.cs).
+        static partial void BuildMatch();
 
         public static Camera CreateCamera(string name)
         {

@@ -1,0 +1,181 @@
+// Game_XPlatform, the match scene: the pitch, the ball and the rules, the camera, the HUD and the GameManager with
+// its sequences. The teams come from the persistent TeamManager (GameManager.Start hands them the team parent).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+namespace Host
+{
+    public static partial class SceneBuilders
+    {
+        // The sequences the SequenceOverseer finds in the GameManager's children, one object each (some move their
+        // own transform as the camera's target).
+        private static readonly Type[] s_sequences =
+        {
+            typeof(IntroSequence), typeof(KickOffSequence), typeof(GameSequence), typeof(GoalCelebrationSequence),
+            typeof(HalfTimeSequence), typeof(CornerKickSequence), typeof(GoalKickSequence), typeof(ThrowInSequence),
+            typeof(FreeKickSequence), typeof(OffsideSequence), typeof(CardSequence), typeof(PenaltyShotSequence),
+            typeof(PenaltyShootoutSequence), typeof(GKPossessionSequence), typeof(SubstitutionSequence), typeof(OutroSequence),
+        };
+
+        // Labels a HUD list holds (players and bench of a team).
+        private const int ListLabels = 18;
+
+        static partial void BuildMatch()
+        {
+            CreateWeatherManager();
+
+            // The pitch with its goals and the ball (Host/SceneBuilders.MatchObjects.cs), the stadium around them.
+            CreatePitch();
+            Ball ball = CreateBall();
+            ball.gameObject.AddComponent<BallOut>();
+            BuildArena();
+
+            GameObject rules = new GameObject("Rules");
+            rules.AddComponent<CollisionChecker>();
+            rules.AddComponent<FoulCheck>();
+            rules.AddComponent<OffsideCheck>();
+            new GameObject("InputWrapper").AddComponent<InputWrapper>();
+            new GameObject("PlayerController").AddComponent<PlayerController>();
+            new GameObject("Pause").AddComponent<Pause>();
+
+            Camera camera = Camera.main;
+            camera.gameObject.AddComponent<tk2dCamera>();
+            camera.gameObject.AddComponent<CameraFollowTarget>();
+            camera.gameObject.AddComponent<SubstitutionCamera>();
+
+            CreateMainGUI();
+
+            GameObject game = new GameObject("GameManager");
+            game.SetActive(false);
+            foreach (Type sequence in s_sequences)
+            {
+                AddChild(game, sequence.Name).AddComponent(sequence);
+            }
+            game.AddComponent<SequenceOverseer>();
+            game.AddComponent<GameManager>().m_teamParent = AddChild(game, "Teams").transform;
+            game.SetActive(true);
+
+            new GameObject("EnergyManager").AddComponent<EnergyManager>();
+        }
+
+        // The weather (kept over scenes): a rain and a snow effect to spawn, each with its sound.
+        private static void CreateWeatherManager()
+        {
+            if (WeatherManager.instance != null)
+            {
+                return;
+            }
+            WeatherManager weather = new GameObject("WeatherManager").AddComponent<WeatherManager>();
+            foreach (WeatherManager.EType type in Enum.GetValues(typeof(WeatherManager.EType)))
+            {
+                GameObject effect = AddChild(weather.gameObject, type.ToString());
+                effect.AddComponent<AudioSource>();
+                effect.SetActive(false);
+                weather.mappings.Add(new WeatherManager.Mapping { type = type, prefab = effect });
+            }
+        }
+
+        // MainGUI and the menus the sequences call, built inactive and woken together as the scene's objects are.
+        private static void CreateMainGUI()
+        {
+            GameObject root = new GameObject("MainGUI");
+            root.SetActive(false);
+            MainGUI gui = root.AddComponent<MainGUI>();
+
+            GameObject intro = AddChild(root, "IntroScreen");
+            intro.AddComponent<UIPanel>();
+            gui.m_introScreen = intro.AddComponent<IntroScreenMenu>();
+            gui.m_introScreen.m_arenaBuilder = UnityEngine.Object.FindObjectOfType<ArenaBuilder>();
+            intro.SetActive(false);
+
+            GameObject outro = AddChild(root, "OutroScreen");
+            outro.AddComponent<UIPanel>();
+            outro.AddComponent<OutroScreenMenu>();
+            outro.SetActive(false);
+            gui.m_outroScreenObject = outro;
+
+            GameObject scoreBoard = AddChild(root, "ScoreBoard");
+            scoreBoard.AddComponent<UIPanel>();
+            scoreBoard.AddComponent<ScoreBoardMenu>();
+            scoreBoard.SetActive(false);
+            gui.m_scoreBoardObject = scoreBoard;
+
+            GameObject buttonPrefab = AddChild(root, "SubstitutionButtonPrefab");
+            buttonPrefab.AddComponent<BoxCollider>();
+            buttonPrefab.AddComponent<SubstitutionButton>();
+            buttonPrefab.SetActive(false);
+            gui.m_substitutionUIScript = AddChild(root, "SubstitutionUI").AddComponent<SubstitutionUI>();
+            gui.m_substitutionUIScript.m_substitutionButtonPrefab = buttonPrefab;
+
+            gui.m_pauseMenu = AddChild(root, "PauseMenu").AddComponent<UIPauseMenu>();
+            gui.m_pauseMenu.m_pauseButton = AddChild(root, "PauseButton");
+            gui.m_pauseMenu.m_pauseButton.AddComponent<UISprite>();
+
+            gui.m_gameInformationMenuScript = AddChild(root, "GameInformation").AddComponent<GameInformationMenu>();
+            gui.m_playerIndicatorScript = AddChild(root, "PlayerIndicators").AddComponent<UIPlayerIndicators>();
+            gui.m_substitutionButton = AddChild(root, "RequestSubsButton").AddComponent<UIRequestSubsButton>();
+
+            foreach (MonoBehaviour behaviour in root.GetComponentsInChildren<MonoBehaviour>(true))
+            {
+                Wire(behaviour, 2);
+            }
+            root.SetActive(true);
+        }
+
+        // Gives a HUD behaviour the widgets its scene object holds: each unset object, component or list field gets
+        // a child of its own (lists of labels get ListLabels of them), so the code finds what it draws into.
+        private static void Wire(MonoBehaviour behaviour, int depth)
+        {
+            for (Type type = behaviour.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                {
+                    if (field.GetValue(behaviour) != null || field.IsDefined(typeof(NonSerializedAttribute), false))
+                    {
+                        continue;
+                    }
+                    Type fieldType = field.FieldType;
+                    GameObject child;
+                    if (fieldType == typeof(GameObject))
+                    {
+                        field.SetValue(behaviour, AddChild(behaviour.gameObject, field.Name));
+                    }
+                    else if (fieldType == typeof(Transform))
+                    {
+                        field.SetValue(behaviour, AddChild(behaviour.gameObject, field.Name).transform);
+                    }
+                    else if (typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && depth > 0)
+                    {
+                        child = AddChild(behaviour.gameObject, field.Name);
+                        Component component = child.AddComponent(fieldType);
+                        field.SetValue(behaviour, component);
+                        if (component is MonoBehaviour)
+                        {
+                            Wire((MonoBehaviour)component, depth - 1);
+                        }
+                    }
+                    else if (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>))
+                    {
+                        IList list = (IList)Activator.CreateInstance(fieldType);
+                        Type item = fieldType.GetGenericArguments()[0];
+                        if (item == typeof(UILabel))
+                        {
+                            for (int i = 0; i < ListLabels; i++)
+                            {
+                                list.Add(AddChild(behaviour.gameObject, field.Name + i).AddComponent<UILabel>());
+                            }
+                        }
+                        field.SetValue(behaviour, list);
+                    }
+                    else if (fieldType.IsArray)
+                    {
+                        field.SetValue(behaviour, Array.CreateInstance(fieldType.GetElementType(), 0));
+                    }
+                }
+            }
+        }
+    }
+}
