@@ -75,7 +75,7 @@ namespace Game.Tests
             Vector2 corner = new Vector2(GameGlobals.Pitch.Bounds.xMax, GameGlobals.Pitch.Bounds.yMin);
             Raise(game, "OnCornerKick", away, corner);
             Assert.IsType<CornerKickSequence>(overseer.ActiveSequence);
-            Assert.True(Vector2.Distance(corner, Ball.Instance.Position) < 2.0f);
+            Assert.True((corner - Ball.Instance.Position).magnitude < 2.0f);
             Assert.True(RunUntilTaken(overseer));
             Assert.Equal(away, Ball.Instance.LastPlayerToTouch.Team);
 
