@@ -25,26 +25,36 @@ namespace Host
 
         static partial void BuildMatch()
         {
-            CreateWeatherManager();
-
-            // The pitch with its goals and the ball (Host/SceneBuilders.MatchObjects.cs), the stadium around them.
-            CreatePitch();
-            Ball ball = CreateBall();
-            ball.gameObject.AddComponent<BallOut>();
-            BuildArena();
-
-            GameObject rules = new GameObject("Rules");
-            rules.AddComponent<CollisionChecker>();
-            rules.AddComponent<FoulCheck>();
-            rules.AddComponent<OffsideCheck>();
+            // Touch input, then the pitch, the ball with BallOut and the rules with the player controller
+            // (SceneBuilders.MatchObjects.cs), the stadium and the weather around them (SceneBuilders.Arena.cs).
+            new GameObject("EasyTouch").AddComponent<EasyTouch>();
             new GameObject("InputWrapper").AddComponent<InputWrapper>();
-            new GameObject("PlayerController").AddComponent<PlayerController>();
             new GameObject("Pause").AddComponent<Pause>();
+            Pitch pitch = CreatePitch();
+            CreateBall();
+            CreateMatchRules();
+            // Screen units per metre of the pitch (set by no game code).
+            if (GameGlobals.ToScreenXFactor == 0f)
+            {
+                GameGlobals.ToScreenXFactor = GameGlobals.ToScreenYFactor = 10f;
+            }
 
-            Camera camera = Camera.main;
-            camera.gameObject.AddComponent<tk2dCamera>();
-            camera.gameObject.AddComponent<CameraFollowTarget>();
-            camera.gameObject.AddComponent<SubstitutionCamera>();
+            // The game and colour settings, unless the menus loaded them already.
+            bool loadSettings = GameSettings.Current == null;
+            GameSettings settings = new GameObject("GameSettings").AddComponent<GameSettings>();
+            if (loadSettings)
+            {
+                settings.LoadSettings(done => { });
+            }
+            if (ColorSettings.Current == null)
+            {
+                settings.gameObject.AddComponent<ColorSettings>().LoadSettings(done => { });
+            }
+            BuildArena(pitch.GetComponent<UIPitch>(), pitch.Bounds);
+
+            Camera.main.gameObject.AddComponent<tk2dCamera>();
+            Camera.main.gameObject.AddComponent<CameraFollowTarget>();
+            Camera.main.gameObject.AddComponent<SubstitutionCamera>();
 
             CreateMainGUI();
 
@@ -55,27 +65,12 @@ namespace Host
                 AddChild(game, sequence.Name).AddComponent(sequence);
             }
             game.AddComponent<SequenceOverseer>();
-            game.AddComponent<GameManager>().m_teamParent = AddChild(game, "Teams").transform;
+            GameManager manager = game.AddComponent<GameManager>();
+            manager.m_gameSettings = settings;
+            manager.m_teamParent = AddChild(game, "Teams").transform;
             game.SetActive(true);
 
             new GameObject("EnergyManager").AddComponent<EnergyManager>();
-        }
-
-        // The weather (kept over scenes): a rain and a snow effect to spawn, each with its sound.
-        private static void CreateWeatherManager()
-        {
-            if (WeatherManager.instance != null)
-            {
-                return;
-            }
-            WeatherManager weather = new GameObject("WeatherManager").AddComponent<WeatherManager>();
-            foreach (WeatherManager.EType type in Enum.GetValues(typeof(WeatherManager.EType)))
-            {
-                GameObject effect = AddChild(weather.gameObject, type.ToString());
-                effect.AddComponent<AudioSource>();
-                effect.SetActive(false);
-                weather.mappings.Add(new WeatherManager.Mapping { type = type, prefab = effect });
-            }
         }
 
         // MainGUI and the menus the sequences call, built inactive and woken together as the scene's objects are.

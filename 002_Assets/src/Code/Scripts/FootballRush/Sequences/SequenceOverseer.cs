@@ -38,10 +38,10 @@ public class SequenceOverseer : MonoBehaviour
     private bool m_gameSequenceActive;
 
     private Sequence m_activeSequence;
-    private ESequenceType m_activeType;
+    private ESequenceType? m_activeType;
 
     private List<KeyValuePair<ESequenceType, SequenceParams>> m_queue = new List<KeyValuePair<ESequenceType, SequenceParams>>();
-    private Stack<KeyValuePair<ESequenceType, PostponedSequenceState>> m_postponed = new Stack<KeyValuePair<ESequenceType, PostponedSequenceState>>();
+    private Stack<KeyValuePair<ESequenceType?, PostponedSequenceState>> m_postponed = new Stack<KeyValuePair<ESequenceType?, PostponedSequenceState>>();
     #endregion
 
     #region Events and Delegates
@@ -97,28 +97,15 @@ public class SequenceOverseer : MonoBehaviour
             Debug.LogError("SequenceOverseer: no sequence for " + type);
             return;
         }
+        Begin(type, sequence, data);
+    }
 
-        if (m_activeSequence != null)
-        {
-            PostponableSequence postponable = m_activeSequence as PostponableSequence;
-            if (postponable != null && postponable.IsPostponable && postponable != sequence)
-            {
-                m_postponed.Push(new KeyValuePair<ESequenceType, PostponedSequenceState>(m_activeType, postponable.PostponeSequence()));
-                m_activeSequence = null;
-            }
-            else
-            {
-                EndActiveSequence();
-                if (m_activeSequence != null)
-                {
-                    // a listener of the ended one started another: this one waits for it
-                    m_queue.Insert(0, new KeyValuePair<ESequenceType, SequenceParams>(type, data));
-                    return;
-                }
-            }
-        }
-
-        Activate(type, sequence, data);
+    /// <summary>
+    /// Starts a sequence of no type of its own (the tutorial's steps) as above.
+    /// </summary>
+    public void StartSequence(Sequence sequence, SequenceParams data = null)
+    {
+        Begin(null, sequence, data);
     }
 
     /// <summary>
@@ -161,7 +148,7 @@ public class SequenceOverseer : MonoBehaviour
             Sequence sequence = m_activeSequence;
             if (!sequence.Run() && sequence == m_activeSequence)
             {
-                ESequenceType type = m_activeType;
+                ESequenceType? type = m_activeType;
                 EndActiveSequence();
                 if (m_activeSequence == null)
                 {
@@ -180,15 +167,35 @@ public class SequenceOverseer : MonoBehaviour
         }
     }
 
-    private void Activate(ESequenceType type, Sequence sequence, SequenceParams data)
+    private void Begin(ESequenceType? type, Sequence sequence, SequenceParams data)
     {
+        if (m_activeSequence != null)
+        {
+            PostponableSequence postponable = m_activeSequence as PostponableSequence;
+            if (postponable != null && postponable.IsPostponable && postponable != sequence)
+            {
+                m_postponed.Push(new KeyValuePair<ESequenceType?, PostponedSequenceState>(m_activeType, postponable.PostponeSequence()));
+                m_activeSequence = null;
+            }
+            else
+            {
+                EndActiveSequence();
+                if (m_activeSequence != null && type.HasValue)
+                {
+                    // a listener of the ended one started another: this one waits for it
+                    m_queue.Insert(0, new KeyValuePair<ESequenceType, SequenceParams>(type.Value, data));
+                    return;
+                }
+            }
+        }
+
         m_activeSequence = sequence;
         m_activeType = type;
         sequence.TrySetup();
 
-        if (OnSequenceActivated != null)
+        if (type.HasValue && OnSequenceActivated != null)
         {
-            OnSequenceActivated(type);
+            OnSequenceActivated(type.Value);
         }
 
         sequence.Activate(false, data);
@@ -197,14 +204,14 @@ public class SequenceOverseer : MonoBehaviour
     private void EndActiveSequence()
     {
         Sequence sequence = m_activeSequence;
-        ESequenceType type = m_activeType;
+        ESequenceType? type = m_activeType;
         m_activeSequence = null;
         sequence.Deactivate();
         LastDeactivatedSequence = sequence;
 
-        if (OnSequenceDeactivated != null)
+        if (type.HasValue && OnSequenceDeactivated != null)
         {
-            OnSequenceDeactivated(type);
+            OnSequenceDeactivated(type.Value);
         }
     }
 
@@ -213,13 +220,13 @@ public class SequenceOverseer : MonoBehaviour
     {
         if (m_postponed.Count > 0)
         {
-            KeyValuePair<ESequenceType, PostponedSequenceState> postponed = m_postponed.Pop();
+            KeyValuePair<ESequenceType?, PostponedSequenceState> postponed = m_postponed.Pop();
             m_activeSequence = postponed.Value.Sequence;
             m_activeType = postponed.Key;
 
-            if (OnSequenceActivated != null)
+            if (m_activeType.HasValue && OnSequenceActivated != null)
             {
-                OnSequenceActivated(m_activeType);
+                OnSequenceActivated(m_activeType.Value);
             }
 
             postponed.Value.Sequence.ResumeSequence();
