@@ -205,7 +205,7 @@ namespace Host
             Texture2D palette = new Texture2D(parts.Length, 1, TextureFormat.ARGB32, false, true);
             palette.SetPixels(System.Array.ConvertAll(parts, part => PaletteColorizer.GetColorFromType(part).ToColor()));
             palette.Apply();
-            return new SpriteKit { SpriteKitKey = "crowd", Palette = palette, BodyTexture = new Texture2D(64, 64) };
+            return new SpriteKit("crowd") { m_palette = palette, m_bodyTexture = new Texture2D(64, 64) };
         }
 
         private static Transform Point(GameObject parent, string name, float x, float y)

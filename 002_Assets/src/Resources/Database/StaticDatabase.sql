@@ -63,12 +63,12 @@ INSERT INTO "DivisionExperienceEarnings" (id,matchExp,goalBonusExp,cleanSheetBon
 (2,80,35,15),
 (3,100,40,15),
 (4,40,20,10);
-CREATE TABLE "DivisionEnergyUsage" ("id" integer PRIMARY KEY, "starterUsage" float, "substituteUsage" float, "weeklyRecovery" float);
-INSERT INTO "DivisionEnergyUsage" (id,starterUsage,substituteUsage,weeklyRecovery) VALUES
-(1,22.0,6.0,15.0),
-(2,18.0,5.0,15.0),
-(3,20.0,6.0,15.0),
-(4,10.0,3.0,20.0);
+CREATE TABLE "DivisionEnergyUsage" ("id" integer PRIMARY KEY, "usedPerMatch" float);
+INSERT INTO "DivisionEnergyUsage" (id,usedPerMatch) VALUES
+(1,22.0),
+(2,18.0),
+(3,20.0),
+(4,10.0);
 CREATE TABLE "StadiumData" ("id" integer PRIMARY KEY, "tierMin" integer, "tierMax" integer, "crowdFullnessMin" float, "crowdFullnessMax" float, "bannerAmount" float, "visualChanges" integer);
 INSERT INTO "StadiumData" (id,tierMin,tierMax,crowdFullnessMin,crowdFullnessMax,bannerAmount,visualChanges) VALUES
 (1,3,4,0.7,1.0,1.0,2),

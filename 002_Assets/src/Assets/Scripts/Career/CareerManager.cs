@@ -447,6 +447,20 @@ public static class CareerManager
         return incident;
     }
 
+    /// <summary>
+    /// The next queued incident of the type (the custom cycles of the career menu's popups).
+    /// </summary>
+    public static Incident GetNextIncident(IncidentData.EIncidentType type)
+    {
+        Incident incident = s_incidentQueue.Find(i => i.IncidentData.incidentType == type);
+        if (incident != null)
+        {
+            s_incidentQueue.Remove(incident);
+            s_fixtureListIncidents.Remove(incident);
+        }
+        return incident;
+    }
+
     public static bool HasIncidentOfType(IncidentData.EIncidentType type)
     {
         return s_incidentQueue.Exists(i => i.IncidentData.incidentType == type);

@@ -1,13 +1,13 @@
 /// <summary>
-/// The skills coach: the team's skills rise in matches by his bonus.
+/// The skills coach: the team's skills rise in matches by his bonus (percent of the skill scale, in skill points).
 /// </summary>
 public class SkillsCoach : CoachViewModel
 {
     public SkillsCoach(Coach coachData) : base(coachData) { }
 
-    public float PassingModifier { get { return Bonus * 0.01f; } }
+    public int PassingModifier { get { return UnityEngine.Mathf.RoundToInt(Bonus * 0.01f * GameGlobals.SkillMax); } }
 
-    public float ShootingModifier { get { return Bonus * 0.01f; } }
+    public int ShootingModifier { get { return UnityEngine.Mathf.RoundToInt(Bonus * 0.01f * GameGlobals.SkillMax); } }
 
-    public float TechniqueModifier { get { return Bonus * 0.01f; } }
+    public int TechniqueModifier { get { return UnityEngine.Mathf.RoundToInt(Bonus * 0.01f * GameGlobals.SkillMax); } }
 }

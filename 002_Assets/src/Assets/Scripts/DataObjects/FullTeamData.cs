@@ -192,6 +192,50 @@ public class FullTeamData : TeamData
     }
 
     /// <summary>
+    /// The attacking level on the same scale: the mean of shooting, passing and technique.
+    /// </summary>
+    public int GetTeamOffenseLevel(bool onlyStarters = false)
+    {
+        return GetTeamLevel(onlyStarters, p => (p.shooting + p.passing + p.technique) / 3f);
+    }
+
+    /// <summary>
+    /// The defending level on the same scale: the mean of tackling, strength and heading.
+    /// </summary>
+    public int GetTeamDefenseLevel(bool onlyStarters = false)
+    {
+        return GetTeamLevel(onlyStarters, p => (p.tackling + p.strength + p.heading) / 3f);
+    }
+
+    private int GetTeamLevel(bool onlyStarters, System.Func<PlayerData, float> skill)
+    {
+        List<PlayerData> players = onlyStarters ? GetStarters() : m_players;
+        if (players.Count == 0)
+        {
+            return 1;
+        }
+        float sum = 0f;
+        foreach (PlayerData player in players)
+        {
+            sum += skill(player);
+        }
+        return UnityEngine.Mathf.Clamp(UnityEngine.Mathf.RoundToInt(sum / players.Count), 1, GameGlobals.SkillMax);
+    }
+
+    /// <summary>
+    /// Exchanges the two players' places in the line-up.
+    /// </summary>
+    public void SwapPlayers(PlayerData first, PlayerData second)
+    {
+        EPitchIndex pitchIndex = first.DynamicInfo.PitchIndex;
+        EFormationPosition position = first.DynamicInfo.CurrentPosition;
+        first.DynamicInfo.PitchIndex = second.DynamicInfo.PitchIndex;
+        first.DynamicInfo.CurrentPosition = second.DynamicInfo.CurrentPosition;
+        second.DynamicInfo.PitchIndex = pitchIndex;
+        second.DynamicInfo.CurrentPosition = position;
+    }
+
+    /// <summary>
     /// The starters' mean energy, 0 to 100.
     /// </summary>
     public float GetTeamStart11EnergyLevel()

@@ -14,6 +14,7 @@ public abstract class Competition
    private List<CompetitionPromotionMapping> m_promotionsTo;
    private DivisionCurrencyEarnings m_currencyEarnings;
    private DivisionExperienceEarnings m_experienceEarnings;
+   private DivisionEnergyUsage m_energyUsage;
 
    protected Competition(CompetitionData competitionData)
    {
@@ -80,6 +81,16 @@ public abstract class Competition
          if (m_experienceEarnings == null)
             m_experienceEarnings = DatabaseManager.Instance.GetDivisionExperienceEarnings(CompetitionData.experienceEarningsId);
          return m_experienceEarnings;
+      }
+   }
+
+   public DivisionEnergyUsage EnergyUsage
+   {
+      get
+      {
+         if (m_energyUsage == null)
+            m_energyUsage = DatabaseManager.Instance.GetDivisionEnergyUsage(CompetitionData.energyUsageId);
+         return m_energyUsage;
       }
    }
 
