@@ -72,10 +72,17 @@ namespace Game.Tests
             Engine.Run(3);
         }
 
+        private static UIEnergyBar EnergyBar(GameObject parent)
+        {
+            GameObject bar = Child(parent, "EnergyBar");
+            bar.AddComponent<UISprite>();
+            return bar.AddComponent<UIEnergyBar>();
+        }
+
         private static UIEnergyShopComponent BuildEnergyPage(out EnergyItemButton itemButton)
         {
             UIEnergyShopComponent page = BuildPage<UIEnergyShopComponent, EnergyItemRow>();
-            page.m_energyBar = Child(page.gameObject, "EnergyBar").AddComponent<UIEnergyBar>();
+            page.m_energyBar = EnergyBar(page.gameObject);
             page.m_tableRowObject.GetComponent<EnergyItemRow>().m_energyItemLabel = Child(page.m_tableRowObject, "Label").AddComponent<UILabel>();
             GameObject buttonObject = new GameObject("EnergyItemButton");
             buttonObject.SetActive(false);
@@ -84,7 +91,7 @@ namespace Game.Tests
             itemButton = buttonObject.AddComponent<EnergyItemButton>();
             itemButton.m_iconSprite = Child(buttonObject, "Icon").AddComponent<UISprite>();
             itemButton.m_countLabel = Child(buttonObject, "Count").AddComponent<UILabel>();
-            itemButton.m_energyBar = Child(buttonObject, "Bar").AddComponent<UIEnergyBar>();
+            itemButton.m_energyBar = EnergyBar(buttonObject);
             buttonObject.SetActive(true);
             page.m_energyItemButton = itemButton;
             return page;
@@ -144,10 +151,14 @@ namespace Game.Tests
 
             // The formation menu's energy button uses the item selected in the shop.
             career.Team.DecreaseTeamEnergy(0.5f);
+            for (int i = 0; i <= (int)EPitchIndex.GoalKeeper; i++)
+            {
+                career.Team.Players[i].DynamicInfo.PitchIndex = (EPitchIndex)i;   // the line-up the formation menu shows
+            }
             float energy = career.Team.GetTeamStart11EnergyLevel();
             itemButton.UseItem();
             Assert.True(career.Team.GetTeamStart11EnergyLevel() > energy);
-            Assert.Equal(0, career.FindInventoryItem(1).count);
+            Assert.Null(career.FindInventoryItem(1));
         }
 
         [Fact]

@@ -19,6 +19,17 @@ namespace Game.Tests
         // A fresh world: no objects, time at zero, an empty save folder.
         public static void Reset()
         {
+            if (CareerManager.InCareer)
+            {
+                CareerManager.LeaveCareer();   // into the last test's save, before its world goes
+            }
+            foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
+            {
+                if (go != null && go.transform.parent == null)
+                {
+                    UnityEngine.Object.DestroyImmediate(go);   // its OnDisable/OnDestroy let go of the static events
+                }
+            }
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Application.persistentDataPath);
             Application.dataPath = Host.Program.FindDataPath();
