@@ -30,6 +30,7 @@ namespace Game.Tests
                     UnityEngine.Object.DestroyImmediate(go);   // its OnDisable/OnDestroy let go of the static events
                 }
             }
+            typeof(SaveManager).GetField("s_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);   // a new process's saves
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Application.persistentDataPath);
             Application.dataPath = Host.Program.FindDataPath();
