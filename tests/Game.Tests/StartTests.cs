@@ -43,6 +43,14 @@ namespace Game.Tests
             Assert.Equal("en", loader.m_currentlyLoadedLanguage);
             Assert.Equal("Next", LanguageManager.Instance.GetTextValue("Career.Overview.Next"));
             Assert.True(SoundManager.HasInstance);
+
+            // The main menu is shown; going back with no previous menu falls back to it.
+            Engine.RunUntil(() => MenuHandler.Instance.CurrentMenu != null && !MenuHandler.Instance.IsChangingMenu, 60);
+            Assert.IsType<MainMenu>(MenuHandler.Instance.CurrentMenu);
+            Assert.Contains("Menu shown: MainMenu", logs);
+            MenuHandler.Instance.GotoPreviousMenu();
+            Assert.True(Engine.RunUntil(() => !MenuHandler.Instance.IsChangingMenu, 60));
+            Assert.IsType<MainMenu>(MenuHandler.Instance.CurrentMenu);
         }
 
         [Fact]
