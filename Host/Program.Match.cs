@@ -43,7 +43,8 @@ namespace Host
             TeamManager teams = TeamManager.Instance;
             teams.Setup(home.GetFullTeamData(), away.GetFullTeamData(), true);
             teams.PlayerTeamUnderAIControl = true;
-            teams.PrepareForGame(EFormationType.T442);
+            // FormationMenu's default 4-4-2, the line-ups set from the players' start positions as the menu sets them.
+            teams.PrepareForGame(EFormationType.T442, true);
             LoadingScene.LoadLevel(Scenes.GameSceneName);
             Engine.RunUntil(() => GameManager.HasInstance, 600);
             return GameManager.Instance;

@@ -33,19 +33,20 @@ namespace Host
             Pitch pitch = CreatePitch();
             CreateBall();
             CreateMatchRules();
+            AddHair(TeamManager.Instance.m_team1.m_playerPrefab.GetComponent<UIPlayer>());
+            // In a match both teams play (the tutorial keeps the AI team's players still), and the team AIs wake with
+            // the scene (their Start listens to the ball's possession); the intro then stops them.
+            TeamManager.Instance.m_inactivateAITeam = false;
+            TeamManager.Instance.ActivateTeamAIs();
             // Screen units per metre of the pitch (set by no game code).
             if (GameGlobals.ToScreenXFactor == 0f)
             {
                 GameGlobals.ToScreenXFactor = GameGlobals.ToScreenYFactor = 10f;
             }
 
-            // The game and colour settings, unless the menus loaded them already.
-            bool loadSettings = GameSettings.Current == null;
+            // The game settings (from the static data) and the colour settings, unless the menus loaded them already.
             GameSettings settings = new GameObject("GameSettings").AddComponent<GameSettings>();
-            if (loadSettings)
-            {
-                settings.LoadSettings(done => { });
-            }
+            settings.LoadSettings(done => { });
             if (ColorSettings.Current == null)
             {
                 settings.gameObject.AddComponent<ColorSettings>().LoadSettings(done => { });
@@ -55,8 +56,6 @@ namespace Host
             Camera.main.gameObject.AddComponent<tk2dCamera>();
             Camera.main.gameObject.AddComponent<CameraFollowTarget>();
             Camera.main.gameObject.AddComponent<SubstitutionCamera>();
-
-            CreateMainGUI();
 
             GameObject game = new GameObject("GameManager");
             game.SetActive(false);
@@ -70,7 +69,22 @@ namespace Host
             manager.m_teamParent = AddChild(game, "Teams").transform;
             game.SetActive(true);
 
+            // After the GameManager: its Start hands the teams their players before the HUD's Start lists them.
+            CreateMainGUI();
             new GameObject("EnergyManager").AddComponent<EnergyManager>();
+        }
+
+        // The hair a benched player shows, attached to the template's sprite (as the tutorial's builder does).
+        private static void AddHair(UIPlayer prefab)
+        {
+            if (prefab.m_uihair == null)
+            {
+                UIHair hair = prefab.m_uihair = AddChild(prefab.gameObject, "UIHair").AddComponent<UIHair>();
+                hair.m_uiPlayer = prefab;
+                hair.m_hairAttachPoint = prefab.gameObject.AddComponent<tk2dSpriteAttachPoint>();
+                hair.m_hairAttachPoint.attachPoints.Add(prefab.m_hairMainSprite.transform);
+                prefab.m_hairMainSprite.gameObject.AddComponent<MeshRenderer>();
+            }
         }
 
         // MainGUI and the menus the sequences call, built inactive and woken together as the scene's objects are.
@@ -84,6 +98,13 @@ namespace Host
             intro.AddComponent<UIPanel>();
             gui.m_introScreen = intro.AddComponent<IntroScreenMenu>();
             gui.m_introScreen.m_arenaBuilder = UnityEngine.Object.FindObjectOfType<ArenaBuilder>();
+            // The kit textures, by kit name, the line-up's player icons are coloured from.
+            gui.m_introScreen.m_kitTextures = new List<Texture2D>();
+            foreach (Team team in new[] { TeamManager.Instance.HomeTeam, TeamManager.Instance.AwayTeam })
+            {
+                gui.m_introScreen.m_kitTextures.Add(new Texture2D(1, 1) { name = team.Info.homeKit });
+                gui.m_introScreen.m_kitTextures.Add(new Texture2D(1, 1) { name = team.Info.awayKit });
+            }
             intro.SetActive(false);
 
             GameObject outro = AddChild(root, "OutroScreen");
@@ -112,10 +133,16 @@ namespace Host
             gui.m_gameInformationMenuScript = AddChild(root, "GameInformation").AddComponent<GameInformationMenu>();
             gui.m_playerIndicatorScript = AddChild(root, "PlayerIndicators").AddComponent<UIPlayerIndicators>();
             gui.m_substitutionButton = AddChild(root, "RequestSubsButton").AddComponent<UIRequestSubsButton>();
+            gui.m_substitutionButton.gameObject.AddComponent<BoxCollider>();
 
             foreach (MonoBehaviour behaviour in root.GetComponentsInChildren<MonoBehaviour>(true))
             {
                 Wire(behaviour, 2);
+            }
+            // The line-up's labels all take one size (IntroScreenMenu's LateUpdate matches them).
+            foreach (UILabel label in intro.GetComponentsInChildren<UILabel>(true))
+            {
+                label.gameObject.AddComponent<LabelMatchSize>();
             }
             root.SetActive(true);
         }

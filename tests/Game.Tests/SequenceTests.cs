@@ -139,6 +139,9 @@ namespace Game.Tests
             SubstitutionManager.RegisterFieldPlayer(fieldPlayer);
             SubstitutionManager.RegisterBenchedPlayer(benchPlayer);
             Assert.True(SubstitutionManager.CheckForSubstitutionReady());
+            // The done button: MainGUI waits for the pending substitution to be made, then ends it.
+            Assert.True(Engine.RunUntil(() => SubstitutionManager.PendingSubstitutions.Count == 0, 20000));
+            SubstitutionManager.SubstitutionDone();
             Assert.True(Engine.RunUntil(() => overseer.ActiveSequence is ThrowInSequence, 20000));
 
             Assert.Same(benchPlayer, team.FieldPlayers[index]);

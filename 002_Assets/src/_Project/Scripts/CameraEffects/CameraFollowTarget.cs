@@ -131,7 +131,7 @@ public class CameraFollowTarget : MonoBehaviour
         }
 
         m_camera = GetComponent<tk2dCamera>();
-        MathHelper.InitializeCameras();
+        MathHelper.InitializeCameras(gameObject.layer, 5); // 5: the UI layer, NGUI's
         m_currentCameraZoom = m_camera.ZoomFactor;
 
         AspectRatioResolution aspectResolution = AspectRatioResolution.GetAspectResolution(AspectRatios.GetAspectRatio());
