@@ -102,8 +102,11 @@ namespace Host
             gui.m_introScreen.m_kitTextures = new List<Texture2D>();
             foreach (Team team in new[] { TeamManager.Instance.HomeTeam, TeamManager.Instance.AwayTeam })
             {
-                gui.m_introScreen.m_kitTextures.Add(new Texture2D(1, 1) { name = team.Info.homeKit });
-                gui.m_introScreen.m_kitTextures.Add(new Texture2D(1, 1) { name = team.Info.awayKit });
+                if (team != null && team.Info != null)   // no teams set up: the scene loaded with no match
+                {
+                    gui.m_introScreen.m_kitTextures.Add(new Texture2D(1, 1) { name = team.Info.homeKit });
+                    gui.m_introScreen.m_kitTextures.Add(new Texture2D(1, 1) { name = team.Info.awayKit });
+                }
             }
             intro.SetActive(false);
 

@@ -100,7 +100,10 @@ namespace Host
             CreatePitch();
             CreateBall();
             CreateMatchRules();
-            CreateTeamManager();
+            if (!TeamManager.HasInstance)
+            {
+                CreateTeamManager();
+            }
         }
     }
 }

@@ -15,6 +15,10 @@ namespace Host
             BuildMenuServices();
             CreateServices();
             CreateMenus();
+            if (!TeamManager.HasInstance)
+            {
+                CreateTeamManager();   // persistent, with its two teams
+            }
         }
 
         // The start's persistent objects: the language loader and, in the persistent handler group, the sound manager

@@ -16,13 +16,7 @@ namespace Game.Tests
             Host.SceneBuilders.BuildMenus();
             Engine.Step();
             new GameObject("ColorSettings").AddComponent<ColorSettings>().LoadSettings(ok => Assert.True(ok));
-            GameObject go = new GameObject("TeamManager");
-            go.SetActive(false);
-            TeamManager teams = go.AddComponent<TeamManager>();
-            teams.m_spriteKitManager = go.AddComponent<SpriteKitManager>();
-            teams.m_team1 = new GameObject("HomeTeam").AddComponent<Team>();
-            teams.m_team2 = new GameObject("AwayTeam").AddComponent<Team>();
-            go.SetActive(true);
+            TeamManager teams = TeamManager.Instance;   // the menu scene's, kept across scenes
             teams.m_team1.Setup(DatabaseManager.Instance.GetFullTeamData(homeId));
             teams.m_team2.Setup(DatabaseManager.Instance.GetFullTeamData(awayId));
             teams.m_useStadiumOverrides = true;

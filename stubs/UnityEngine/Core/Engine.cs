@@ -144,6 +144,7 @@ namespace UnityEngine
             Time.timeScale = 1f;
             Application.ClearLogCallbacks();
             PlayerPrefs.Reload();
+            Random.InitState(0);
             if (AfterReset != null)
             {
                 AfterReset();
