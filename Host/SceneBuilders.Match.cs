@@ -33,7 +33,6 @@ namespace Host
             Pitch pitch = CreatePitch();
             CreateBall();
             CreateMatchRules();
-            AddHair(TeamManager.Instance.m_team1.m_playerPrefab.GetComponent<UIPlayer>());
             // In a match both teams play (the tutorial keeps the AI team's players still), and the team AIs wake with
             // the scene (their Start listens to the ball's possession); the intro then stops them.
             TeamManager.Instance.m_inactivateAITeam = false;
@@ -75,18 +74,6 @@ namespace Host
         }
 
         // The hair a benched player shows, attached to the template's sprite (as the tutorial's builder does).
-        private static void AddHair(UIPlayer prefab)
-        {
-            if (prefab.m_uihair == null)
-            {
-                UIHair hair = prefab.m_uihair = AddChild(prefab.gameObject, "UIHair").AddComponent<UIHair>();
-                hair.m_uiPlayer = prefab;
-                hair.m_hairAttachPoint = prefab.gameObject.AddComponent<tk2dSpriteAttachPoint>();
-                hair.m_hairAttachPoint.attachPoints.Add(prefab.m_hairMainSprite.transform);
-                prefab.m_hairMainSprite.gameObject.AddComponent<MeshRenderer>();
-            }
-        }
-
         // MainGUI and the menus the sequences call, built inactive and woken together as the scene's objects are.
         private static void CreateMainGUI()
         {

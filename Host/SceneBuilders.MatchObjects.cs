@@ -1,5 +1,8 @@
 // The match's playing objects, as Game_XPlatform holds them: the pitch, the ball, the rules, the team manager with its
 // two teams and the player template they spawn from. The match scene's builder (and tests) call these.
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Host
@@ -43,7 +46,7 @@ namespace Host
 
         // The template a team spawns its players from, under an inactive holder as a prefab stays out of play: the sprite
         // with its animator, the shadows, the player, his AI and his collisions.
-        public static GameObject CreatePlayerPrefab(GameObject holder)
+        public static GameObject CreatePlayerPrefab(GameObject holder, tk2dSpriteAnimation animations)
         {
             GameObject go = AddChild(holder, "PlayerPrefab");
             tk2dSprite sprite = go.AddComponent<tk2dSprite>();
@@ -52,10 +55,21 @@ namespace Host
             ui.m_mainSprite = sprite;
             ui.m_shadowSprite = AddChild(go, "Shadow").AddComponent<tk2dSprite>();
             ui.m_hairMainSprite = AddChild(go, "Hair").AddComponent<tk2dSprite>();
+            // The hair, attached to the player's sprite, animated as the body is.
+            ui.m_hairMainSprite.gameObject.AddComponent<MeshRenderer>();
+            ui.m_hairMainSprite.gameObject.AddComponent<UIHairAnimator>().GetComponent<tk2dSpriteAnimator>().Library = animations;
+            UIHair hair = ui.m_uihair = AddChild(go, "UIHair").AddComponent<UIHair>();
+            hair.m_uiPlayer = ui;
+            hair.m_hairAttachPoint = go.AddComponent<tk2dSpriteAttachPoint>();
+            hair.m_hairAttachPoint.attachPoints.Add(ui.m_hairMainSprite.transform);
             ui.m_diveShadowSprite = AddChild(go, "DiveShadow");
             go.AddComponent<Player>();
             go.AddComponent<PlayerAI>();
             go.AddComponent<CollisionBehaviour>();
+            // The template's animations are matched once, as the editor does; its copies relink them.
+            go.GetComponent<tk2dSpriteAnimator>().Library = animations;
+            ui.PrecacheAnimations(UIPlayer.AnimationNameToIdentifier);
+            ui.m_hairMainSprite.GetComponent<UIHairAnimator>().PrecacheAnimations(UIPlayer.AnimationNameToIdentifier);
             return go;
         }
 
@@ -68,7 +82,7 @@ namespace Host
             TeamManager manager = go.AddComponent<TeamManager>();
             SpriteKitManager kits = go.AddComponent<SpriteKitManager>();
             kits.m_kitMaterial = new Material(Shader.Find("tk2d/BlendVertexColor"));
-            kits.m_animationLibrary = new tk2dSpriteAnimation();
+            kits.m_animationLibrary = CreateAnimationLibrary();
             foreach (string key in SpriteKitKeys)
             {
                 kits.m_spriteKit.Add(new SpriteKit(key));
@@ -77,11 +91,57 @@ namespace Host
 
             GameObject prefabs = AddChild(go, "Prefabs");
             prefabs.SetActive(false);
-            GameObject prefab = CreatePlayerPrefab(prefabs);
+            GameObject prefab = CreatePlayerPrefab(prefabs, kits.m_animationLibrary);
             manager.m_team1 = CreateTeam(go, "Team1", prefab);
             manager.m_team2 = CreateTeam(go, "Team2", prefab);
             go.SetActive(true);
             return manager;
+        }
+
+        // The players' animations as the art names them (prefix_group_direction, and the keepers' dive, jump and ball-dive
+        // clips), one blank clip for each animation the game plays (the art is absent).
+        private static tk2dSpriteAnimation CreateAnimationLibrary()
+        {
+            string[] directions = { "n", "ne", "e", "se", "s", "sw", "w", "nw" };
+            List<string> names = new List<string>();
+            foreach (string prefix in new[] { "player", "goalie" })
+            {
+                foreach (UIPlayer.EAnimationGroup group in Enum.GetValues(typeof(UIPlayer.EAnimationGroup)))
+                {
+                    string groupName = group.ToString().ToLowerInvariant();
+                    foreach (string direction in directions)
+                    {
+                        if (group == UIPlayer.EAnimationGroup.Goal)
+                        {
+                            names.AddRange(new[] { "idle", "run" }.Select(sub => prefix + "_goal_" + sub + "_" + direction));
+                        }
+                        else if (group == UIPlayer.EAnimationGroup.Dive)
+                        {
+                            names.AddRange(new[] { "ls", "rs" }.SelectMany(side => new[] { "catch", "miss", "high", "low", "mid" }.Select(state => prefix + "_dive_" + side + "_" + state + "_" + direction)));
+                        }
+                        else if (group == UIPlayer.EAnimationGroup.BallDive)
+                        {
+                            names.AddRange(new[] { "catch", "miss" }.Select(state => prefix + "_balldive_" + state + "_" + direction));
+                        }
+                        else if (group != UIPlayer.EAnimationGroup.Invalid && group != UIPlayer.EAnimationGroup.Jump)
+                        {
+                            names.Add(prefix + "_" + groupName + "_" + direction);
+                        }
+                    }
+                }
+                names.AddRange(new[] { "ls", "rs" }.SelectMany(side => new[] { "catch", "miss" }.Select(state => prefix + "_jump_" + side + "_" + state)));
+            }
+
+            Dictionary<int, tk2dSpriteAnimationClip> clips = new Dictionary<int, tk2dSpriteAnimationClip>();
+            foreach (string name in names)
+            {
+                int id;
+                if (UIPlayer.AnimationNameToIdentifier(name, null, out id) && id != -1 && !clips.ContainsKey(id))
+                {
+                    clips[id] = new tk2dSpriteAnimationClip { name = name, frames = new[] { new tk2dSpriteAnimationFrame() } };
+                }
+            }
+            return new tk2dSpriteAnimation { clips = clips.Values.ToArray() };
         }
 
         private static Team CreateTeam(GameObject parent, string name, GameObject prefab)

@@ -32,16 +32,7 @@ namespace Host
             {
                 GameGlobals.ToScreenXFactor = GameGlobals.ToScreenYFactor = 10f;
             }
-            // All players start benched here, and benching shows the hair: the hair attached to the player's sprite.
             UIPlayer prefab = TeamManager.Instance.m_team1.m_playerPrefab.GetComponent<UIPlayer>();
-            if (prefab.m_uihair == null)
-            {
-                UIHair hair = prefab.m_uihair = AddChild(prefab.gameObject, "UIHair").AddComponent<UIHair>();
-                hair.m_uiPlayer = prefab;
-                hair.m_hairAttachPoint = prefab.gameObject.AddComponent<tk2dSpriteAttachPoint>();
-                hair.m_hairAttachPoint.attachPoints.Add(prefab.m_hairMainSprite.transform);
-                prefab.m_hairMainSprite.gameObject.AddComponent<MeshRenderer>();
-            }
             // The steps take the tapped player from the touch's picked object: a collider the size of the sprite.
             if (prefab.GetComponent<BoxCollider>() == null)
             {
