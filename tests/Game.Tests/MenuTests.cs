@@ -36,7 +36,7 @@ namespace Game.Tests
         [Fact]
         public void TeamSelectPicksThePlayersTeamThenTheCpusAndAClickOnTheCpuTeamSwapsThem()
         {
-            TestGame.Reset();
+            BootMenus();
             GameObject go = new GameObject("TeamSelectMenu");
             go.SetActive(false);
             TeamSelectMenu menu = go.AddComponent<TeamSelectMenu>();
@@ -71,6 +71,11 @@ namespace Game.Tests
             Assert.Equal("Team 1", TestGame.Field<TeamData>(menu, "m_selectedTeam").name);
             Assert.Equal("Team 0", TestGame.Field<TeamData>(menu, "m_opponentTeam").name);
             Assert.Equal("P", menu.m_selectTeamButtons[1].m_playerOrCPULabel.text);
+
+            // Next: the TeamManager gets the two teams, the player's first.
+            menu.SendMessage("GotoNextMenu");
+            Assert.Equal(2, TeamManager.Instance.m_team1.Info.id);
+            Assert.Equal(1, TeamManager.Instance.m_team2.Info.id);
         }
 
         [Fact]
