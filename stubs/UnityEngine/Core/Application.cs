@@ -3,12 +3,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform
-    {
-        LinuxPlayer = 13,
-        Android = 11
-    }
-
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -20,7 +14,6 @@ namespace UnityEngine
         public static string persistentDataPath { get; set; }
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static int targetFrameRate { get; set; }
 
         // The URLs the game asked to open, in order (no browser here).
@@ -63,14 +56,7 @@ namespace UnityEngine
             Engine.RequestLoad(name);
         }
 
-        public static void LoadLevel(int index)
-        {
-            Engine.RequestLoad(Engine.SceneName(index));
-        }
-
         public static string loadedLevelName { get { return Engine.LoadedSceneName; } }
-        public static int loadedLevel { get { return Engine.SceneIndex(Engine.LoadedSceneName); } }
-
         public static void Quit()
         {
             Engine.Quit();

@@ -64,11 +64,6 @@ namespace UnityEngine
             m_indices = indices;
             this.topology = topology;
         }
-
-        public int[] GetIndices(int submesh)
-        {
-            return m_indices;
-        }
     }
 
     public class Shader : Object

@@ -12,9 +12,7 @@ namespace UnityEngine
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
-        public float depth;
         public int cullingMask = -1;
-        public Color backgroundColor = Color.black;
         public RenderTexture targetTexture;
 
         public static Camera main

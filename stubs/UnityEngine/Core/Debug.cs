@@ -14,8 +14,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
-
         public static void Log(object message)
         {
             Write(LogType.Log, message);
@@ -73,14 +71,6 @@ namespace UnityEngine
         }
 
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f, bool depthTest = true)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f, bool depthTest = true)
-        {
-        }
-
-        public static void Break()
         {
         }
 

@@ -1,5 +1,5 @@
 // The stand-in's public entry (not a Unity API): the frame loop that calls the MonoBehaviour messages, runs
-// coroutines, Invoke and deferred Destroy, and the scenes (a builder per scene name). Host and tests drive it.
+// coroutines and deferred Destroy, and the scenes (a builder per scene name). Host and tests drive it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,18 +9,9 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        private class InvokeEntry
-        {
-            public MonoBehaviour owner;
-            public string methodName;
-            public float time;
-            public float repeatRate;
-        }
-
         private static readonly List<GameObject> s_objects = new List<GameObject>();
         private static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
         private static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
-        private static readonly List<InvokeEntry> s_invokes = new List<InvokeEntry>();
         private static readonly List<KeyValuePair<Object, float>> s_destroyQueue = new List<KeyValuePair<Object, float>>();
         private static readonly List<string> s_sceneNames = new List<string>();
         private static readonly Dictionary<string, Action> s_sceneBuilders = new Dictionary<string, Action>();
@@ -52,7 +43,6 @@ namespace UnityEngine
                 try
                 {
                     CallAll("FixedUpdate");
-                    ResumeCoroutines(typeof(WaitForFixedUpdate));
                 }
                 finally
                 {
@@ -62,7 +52,6 @@ namespace UnityEngine
 
             RunStarts();
             CallAll("Update");
-            RunInvokes();
             ResumeCoroutines(null);
             CallAll("LateUpdate");
             foreach (Camera camera in Object.FindObjectsOfType<Camera>())
@@ -134,7 +123,6 @@ namespace UnityEngine
             s_objects.Clear();
             s_behaviours.Clear();
             s_coroutines.Clear();
-            s_invokes.Clear();
             s_destroyQueue.Clear();
             s_pendingScene = null;
             QuitRequested = false;
@@ -198,16 +186,6 @@ namespace UnityEngine
             s_pendingScene = sceneName;
         }
 
-        internal static string SceneName(int index)
-        {
-            return index >= 0 && index < s_sceneNames.Count ? s_sceneNames[index] : null;
-        }
-
-        internal static int SceneIndex(string sceneName)
-        {
-            return s_sceneNames.IndexOf(sceneName);
-        }
-
         internal static void Quit()
         {
             foreach (MonoBehaviour mb in s_behaviours.ToArray())
@@ -219,18 +197,6 @@ namespace UnityEngine
             }
             PlayerPrefs.Save();
             QuitRequested = true;
-        }
-
-        // Sends OnApplicationPause to every active behaviour, as the device does when the app goes to the background.
-        public static void Pause(bool paused)
-        {
-            foreach (MonoBehaviour mb in s_behaviours.ToArray())
-            {
-                if (mb.isActiveAndEnabled)
-                {
-                    Call(mb, "OnApplicationPause", paused, true);
-                }
-            }
         }
 
         // ---- objects ----
@@ -445,7 +411,6 @@ namespace UnityEngine
                     Call(mb, "OnDisable", null, false);
                 }
                 StopCoroutines(mb, co => true);
-                CancelInvoke(mb, null);
                 if (mb.m_awoken)
                 {
                     Call(mb, "OnDestroy", null, false);
@@ -645,7 +610,7 @@ namespace UnityEngine
                 {
                     ready = waiting != null && waiting.GetType() == phase;
                 }
-                else if (waiting is WaitForEndOfFrame || waiting is WaitForFixedUpdate)
+                else if (waiting is WaitForEndOfFrame)
                 {
                     ready = false;
                 }
@@ -665,53 +630,6 @@ namespace UnityEngine
                 {
                     Advance(c);
                 }
-            }
-        }
-
-        // ---- Invoke ----
-
-        internal static void AddInvoke(MonoBehaviour owner, string methodName, float time, float repeatRate)
-        {
-            InvokeEntry entry = new InvokeEntry();
-            entry.owner = owner;
-            entry.methodName = methodName;
-            entry.time = Time.time + time;
-            entry.repeatRate = repeatRate;
-            s_invokes.Add(entry);
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string methodName)
-        {
-            s_invokes.RemoveAll(e => e.owner == owner && (methodName == null || e.methodName == methodName));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-        {
-            return s_invokes.Exists(e => e.owner == owner && e.methodName == methodName);
-        }
-
-        private static void RunInvokes()
-        {
-            foreach (InvokeEntry entry in s_invokes.ToArray())
-            {
-                if (entry.owner.m_destroyed)
-                {
-                    s_invokes.Remove(entry);
-                    continue;
-                }
-                if (entry.time > Time.time || !s_invokes.Contains(entry))
-                {
-                    continue;
-                }
-                if (entry.repeatRate > 0f)
-                {
-                    entry.time += entry.repeatRate;
-                }
-                else
-                {
-                    s_invokes.Remove(entry);
-                }
-                Call(entry.owner, entry.methodName, null, false);
             }
         }
     }

@@ -177,22 +177,6 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = m_transform; t != null; t = t.m_parent)
-            {
-                if (t.gameObject.activeInHierarchy)
-                {
-                    Component c = t.gameObject.GetComponent(typeof(T));
-                    if (c != null)
-                    {
-                        return (T)(object)c;
-                    }
-                }
-            }
-            return default(T);
-        }
-
         private void Collect<T>(Type type, List<T> found, bool children, bool includeInactive, bool firstOnly)
         {
             if (!includeInactive && !activeInHierarchy)
@@ -257,42 +241,6 @@ namespace UnityEngine
             }
         }
 
-        public void BroadcastMessage(string methodName)
-        {
-            BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter)
-        {
-            BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options)
-        {
-            BroadcastMessage(methodName, null, options);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            if (!activeInHierarchy)
-            {
-                return;
-            }
-            SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-            foreach (Transform child in m_transform.m_children.ToArray())
-            {
-                child.gameObject.BroadcastMessage(methodName, parameter, options);
-            }
-        }
-
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            for (Transform t = m_transform; t != null; t = t.m_parent)
-            {
-                t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-            }
-        }
-
         // ---- find ----
 
         public static GameObject Find(string name)
@@ -324,11 +272,6 @@ namespace UnityEngine
         {
             GameObject[] found = FindGameObjectsWithTag(tag);
             return found.Length > 0 ? found[0] : null;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)

@@ -14,7 +14,6 @@ namespace UnityEngine
 
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
-        public static float maximumDeltaTime = 0.3333333f;
 
         public static float time { get { return s_inFixedUpdate ? s_fixedTime : s_time; } }
         public static float deltaTime { get { return s_inFixedUpdate ? fixedDeltaTime : FrameStep * timeScale; } }
