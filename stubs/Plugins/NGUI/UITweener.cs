@@ -62,7 +62,6 @@ public abstract class UITweener : MonoBehaviour
     public string callWhenFinished;
     public List<EventDelegate> onFinished = new List<EventDelegate>();
 
-    public float tweenFactor { get { return m_factor; } }
 
     public void Play(bool forward)
     {

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Application: paths (set by Host and tests), log callbacks, LoadLevel through Engine, Quit.
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -8,16 +7,12 @@ namespace UnityEngine
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
         private static LogCallback s_logCallback;
-        private static readonly List<string> s_openedUrls = new List<string>();
 
         public static string dataPath { get; set; }
         public static string persistentDataPath { get; set; }
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static int targetFrameRate { get; set; }
-
-        // The URLs the game asked to open, in order (no browser here).
-        public static List<string> OpenedUrls { get { return s_openedUrls; } }
 
         public static event LogCallback logMessageReceived;
 
@@ -47,7 +42,6 @@ namespace UnityEngine
 
         public static void OpenURL(string url)
         {
-            s_openedUrls.Add(url);
             Debug.Log("OpenURL: " + url);
         }
 

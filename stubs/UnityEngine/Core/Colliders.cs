@@ -46,11 +46,5 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public Material material;
-
-        public Material sharedMaterial
-        {
-            get { return material; }
-            set { material = value; }
-        }
     }
 }

@@ -34,7 +34,6 @@ namespace UnityEngine
             Time.s_frameCount++;
             Time.s_time += Time.deltaTime;
             Time.s_unscaledTime += Time.FrameStep;
-            Input.NewFrame();
 
             while (Time.s_fixedTime + Time.fixedDeltaTime <= Time.s_time)
             {

@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.Input and Screen: no device; reports nothing unless a test or Host feeds it.
-using System.Collections.Generic;
+// Stand-in for UnityEngine.Input and Screen: no device, so no key or button is ever down.
 
 namespace UnityEngine
 {
@@ -32,46 +31,16 @@ namespace UnityEngine
 
     public static class Input
     {
-        private static readonly HashSet<KeyCode> s_keysDown = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> s_queued = new HashSet<KeyCode>();
-        private static readonly HashSet<int> s_mouseButtons = new HashSet<int>();
-
         public static DeviceOrientation deviceOrientation = DeviceOrientation.LandscapeLeft;
-
-        // Feeds a key press, seen by GetKeyDown during the next frame.
-        public static void PressKey(KeyCode key)
-        {
-            s_queued.Add(key);
-        }
-
-        // Feeds a held mouse button (or releases it).
-        public static void SetMouseButton(int button, bool held)
-        {
-            if (held)
-            {
-                s_mouseButtons.Add(button);
-            }
-            else
-            {
-                s_mouseButtons.Remove(button);
-            }
-        }
-
-        internal static void NewFrame()
-        {
-            s_keysDown.Clear();
-            s_keysDown.UnionWith(s_queued);
-            s_queued.Clear();
-        }
 
         public static bool GetKeyDown(KeyCode key)
         {
-            return s_keysDown.Contains(key);
+            return false;
         }
 
         public static bool GetMouseButton(int button)
         {
-            return s_mouseButtons.Contains(button);
+            return false;
         }
     }
 

@@ -21,7 +21,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get { return FrameStep; } }
         public static float unscaledTime { get { return s_unscaledTime; } }
         public static float realtimeSinceStartup { get { return s_unscaledTime; } }
-        public static float fixedTime { get { return s_fixedTime; } }
         public static float timeSinceLevelLoad { get { return s_time - s_levelLoadTime; } }
         public static int frameCount { get { return s_frameCount; } }
     }

@@ -44,12 +44,6 @@ namespace UnityEngine
             return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
         }
 
-        public bool Intersects(Bounds bounds)
-        {
-            Vector3 lo = min, hi = max, otherLo = bounds.min, otherHi = bounds.max;
-            return lo.x <= otherHi.x && hi.x >= otherLo.x && lo.y <= otherHi.y && hi.y >= otherLo.y && lo.z <= otherHi.z && hi.z >= otherLo.z;
-        }
-
         public static bool operator ==(Bounds lhs, Bounds rhs)
         {
             return lhs.center == rhs.center && lhs.extents == rhs.extents;

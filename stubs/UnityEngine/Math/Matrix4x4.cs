@@ -87,11 +87,6 @@ namespace UnityEngine
             return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
         }
 
-        public Vector4 GetRow(int index)
-        {
-            return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
-        }
-
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
             Vector3 right = q * new Vector3(s.x, 0f, 0f);
@@ -157,15 +152,6 @@ namespace UnityEngine
                 }
                 return result;
             }
-        }
-
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
-            float x = m00 * point.x + m01 * point.y + m02 * point.z + m03;
-            float y = m10 * point.x + m11 * point.y + m12 * point.z + m13;
-            float z = m20 * point.x + m21 * point.y + m22 * point.z + m23;
-            float w = 1f / (m30 * point.x + m31 * point.y + m32 * point.z + m33);
-            return new Vector3(x * w, y * w, z * w);
         }
 
         public Vector3 MultiplyPoint3x4(Vector3 point)
