@@ -858,13 +858,13 @@ CREATE TABLE "PlayerModification" ("id" integer PRIMARY KEY, "playerId" integer,
 INSERT INTO "PlayerModification" (id,playerId,numRounds,modifiers) VALUES
 (1,0,3,'speed=1,stamina=1'),
 (2,0,5,'passing=1,technique=1,shooting=1');
-CREATE TABLE "EnergyShopItem" ("id" integer PRIMARY KEY, "itemName" varchar, "description" varchar, "spriteName" varchar, "price" integer, "androidIdentifier" varchar, "appleIdentifier" varchar, "energyGain" float, "fullEnergyBoostNumRounds" integer, "injuryProtectionNumRounds" integer, "immediateUse" integer);
-INSERT INTO "EnergyShopItem" (id,itemName,description,spriteName,price,androidIdentifier,appleIdentifier,energyGain,fullEnergyBoostNumRounds,injuryProtectionNumRounds,immediateUse) VALUES
-(1,'Energy Drink','Gives the team 10% energy.','energy_drink',2000,'','',10.0,0,0,0),
-(2,'Sports Massage','Gives the team 25% energy.','massage',4500,'','',25.0,0,0,0),
-(3,'Ice Bath','Full energy for 2 rounds.','ice_bath',9000,'','',100.0,2,0,1),
-(4,'Physio Pack','No injuries for 3 rounds.','physio',7000,'','',0.0,0,3,1),
-(5,'Energy Crate','Full energy for 5 rounds.','energy_crate',0,'energy_crate','com.sportsgame.energycrate',100.0,5,0,1);
+CREATE TABLE "EnergyShopItem" ("id" integer PRIMARY KEY, "itemName" varchar, "description" varchar, "spriteName" varchar, "price" integer, "androidIdentifier" varchar, "appleIdentifier" varchar, "energyGain" float, "fullEnergyBoostNumRounds" integer, "injuryProtectionNumRounds" integer);
+INSERT INTO "EnergyShopItem" (id,itemName,description,spriteName,price,androidIdentifier,appleIdentifier,energyGain,fullEnergyBoostNumRounds,injuryProtectionNumRounds) VALUES
+(1,'Energy Drink','Gives the team 10% energy.','energy_drink',2000,'','',10.0,0,0),
+(2,'Sports Massage','Gives the team 25% energy.','massage',4500,'','',25.0,0,0),
+(3,'Ice Bath','Full energy for 2 rounds.','ice_bath',9000,'','',100.0,2,0),
+(4,'Physio Pack','No injuries for 3 rounds.','physio',7000,'','',0.0,0,3),
+(5,'Energy Crate','Full energy for 5 rounds.','energy_crate',0,'energy_crate','com.sportsgame.energycrate',100.0,5,0);
 CREATE TABLE "CoachShopItem" ("id" integer PRIMARY KEY, "itemName" varchar, "description" varchar, "spriteName" varchar, "price" integer, "androidIdentifier" varchar, "appleIdentifier" varchar, "coachType" integer, "coachLevel" integer, "bonus" integer, "gamesHired" integer);
 INSERT INTO "CoachShopItem" (id,itemName,description,spriteName,price,androidIdentifier,appleIdentifier,coachType,coachLevel,bonus,gamesHired) VALUES
 (1,'Attacking coach','Improves shooting and passing.','coach_off',10000,'','',0,0,5,10),

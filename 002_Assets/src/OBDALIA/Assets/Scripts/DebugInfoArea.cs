@@ -5,8 +5,6 @@ public static class DebugInfoArea
 {
 	private static Ball.EShotForce s_shotForceLevel = Ball.EShotForce.None;
 
-	public static Ball.EShotForce ShotForceLevel { get { return s_shotForceLevel; } }
-
 	public static void SetShotForceLevel(Ball.EShotForce shotForceLevel)
 	{
 		s_shotForceLevel = shotForceLevel;

@@ -6,7 +6,6 @@ public class EnergyShopItem : RealShopItem
     public float energyGain { get; set; }
     public int fullEnergyBoostNumRounds { get; set; }
     public int injuryProtectionNumRounds { get; set; }
-    public bool immediateUse { get; set; }
 
     /// <summary>
     /// Gives the team the item's energy.

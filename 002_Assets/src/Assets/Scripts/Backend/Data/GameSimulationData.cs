@@ -7,8 +7,4 @@ public class GameSimulationData
 {
     [PrimaryKey]
     public int id { get; set; }
-    public int baseRollValue { get; set; }
-    public int goalChanceMin { get; set; }
-    public int goalChanceMax { get; set; }
-    public float homeAdvantage { get; set; }
 }

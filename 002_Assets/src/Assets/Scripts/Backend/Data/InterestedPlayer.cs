@@ -8,5 +8,4 @@ public class InterestedPlayer
     [PrimaryKey]
     public int playerId { get; set; }
     public int teamId { get; set; }
-    public int expiresRound { get; set; }
 }
