@@ -85,7 +85,8 @@ namespace Host
             Application.dataPath = FindDataPath();
             Application.persistentDataPath = persistentDataPath ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SportsGame2015");
             Directory.CreateDirectory(Application.persistentDataPath);
-            Engine.RegisterScene(Scenes.MenuSceneName, SceneBuilders.BuildMenus);
+            // The menu scene trains behind its menus: the tutorial's pitch (CareerMenu closes the tutorial).
+            Engine.RegisterScene(Scenes.MenuSceneName, delegate { SceneBuilders.BuildMenus(); SceneBuilders.BuildTutorial(); });
             Engine.RegisterScene(Scenes.GameSceneName, SceneBuilders.BuildGame);
             RegisterTutorialScene();
             Engine.LoadScene(Scenes.MenuSceneName);

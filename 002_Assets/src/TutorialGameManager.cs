@@ -380,6 +380,9 @@ public class TutorialGameManager : MonoBehaviour
 		}
 
 		HideAllInstructions();
+
+		// The training is over: the career's teams take the pitch's players, no collisions are checked.
+		CollisionChecker.Release();
 	}
 	#endregion
 }

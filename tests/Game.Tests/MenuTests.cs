@@ -25,6 +25,37 @@ namespace Game.Tests
             target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
         }
 
+        // A screen as its scene holds it: each widget field left unset gets a child object with that widget, wired
+        // the same way to the given depth; widget arrays and lists get one; other screens are not its widgets.
+        private static T Wire<T>(T widget, int depth = 4) where T : Component
+        {
+            foreach (FieldInfo field in widget.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                Type type = field.FieldType;
+                Type item = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : type;
+                System.Collections.IList items = type != item ? (System.Collections.IList)field.GetValue(widget) : null;
+                if (!field.IsPublic && !field.IsDefined(typeof(SerializeField)) || depth < 0 || (type == item ? field.GetValue(widget) != null : items != null && items.Count > 0)
+                    || item != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(item) || item.IsAbstract || typeof(Menu).IsAssignableFrom(item)))
+                {
+                    continue;
+                }
+                GameObject child = new GameObject(field.Name);
+                child.transform.parent = widget.transform;
+                object value = item == typeof(GameObject) ? child : item == typeof(Transform) ? child.transform : (object)Wire(child.AddComponent(item), depth - 1);
+                if (type == item)
+                {
+                    field.SetValue(widget, value);
+                }
+                else
+                {
+                    items = type.IsArray ? Array.CreateInstance(item, 1) : (System.Collections.IList)Activator.CreateInstance(type);
+                    if (type.IsArray) items[0] = value; else items.Add(value);
+                    field.SetValue(widget, items);
+                }
+            }
+            return widget;
+        }
+
         // The menu scene as Host builds it: camera, databases, services, MenuHandler.
         private static void BootMenus()
         {
@@ -72,10 +103,94 @@ namespace Game.Tests
             Assert.Equal("Team 0", TestGame.Field<TeamData>(menu, "m_opponentTeam").name);
             Assert.Equal("P", menu.m_selectTeamButtons[1].m_playerOrCPULabel.text);
 
-            // Next: the TeamManager gets the two teams, the player's first.
+            // Next: the TeamManager gets the two teams, the player's first; the formation screen's play starts the match.
+            GameObject root = new GameObject("FormationMenu");
+            root.SetActive(false);
+            FormationMenu formation = Wire(Add<FormationMenu>(root, "FormationMenu"));
+            formation.m_playButton.AddComponent<UIButtonScaleOnClick>();
+            Add<UISprite>(formation.m_playButton, "Sprite");
+            Add<UILabel>(formation.m_playButton, "Label");
+            MenuHandler.Instance.m_formationMenu = formation;
+            root.SetActive(true);
             menu.SendMessage("GotoNextMenu");
             Assert.Equal(2, TeamManager.Instance.m_team1.Info.id);
             Assert.Equal(1, TeamManager.Instance.m_team2.Info.id);
+            Assert.True(Engine.RunUntil(() => MenuHandler.Instance.CurrentMenu == formation && !MenuHandler.Instance.IsChangingMenu, 120));
+            Assert.True(Engine.RunUntil(() => TestGame.Field<bool>(formation, "m_okToPlay"), 120));
+            formation.SendMessage("GotoGame");
+            Assert.True(Engine.RunUntil(() => GameManager.HasInstance, 600));
+            Assert.Equal(Scenes.GameSceneName, Engine.LoadedSceneName);
+            Assert.Equal(10, TeamManager.Instance.PlayerControlledTeam.FieldPlayers.Count);   // and the keeper
+            Assert.NotNull(TeamManager.Instance.PlayerControlledTeam.GoalKeeper);
+        }
+
+        // A new career and the career screens as the menu scene holds them, the hub and the squad handed to the MenuHandler;
+        // the hub shown.
+        private static CareerMenu BuildCareerMenus(out CareerFormationMenu squad)
+        {
+            Host.Program.StartNewCareer("MyTeam");
+            GameObject root = new GameObject("CareerMenus");
+            root.SetActive(false);
+            GameObject prefabs = new GameObject("Prefabs");   // inactive: templates out of play
+            prefabs.SetActive(false);
+            CareerMenu hub = Wire(Add<CareerMenu>(root, "CareerMenu"));
+            hub.m_managerButton.gameObject.AddComponent<BoxCollider>();
+            hub.m_shopButton.gameObject.AddComponent<BoxCollider>();
+            hub.m_nextButton.gameObject.AddComponent<UISprite>();
+            hub.m_standingsTable.m_tableRowObject = Wire(Add<UICompetitionTableRowLeague>(prefabs, "StandingsRow")).gameObject;
+            hub.m_fixturesTable.m_tableRowObject = Wire(Add<UILeagueFixturesTableEntry>(prefabs, "FixturesRow")).gameObject;
+            hub.m_incidentPrefab = Wire(Add<UIIncidentPopup>(prefabs, "IncidentPopup")).gameObject;
+            UIWeeklyStandings standings = Wire(Add<UIWeeklyStandings>(prefabs, "WeeklyStandings"));
+            standings.m_incidentsPopup = hub.m_incidentPrefab;
+            hub.m_newsPrefab = standings.gameObject;
+            squad = Wire(Add<CareerFormationMenu>(root, "CareerFormationMenu"));
+            MenuHandler.Instance.m_careerMenu = hub;
+            MenuHandler.Instance.m_careerFormationMenu = squad;
+            root.SetActive(true);
+
+            Engine.RunUntil(() => MenuHandler.Instance.CurrentMenu != null && !MenuHandler.Instance.IsChangingMenu, 120);
+            MenuHandler.Instance.GotoCareerMenu();
+            Engine.RunUntil(() => MenuHandler.Instance.CurrentMenu == hub && !MenuHandler.Instance.IsChangingMenu, 120);
+            return hub;
+        }
+
+        [Fact]
+        public void CareerHubsNextShowsTheQueuedIncidentsThenTheSquadAndAfterTheMatchEveryResultOfTheRound()
+        {
+            BootMenus();
+            CareerFormationMenu squad;
+            CareerMenu hub = BuildCareerMenus(out squad);
+
+            // The hub closes the training running behind the menus.
+            Assert.Same(hub, MenuHandler.Instance.CurrentMenu);
+            Assert.False(TutorialGameManager.Instance.SequenceOverseer.IsRunningAnySequence);
+
+            // Next: the round's news first, answered one by one; then the squad.
+            hub.SendMessage("OnNextClick");
+            Assert.True(UIIncidentPopup.IsShowing);
+            UIIncidentPopup popup = UnityEngine.Object.FindObjectOfType<UIIncidentPopup>();
+            while (UIIncidentPopup.IsShowing)
+            {
+                (popup.m_okButton.activeSelf ? popup.m_okButton : popup.m_yesButton).SendMessage("OnClick");
+                Engine.Step();
+            }
+            Assert.False(CareerManager.HasIncidentQueued);
+            Engine.RunUntil(() => !MenuHandler.Instance.IsChangingMenu, 120);
+            Assert.Same(hub, MenuHandler.Instance.CurrentMenu);
+            hub.SendMessage("OnNextClick");
+            Assert.True(Engine.RunUntil(() => MenuHandler.Instance.CurrentMenu == squad && !MenuHandler.Instance.IsChangingMenu, 120));
+
+            // The match played, back at the hub: the week's standings, a row for every match of the round.
+            List<Incident> raised = new List<Incident>();
+            Host.Program.PlayRound(raised);
+            MenuHandler.Instance.GotoCareerMenu(true);
+            Assert.True(Engine.RunUntil(() => UIWeeklyStandings.IsShowing, 120));
+            Engine.Step();
+            UIWeeklyStandings shown = UnityEngine.Object.FindObjectOfType<UIWeeklyStandings>();
+            List<UIStandingResultRow> rows = TestGame.Field<List<UIStandingResultRow>>(shown, "m_standingRows");
+            List<MatchUp> played = CareerManager.GetLastPlayedRound().MatchUps.FindAll(m => m.homeTeamId != 0 && m.awayTeamId != 0);
+            Assert.Equal(played.Count, rows.Count);
+            Assert.Equal(played.ConvertAll(m => m.homeTeamScore + "-" + m.awayTeamScore), rows.ConvertAll(r => r.m_scoreLabel.text));
         }
 
         [Fact]
@@ -139,22 +254,62 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SquadScreenRefusesToSwapABannedPlayer()
+        public void SquadScreenPlacesTheFormationSavesASwapRefusesABannedPlayerAndAutoSortsTheAvailableBest()
         {
             BootMenus();
-            GameObject go = new GameObject("CareerFormationMenu");
-            go.SetActive(false);
-            CareerFormationMenu menu = go.AddComponent<CareerFormationMenu>();
-            PlayerData banned = new PlayerData { id = 1, firstName = "A", lastName = "Banned" };
-            PlayerData fit = new PlayerData { id = 2, firstName = "B", lastName = "Fit" };
-            banned.DynamicInfo.CurrentPosition = EFormationPosition.CB;
-            fit.DynamicInfo.CurrentPosition = EFormationPosition.SUB;
-            banned.DynamicInfo.ReceivedCard(FoulCheck.ECardType.RedCard);
+            CareerFormationMenu squad;
+            CareerMenu hub = BuildCareerMenus(out squad);
+            hub.SendMessage("OnSquadClick");
+            Assert.True(Engine.RunUntil(() => MenuHandler.Instance.CurrentMenu == squad && !MenuHandler.Instance.IsChangingMenu, 120));
+            FullTeamData team = TeamManager.Instance.PlayerControlledTeam.Info;
+            Func<List<PlayerData>> starters = () => team.Players.FindAll(p => p.DynamicInfo.PitchIndex != EPitchIndex.Benched);
+            Action<PlayerData> click = player => TestGame.Field<List<UIFormationRow>>(squad, "m_playerRows").Find(r => r.PlayerInfo == player).SendMessage("OnClick");
 
-            MethodInfo swap = typeof(CareerFormationMenu).GetMethod("SwapPlayers", BindingFlags.Instance | BindingFlags.NonPublic);
-            Assert.False((bool)swap.Invoke(menu, new object[] { fit, banned }));
-            Assert.Equal(EFormationPosition.CB, banned.DynamicInfo.CurrentPosition);
-            Assert.Equal(EFormationPosition.SUB, fit.DynamicInfo.CurrentPosition);
+            // Another formation: the eleven take its positions.
+            FormationSelection.EventOnFormationTypeSelected(EFormationType.T433);
+            FormationDataHandler shape = TeamManager.Instance.FormationMappings.CreateHandler(EFormationType.T433);
+            List<EFormationPosition> positions = new List<EFormationPosition>();
+            for (int i = 0; i < 11; i++)
+            {
+                EFormationPosition position;
+                Assert.True(shape.FindBestPosition(i, out position));
+                positions.Add(position);
+            }
+            List<EFormationPosition> placed = starters().ConvertAll(p => p.DynamicInfo.CurrentPosition);
+            positions.Sort();
+            placed.Sort();
+            Assert.Equal(positions, placed);
+
+            // A starter, the swap button, a substitute: they change places and the line-up is saved.
+            PlayerData starter = starters().Find(p => p.DynamicInfo.CurrentPosition != EFormationPosition.GK);
+            List<PlayerData> subs = team.Players.FindAll(p => p.DynamicInfo.PitchIndex == EPitchIndex.Benched);
+            EPitchIndex slot = starter.DynamicInfo.PitchIndex;
+            EFormationPosition role = starter.DynamicInfo.CurrentPosition;
+            click(starter);
+            squad.m_uiSwapButton.gameObject.SendMessage("OnClick");
+            click(subs[0]);
+            Assert.Equal(role, subs[0].DynamicInfo.CurrentPosition);
+            Assert.Equal(EPitchIndex.Benched, starter.DynamicInfo.PitchIndex);
+            TeamFormationData.ClearCache();
+            Assert.Equal(slot, TeamFormationData.Load(team.id, EFormationType.T433).GetPitchIndices()[subs[0].id]);
+
+            // A banned substitute can't come in.
+            subs[1].DynamicInfo.ReceivedCard(FoulCheck.ECardType.RedCard);
+            click(subs[0]);
+            squad.m_uiSwapButton.gameObject.SendMessage("OnClick");
+            click(subs[1]);
+            Assert.Equal(role, subs[0].DynamicInfo.CurrentPosition);
+            Assert.Equal(EPitchIndex.Benched, subs[1].DynamicInfo.PitchIndex);
+
+            // Auto: an injured starter makes way; the eleven are all available, the keeper's place a keeper's.
+            PlayerData injured = starters().Find(p => p.DynamicInfo.CurrentPosition != EFormationPosition.GK);
+            injured.DynamicInfo.SetInjured(2, false);
+            Assert.True(Engine.RunUntil(() => squad.m_playerRowPanel.alpha >= 1f, 120));
+            squad.OnAutoClicked();
+            Assert.Equal(EPitchIndex.Benched, injured.DynamicInfo.PitchIndex);
+            Assert.Equal(11, starters().Count);
+            Assert.All(starters(), p => Assert.False(p.DynamicInfo.IsInjured || p.DynamicInfo.IsBanned));
+            Assert.Equal(EFormationPosition.GK, starters().Find(p => p.DynamicInfo.CurrentPosition == EFormationPosition.GK).StartPosition);
         }
 
         [Fact]

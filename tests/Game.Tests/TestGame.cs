@@ -35,6 +35,27 @@ namespace Game.Tests
             Directory.CreateDirectory(Application.persistentDataPath);
             Application.dataPath = Host.Program.FindDataPath();
             Engine.Reset();
+            DropHandlersOfDestroyedObjects();
+        }
+
+        // The game's static events keep the handlers of objects destroyed mid-sequence (IntroSequence's tap, say);
+        // a new process starts without them.
+        private static void DropHandlersOfDestroyedObjects()
+        {
+            foreach (Type type in typeof(CareerManager).Assembly.GetTypes())
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    Delegate handlers = typeof(Delegate).IsAssignableFrom(field.FieldType) && !type.ContainsGenericParameters ? (Delegate)field.GetValue(null) : null;
+                    foreach (Delegate handler in handlers != null ? handlers.GetInvocationList() : new Delegate[0])
+                    {
+                        if (handler.Target is UnityEngine.Object && (UnityEngine.Object)handler.Target == null)
+                        {
+                            field.SetValue(null, Delegate.Remove((Delegate)field.GetValue(null), handler));
+                        }
+                    }
+                }
+            }
         }
 
         public static T Field<T>(object target, string name)

@@ -2,6 +2,7 @@
 // it within the clip region; no touches drag it and no scroll bars are drawn.
 using UnityEngine;
 
+[RequireComponent(typeof(UIPanel))]
 public class UIScrollView : MonoBehaviour
 {
     public enum Movement

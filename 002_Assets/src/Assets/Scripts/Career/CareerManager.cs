@@ -127,6 +127,7 @@ public static class CareerManager
 
         PrepareCaches();
         LoadDynamicInfo(team.Players);
+        team.SaveFormationSetup(team.defaultFormation);   // no one placed yet: the squad lines up by default
         SetupSeason(true);
         s_playerData.Save();
 
@@ -204,6 +205,7 @@ public static class CareerManager
             s_teamDataManager.FreeMemory();
         s_careerDataManager = null;
         s_teamDataManager = null;
+        TeamFormationData.ClearCache();   // the line-ups of this save's database
 
         s_playerData = null;
         s_competitions.Clear();
@@ -218,13 +220,15 @@ public static class CareerManager
     }
 
     /// <summary>
-    /// The player's match team gets its players' saved state (energy, injuries, cards).
+    /// The player's match team gets its players' saved state (energy, injuries, cards) and its saved line-up, an
+    /// injured or banned starter replaced.
     /// </summary>
     public static void InitializePlayerTeam(Team team)
     {
         if (team == null || team.Info == null || team.Info.id != PlayerTeamId)
             return;
         LoadDynamicInfo(team.Info.Players);
+        FormationDataHandler.UpdateTeamPlayers(team, team.Info.defaultFormation);
     }
     #endregion
 

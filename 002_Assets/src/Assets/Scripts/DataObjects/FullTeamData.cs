@@ -97,28 +97,33 @@ public class FullTeamData : TeamData
     }
 
     /// <summary>
-    /// Fills the formation's slots (those the starters hold now): with the best fit and fittest players when
-    /// bestSetup, else as the squad lines up by default (start positions). onlyReplaceUnavailable keeps the
-    /// line-up and only swaps injured or banned starters for substitutes.
+    /// Fills the eleven slots of the team's formation: with the best fit and fittest players when bestSetup, else
+    /// as the squad lines up by default (start positions). onlyReplaceUnavailable keeps the line-up and only fills
+    /// the slots of injured or banned starters (or empty ones) with substitutes.
     /// </summary>
     public void DoAutoBestSetup(bool bestSetup, bool onlyReplaceUnavailable)
     {
-        List<PlayerData> starters = GetStarters();
-        starters.Sort((a, b) => a.DynamicInfo.PitchIndex.CompareTo(b.DynamicInfo.PitchIndex));
-        List<PlayerData> free = m_players.FindAll(p => IsAvailable(p) && (!onlyReplaceUnavailable || p.DynamicInfo.PitchIndex == EPitchIndex.Benched));
-
-        foreach (PlayerData starter in starters)
+        FormationDataHandler formation = TeamManager.Instance.FormationMappings.CreateHandler(defaultFormation);
+        List<EPitchIndex> slots = new List<EPitchIndex>();
+        EFormationPosition position;
+        for (int i = 0; formation.FindBestPosition(i, out position); i++)
         {
-            if (onlyReplaceUnavailable && IsAvailable(starter))
+            PlayerData holder = m_players.Find(p => p.DynamicInfo.PitchIndex == (EPitchIndex)i);
+            if (holder == null || !onlyReplaceUnavailable || !IsAvailable(holder))
             {
-                continue;
+                slots.Add((EPitchIndex)i);
             }
+        }
+        foreach (PlayerData player in m_players.FindAll(p => slots.Contains(p.DynamicInfo.PitchIndex)))
+        {
+            player.DynamicInfo.PitchIndex = EPitchIndex.Benched;
+            player.DynamicInfo.CurrentPosition = EFormationPosition.Benched;
+        }
+        List<PlayerData> free = m_players.FindAll(p => IsAvailable(p) && p.DynamicInfo.PitchIndex == EPitchIndex.Benched);
 
-            EPitchIndex slot = starter.DynamicInfo.PitchIndex;
-            EFormationPosition position = starter.DynamicInfo.CurrentPosition;
-            starter.DynamicInfo.PitchIndex = EPitchIndex.Benched;
-            starter.DynamicInfo.CurrentPosition = EFormationPosition.Benched;
-
+        foreach (EPitchIndex slot in slots)
+        {
+            formation.FindBestPosition((int)slot, out position);
             PlayerData chosen = null;
             foreach (PlayerData candidate in free)
             {

@@ -83,7 +83,7 @@ public class UIFormationRow : MonoBehaviour
         {
             m_energyWidth = m_energySprite.width;
         }
-        m_energySprite.SetDimensions(Mathf.RoundToInt(m_energyWidth * Mathf.Clamp01(percentage / 100f)), m_energySprite.height);
+        m_energySprite.SetDimensions(Mathf.RoundToInt(m_energyWidth * Mathf.Clamp01(percentage)), m_energySprite.height);
     }
 
     private System.Collections.IEnumerator GrowRoutine(int from, int to, float duration)

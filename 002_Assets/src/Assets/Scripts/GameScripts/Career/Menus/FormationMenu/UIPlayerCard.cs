@@ -41,7 +41,7 @@ public class UIPlayerCard : MonoBehaviour
         {
             m_energyWidth = m_energySprite.width;
         }
-        int width = Mathf.RoundToInt(m_energyWidth * Mathf.Clamp01(PlayerData.DynamicInfo.GetEnergyPercentage() / 100f));
+        int width = Mathf.RoundToInt(m_energyWidth * Mathf.Clamp01(PlayerData.DynamicInfo.GetEnergyPercentage()));
         if (animate)
         {
             StopAllCoroutines();

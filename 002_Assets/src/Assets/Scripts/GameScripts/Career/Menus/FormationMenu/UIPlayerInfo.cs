@@ -25,7 +25,7 @@ public class UIPlayerInfo : MenuComponent
         m_ageLabel.text = player.age.ToString();
         m_positionLabel.text = player.BestPosition.ToString();
         m_skillsLabel.text = string.Format("SPD {0}\nSTR {1}\nTAC {2}\nTEC {3}\nPAS {4}\nSHO {5}\nHEA {6}", player.speed, player.strength, player.tackling, player.technique, player.passing, player.shooting, player.heading);
-        m_energyLabel.text = Mathf.RoundToInt(info.GetEnergyPercentage()) + "%";
+        m_energyLabel.text = Mathf.RoundToInt(info.GetEnergyPercentage() * 100f) + "%";
         m_statusLabel.text = info.IsInjured ? "Injured: " + info.InjuryRounds : (info.IsBanned ? "Banned: " + info.CardRounds : string.Empty);
 
         gameObject.SetActive(true);
