@@ -48,6 +48,8 @@ namespace Game.Tests
             Engine.RunUntil(() => MenuHandler.Instance.CurrentMenu != null && !MenuHandler.Instance.IsChangingMenu, 60);
             Assert.IsType<MainMenu>(MenuHandler.Instance.CurrentMenu);
             Assert.Contains("Menu shown: MainMenu", logs);
+            // First play: the tutorial's first step runs behind the main menu.
+            Assert.True(Engine.RunUntil(() => TutorialGameManager.Instance.SequenceOverseer.ActiveSequence is LearnTakeControl, 600));
             MenuHandler.Instance.GotoPreviousMenu();
             Assert.True(Engine.RunUntil(() => !MenuHandler.Instance.IsChangingMenu, 60));
             Assert.IsType<MainMenu>(MenuHandler.Instance.CurrentMenu);
