@@ -1,9 +1,7 @@
 // Game_XPlatform, the match scene: the pitch, the ball and the rules, the camera, the HUD and the GameManager with
 // its sequences. The teams come from the persistent TeamManager (GameManager.Start hands them the team parent).
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 namespace Host
@@ -19,9 +17,6 @@ namespace Host
             typeof(FreeKickSequence), typeof(OffsideSequence), typeof(CardSequence), typeof(PenaltyShotSequence),
             typeof(PenaltyShootoutSequence), typeof(GKPossessionSequence), typeof(SubstitutionSequence), typeof(OutroSequence),
         };
-
-        // Labels a HUD list holds (players and bench of a team).
-        private const int ListLabels = 18;
 
         static partial void BuildMatch()
         {
@@ -135,59 +130,6 @@ namespace Host
                 label.gameObject.AddComponent<LabelMatchSize>();
             }
             root.SetActive(true);
-        }
-
-        // Gives a HUD behaviour the widgets its scene object holds: each unset object, component or list field gets
-        // a child of its own (lists of labels get ListLabels of them), so the code finds what it draws into.
-        private static void Wire(MonoBehaviour behaviour, int depth)
-        {
-            for (Type type = behaviour.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
-            {
-                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
-                {
-                    if (field.GetValue(behaviour) != null || field.IsDefined(typeof(NonSerializedAttribute), false))
-                    {
-                        continue;
-                    }
-                    Type fieldType = field.FieldType;
-                    GameObject child;
-                    if (fieldType == typeof(GameObject))
-                    {
-                        field.SetValue(behaviour, AddChild(behaviour.gameObject, field.Name));
-                    }
-                    else if (fieldType == typeof(Transform))
-                    {
-                        field.SetValue(behaviour, AddChild(behaviour.gameObject, field.Name).transform);
-                    }
-                    else if (typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && depth > 0)
-                    {
-                        child = AddChild(behaviour.gameObject, field.Name);
-                        Component component = child.AddComponent(fieldType);
-                        field.SetValue(behaviour, component);
-                        if (component is MonoBehaviour)
-                        {
-                            Wire((MonoBehaviour)component, depth - 1);
-                        }
-                    }
-                    else if (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>))
-                    {
-                        IList list = (IList)Activator.CreateInstance(fieldType);
-                        Type item = fieldType.GetGenericArguments()[0];
-                        if (item == typeof(UILabel))
-                        {
-                            for (int i = 0; i < ListLabels; i++)
-                            {
-                                list.Add(AddChild(behaviour.gameObject, field.Name + i).AddComponent<UILabel>());
-                            }
-                        }
-                        field.SetValue(behaviour, list);
-                    }
-                    else if (fieldType.IsArray)
-                    {
-                        field.SetValue(behaviour, Array.CreateInstance(fieldType.GetElementType(), 0));
-                    }
-                }
-            }
         }
     }
 }
