@@ -89,6 +89,16 @@ public class TutorialGameManager : MonoBehaviour
 			GameGlobals.BallOut.EventBallOut -= OnBallOut;
 			GameGlobals.BallOut.EventGoalMade -= OnGoalMade;
 		}
+
+		// The training's players go with it (a match's teams bring their own; the career's took them already).
+		if (TeamManager.HasInstance && PlayerTeam.AllFieldPlayers != null)
+		{
+			foreach (Team team in new Team[] { PlayerTeam, TeamManager.Instance.OpponentControlledTeam })
+			{
+				team.AllFieldPlayers.ForEach(player => Destroy(player.gameObject));
+				team.BenchedPlayers.ForEach(player => Destroy(player.gameObject));
+			}
+		}
 	}
 
 	void Start ()
@@ -168,14 +178,16 @@ public class TutorialGameManager : MonoBehaviour
 	{
 		Team team = playerTeam ? PlayerTeam : TeamManager.Instance.OpponentControlledTeam;
 
-		if (team.BenchedPlayers.Count == 0)
+		// Not the keeper (first on the bench by his shirt number): the formations give his pitch index no cells.
+		Player player = team.BenchedPlayers.Find(benched => !benched.IsGoalKeeper);
+
+		if (player == null)
 		{
 			Debug.LogError("TutorialGameManager: No more benched players!");
 			return null;
 		}
 
-		Player player = team.BenchedPlayers[0];
-		team.BenchedPlayers.RemoveAt(0);
+		team.BenchedPlayers.Remove(player);
 		team.FieldPlayers.Add(player);
 		team.AllFieldPlayers.Add(player);
 

@@ -58,6 +58,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AQuickMatchFromTheMenusHoldsOnlyItsTwoTeamsPlayers()
+        {
+            TestGame.Reset();
+            List<string> logs = new List<string>();
+            Application.logMessageReceived += (message, stack, type) => logs.Add(message);
+            Host.Program.Start(Application.persistentDataPath);
+            Assert.True(Engine.RunUntil(() => TutorialGameManager.Instance.SequenceOverseer.IsRunningAnySequence, 600));
+            List<TeamData> teams = TeamManager.Instance.TeamInfos;
+
+            GameManager game = Host.Program.StartMatch(teams[2], teams[3]);
+            Assert.True(Engine.RunUntil(() => game.GameTimeMinutes >= 1, 3600));
+            Team home = TeamManager.Instance.HomeTeam;
+            Team away = TeamManager.Instance.AwayTeam;
+            Assert.All(UnityEngine.Object.FindObjectsOfType<Player>(), p => Assert.True(home.IsMemberOfTeam(p) || away.IsMemberOfTeam(p), p.name));
+            Assert.DoesNotContain(logs, m => m.StartsWith("Failed to find pitch index"));
+        }
+
+        [Fact]
         public void TapPassesSwipeShootsHoldDribblesTapOnTheBallCarrierTacklesAndATapBeforeTheBallArrivesPassesFirstTime()
         {
             TutorialGameManager tutorial = BootTutorial(true);
