@@ -1,6 +1,6 @@
 // The start of the program: plays the engine's part. It sets Application's paths, registers a builder for each
 // scene, loads the first scene (Scenes.MenuSceneName) and runs the frame loop until Application.Quit or the
-// end of --seconds N of game time.
+// end of --seconds N of game time, then quits as the application does.
 using System;
 using System.Globalization;
 using System.IO;
@@ -67,6 +67,10 @@ namespace Host
                 Engine.RunSeconds(seconds);
             }
             Console.WriteLine("Ran " + Time.frameCount + " frames, " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s of game time" + (Engine.QuitRequested ? ", quit by the game." : "."));
+            if (!Engine.QuitRequested)
+            {
+                Application.Quit();   // the run ends as the application does: PlayerPrefs are written
+            }
             return 0;
         }
 

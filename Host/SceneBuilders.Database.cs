@@ -8,6 +8,11 @@ namespace Host
     {
         static partial void CreateDatabaseManager()
         {
+            // Kept across scenes: built by the first scene that holds it.
+            if (DatabaseManager.HasInstance)
+            {
+                return;
+            }
             GameObject go = new GameObject("DatabaseManager");
             DatabaseManager manager = go.AddComponent<DatabaseManager>();
             manager.m_staticDatabase = CreateDatabase(go, "StaticDatabase", true);

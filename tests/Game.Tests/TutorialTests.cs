@@ -118,7 +118,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EachStepWaitsForItsGestureAWrongOneDoesNotCompleteItAndTheTutorialEndsCompleted()
+        public void EachStepWaitsForItsGestureAWrongOneDoesNotCompleteItTheTutorialEndsCompletedAndTheNextRunPlaysFree()
         {
             TutorialGameManager tutorial = BootTutorial(false);
             SequenceOverseer overseer = tutorial.SequenceOverseer;
@@ -163,6 +163,20 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => overseer.LastDeactivatedSequence is TutorialCompleted, 3600));
             Assert.Equal(1, PlayerPrefs.GetInt(TutorialCompleted.TutorialCompleteKey));
             Assert.IsType<FreePlay>(overseer.ActiveSequence);
+
+            // The run ends as Host's does; the next start, and the tutorial's scene loaded after it, go straight to free play.
+            string data = Application.persistentDataPath;
+            Host.Program.Main(new[] { "--seconds", "0", "--data", data });
+            TestGame.Reset();
+            List<LogType> logs = new List<LogType>();
+            Application.logMessageReceived += (message, stack, type) => logs.Add(type);
+            Func<bool> playsFree = () => Engine.RunUntil(() => TutorialGameManager.Instance.SequenceOverseer.IsRunningAnySequence, 600)
+                && TutorialGameManager.Instance.SequenceOverseer.ActiveSequence is FreePlay;
+            Host.Program.Start(data);
+            Assert.True(playsFree());
+            Engine.LoadScene(Host.SceneBuilders.TutorialSceneName);
+            Assert.True(playsFree());
+            Assert.DoesNotContain(LogType.Exception, logs);
         }
     }
 }
