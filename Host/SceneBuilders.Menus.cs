@@ -15,6 +15,9 @@ namespace Host
             mainMenu.m_extraHideComponents = new MenuComponent[0];
             handler.m_mainMenu = mainMenu;
             handler.m_startAtMenu = mainMenu;
+            handler.m_careerShopMenu = CreateCareerShopMenu(go);
+            handler.m_careerManagerMenu = CreateCareerManagerMenu(go);
+            handler.m_careerSquadMenu = CreateCareerSquadMenu(go);
             MenuHandler.OnMenuChange -= LogMenuShown;
             MenuHandler.OnMenuChange += LogMenuShown;
         }

@@ -1,3 +1,4 @@
+using Core.Career;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -7,63 +8,35 @@ namespace Game.Tests
 {
     public class ShopTests
     {
-        // The menu scene with its databases and a new career whose manager holds the given money.
+        // The menu scene as Program.Start builds it and a new career whose manager holds the given money.
         private static void Boot(int money)
         {
             TestGame.Reset();
-            Host.SceneBuilders.BuildMenus();
-            Engine.Step();
-            new GameObject("Settings").AddComponent<GameSettings>();
+            Host.Program.Start(Application.persistentDataPath);
+            Engine.RunUntil(() => MenuHandler.Instance.CurrentMenu != null && !MenuHandler.Instance.IsChangingMenu, 120);
             DatabaseManager db = DatabaseManager.Instance;
             CountryData country = db.GetAllCountries()[0];
             CareerManager.NewCareer("Mr. Pixel", "Test FC", "", false, country, default, db.GetLowestCompetition(country.id).id);
             CareerManager.PlayerData.ManagerData.money = money;
         }
 
-        private static GameObject Child(GameObject parent, string name)
+        private static void Shown(Menu menu)
         {
-            GameObject go = new GameObject(name);
-            go.transform.parent = parent.transform;
-            return go;
+            Engine.RunUntil(() => MenuHandler.Instance.CurrentMenu == menu && !MenuHandler.Instance.IsChangingMenu, 120);
         }
 
-        // A shop page as the career shop menu holds it: the Shop, the popup, the buy button and a row to copy.
-        private static T BuildPage<T, TRow>() where T : MenuComponent where TRow : Component
+        // The shop shown at the page of the given index, as the hub's shop button and the incidents open it.
+        private static T OpenShop<T>(int index) where T : MenuComponent
         {
-            GameObject menu = new GameObject("CareerShopMenu");
-            Shop shop = Child(menu, "Shop").AddComponent<Shop>();
-
-            GameObject popupObject = Child(menu, "Popup");
-            popupObject.SetActive(false);
-            UIShopLoadingPopup popup = popupObject.AddComponent<UIShopLoadingPopup>();
-            popup.m_titleLabel = Child(popupObject, "Title").AddComponent<UILabel>();
-            popup.m_messageLabel = Child(popupObject, "Message").AddComponent<UILabel>();
-            popup.m_okButton = Child(popupObject, "Ok");
-            popup.m_cancelButton = Child(popupObject, "Cancel");
-            popup.m_backArrowButton = Child(popupObject, "Back");
-            popup.m_largeMiddleShopLink = Child(popupObject, "ShopLink");
-
-            GameObject pageObject = Child(menu, typeof(T).Name);
-            pageObject.SetActive(false);
-            T page = pageObject.AddComponent<T>();
-            dynamic table = page;
-            table.m_shop = shop;
-            table.m_shopPopup = popup;
-            table.m_buyButton = Child(pageObject, "Buy");
-            table.m_loadingLabel = Child(pageObject, "Loading").AddComponent<UILabel>();
-            table.m_descriptionLabel = Child(pageObject, "Description").AddComponent<UILabel>();
-            table.m_uiGrid = Child(pageObject, "Grid").AddComponent<UIGrid>();
-            table.m_scrollUpArrow = Child(pageObject, "Up");
-            table.m_scrollDownArrow = Child(pageObject, "Down");
-            GameObject row = Child(pageObject, "Row");
-            row.AddComponent<TRow>();
-            table.m_tableRowObject = row;
-            return page;
+            MenuHandler.Instance.GotoCareerShopMenu(index);
+            Shown(MenuHandler.Instance.m_careerShopMenu);
+            return MenuHandler.Instance.m_careerShopMenu.GetComponentInChildren<T>();
         }
 
+        // The rows shown (the template is hidden).
         private static List<TRow> Rows<TRow>(MenuComponent page) where TRow : Component
         {
-            return page.GetComponentsInChildren<TRow>().Where(r => r.gameObject.name != "Row").ToList();
+            return page.GetComponentsInChildren<TRow>().ToList();
         }
 
         private static void Tap(GameObject button)
@@ -72,37 +45,11 @@ namespace Game.Tests
             Engine.Run(3);
         }
 
-        private static UIEnergyBar EnergyBar(GameObject parent)
-        {
-            GameObject bar = Child(parent, "EnergyBar");
-            bar.AddComponent<UISprite>();
-            return bar.AddComponent<UIEnergyBar>();
-        }
-
-        private static UIEnergyShopComponent BuildEnergyPage(out EnergyItemButton itemButton)
-        {
-            UIEnergyShopComponent page = BuildPage<UIEnergyShopComponent, EnergyItemRow>();
-            page.m_energyBar = EnergyBar(page.gameObject);
-            page.m_tableRowObject.GetComponent<EnergyItemRow>().m_energyItemLabel = Child(page.m_tableRowObject, "Label").AddComponent<UILabel>();
-            GameObject buttonObject = new GameObject("EnergyItemButton");
-            buttonObject.SetActive(false);
-            buttonObject.AddComponent<UIWidget>();
-            buttonObject.AddComponent<UIButton>();
-            itemButton = buttonObject.AddComponent<EnergyItemButton>();
-            itemButton.m_iconSprite = Child(buttonObject, "Icon").AddComponent<UISprite>();
-            itemButton.m_countLabel = Child(buttonObject, "Count").AddComponent<UILabel>();
-            itemButton.m_energyBar = EnergyBar(buttonObject);
-            buttonObject.SetActive(true);
-            page.m_energyItemButton = itemButton;
-            return page;
-        }
-
         [Fact]
         public void CoachIsHiredWithGameMoney()
         {
             Boot(20000);
-            UICoachShopComponent page = BuildPage<UICoachShopComponent, StaffItemRow>();
-            page.ShowInstant();
+            UICoachShopComponent page = OpenShop<UICoachShopComponent>(1);
             Engine.RunUntil(() => Rows<StaffItemRow>(page).Count > 0, 60);
             Engine.Run(3);
             Assert.Equal(DatabaseManager.Instance.GetCoachShopItems().Count(), Rows<StaffItemRow>(page).Count);
@@ -138,9 +85,10 @@ namespace Game.Tests
         public void EnergyItemIsBoughtAndUsed()
         {
             Boot(5000);
-            EnergyItemButton itemButton;
-            UIEnergyShopComponent page = BuildEnergyPage(out itemButton);
-            page.ShowInstant();
+            OpenShop<UICashShopComponent>(0);
+            Tap(MenuHandler.Instance.m_careerShopMenu.m_shopTabBar.m_shopButtons[2].gameObject);
+            UIEnergyShopComponent page = MenuHandler.Instance.m_careerShopMenu.GetComponentInChildren<UIEnergyShopComponent>();
+            EnergyItemButton itemButton = page.m_energyItemButton;
             Engine.RunUntil(() => page.m_shop.CurrentState == EShopState.ReadyToUse && Rows<EnergyItemRow>(page).Count == DatabaseManager.Instance.GetEnergyShopItems().Count, 120);
 
             Tap(Rows<EnergyItemRow>(page).First(r => r.RowItem.id == 1).gameObject);
@@ -166,8 +114,7 @@ namespace Game.Tests
         {
             Boot(5000);
             GoogleIAB.Catalogue["cash_small"] = new GoogleSkuInfo { productId = "cash_small", title = "Bag of cash", description = "", price = "$1.99", priceCurrencyCode = "USD" };
-            UICashShopComponent page = BuildPage<UICashShopComponent, ShopItemRowBase<CashShopItem>>();
-            page.ShowInstant();
+            UICashShopComponent page = OpenShop<UICashShopComponent>(0);
             Engine.RunUntil(() => Rows<ShopItemRowBase<CashShopItem>>(page).Count > 0, 120);
             ShopItemRowBase<CashShopItem> pack = Rows<ShopItemRowBase<CashShopItem>>(page).First(r => r.RowItem.Identifier == "cash_small");
             Assert.Equal("$1.99", pack.RowItem.IAPProductDesc.Price);
@@ -193,6 +140,18 @@ namespace Game.Tests
             IAPTransaction transaction = Assert.Single(stored);
             Assert.Equal("cash_small", transaction.ProductID);
             Assert.Contains(transaction.TransactionIdentifier, System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "ShopSaves.sav")));
+        }
+
+        [Fact]
+        public void ManagerScreenShowsThePlayersLeagueTable()
+        {
+            Boot(0);
+            MenuHandler.Instance.GotoCareerManagerMenu();
+            CareerManagerMenu menu = MenuHandler.Instance.m_careerManagerMenu;
+            Shown(menu);
+            UICompetitionTableRowLeague[] rows = menu.GetComponentsInChildren<UICompetitionTableRowLeague>();
+            Assert.Equal(CareerManager.PlayerLeague.TeamPools[0].Standings.StandingsEntries.Count, rows.Length);
+            Assert.Contains(rows, r => r.m_teamLabel.text == "Test FC");
         }
     }
 }
