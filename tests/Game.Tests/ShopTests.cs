@@ -91,13 +91,14 @@ namespace Game.Tests
             EnergyItemButton itemButton = page.m_energyItemButton;
             Engine.RunUntil(() => page.m_shop.CurrentState == EShopState.ReadyToUse && Rows<EnergyItemRow>(page).Count == DatabaseManager.Instance.GetEnergyShopItems().Count, 120);
 
-            Tap(Rows<EnergyItemRow>(page).First(r => r.RowItem.id == 1).gameObject);
+            EnergyItemRow row = Rows<EnergyItemRow>(page).First(r => r.RowItem.id == 1);
+            Tap(row.gameObject);
             Tap(page.m_buyButton);
             CareerPlayerData career = CareerManager.PlayerData;
             Assert.Equal(1, career.FindInventoryItem(1).count);
             Assert.Equal(3000, career.ManagerData.money);
 
-            // The formation menu's energy button uses the item selected in the shop.
+            // The page's energy button (its tap calls UseItem) uses the item selected; the row's count follows.
             career.Team.DecreaseTeamEnergy(0.5f);
             for (int i = 0; i <= (int)EPitchIndex.GoalKeeper; i++)
             {
@@ -107,6 +108,7 @@ namespace Game.Tests
             itemButton.UseItem();
             Assert.True(career.Team.GetTeamStart11EnergyLevel() > energy);
             Assert.Null(career.FindInventoryItem(1));
+            Assert.Equal("0", row.m_numberHeldLabel.text);
         }
 
         [Fact]
