@@ -100,7 +100,14 @@ namespace Host
 
             GameObject scoreBoard = AddChild(root, "ScoreBoard");
             scoreBoard.AddComponent<UIPanel>();
-            scoreBoard.AddComponent<ScoreBoardMenu>();
+            ScoreBoardMenu board = scoreBoard.AddComponent<ScoreBoardMenu>();
+            // The header's text at each break (Language.en.resx's Ingame.Period.*).
+            board.m_periodKeyMapping = new List<ScoreBoardMenu.PeriodKeyMapping>();
+            for (GameManager.EPeriod period = GameManager.EPeriod.Second; period <= GameManager.EPeriod.End; period++)
+            {
+                board.m_periodKeyMapping.Add(new ScoreBoardMenu.PeriodKeyMapping { period = period, key = "Ingame.Period." + period });
+            }
+            gui.m_tacticsButton = board.m_tacticsButton = AddChild(scoreBoard, "TacticsButton");
             scoreBoard.SetActive(false);
             gui.m_scoreBoardObject = scoreBoard;
 
@@ -108,17 +115,35 @@ namespace Host
             buttonPrefab.AddComponent<BoxCollider>();
             buttonPrefab.AddComponent<SubstitutionButton>();
             buttonPrefab.SetActive(false);
-            gui.m_substitutionUIScript = AddChild(root, "SubstitutionUI").AddComponent<SubstitutionUI>();
-            gui.m_substitutionUIScript.m_substitutionButtonPrefab = buttonPrefab;
+            SubstitutionUI subs = gui.m_substitutionUIScript = AddChild(root, "SubstitutionUI").AddComponent<SubstitutionUI>();
+            subs.m_substitutionButtonPrefab = buttonPrefab;
+            subs.m_swapButton = AddChild(subs.gameObject, "SwapButton");
+            subs.m_swapButton.AddComponent<UIFormationSwapButton>();
+            subs.m_swapButton.AddComponent<SubstitutionSwapButton>().m_substitutionUI = subs;
+            subs.m_backButton = AddChild(subs.gameObject, "DoneButton");
+            subs.m_backButton.AddComponent<SubstitutionDoneButton>();
 
-            gui.m_pauseMenu = AddChild(root, "PauseMenu").AddComponent<UIPauseMenu>();
-            gui.m_pauseMenu.m_pauseButton = AddChild(root, "PauseButton");
-            gui.m_pauseMenu.m_pauseButton.AddComponent<UISprite>();
-
-            gui.m_gameInformationMenuScript = AddChild(root, "GameInformation").AddComponent<GameInformationMenu>();
-            gui.m_playerIndicatorScript = AddChild(root, "PlayerIndicators").AddComponent<UIPlayerIndicators>();
+            // The request button: its tap scaling (UIButtonScaleOnClick) gives way to bouncing (UIPingPongTweener) while
+            // its request waits.
             gui.m_substitutionButton = AddChild(root, "RequestSubsButton").AddComponent<UIRequestSubsButton>();
             gui.m_substitutionButton.gameObject.AddComponent<BoxCollider>();
+            gui.m_substitutionButton.gameObject.AddComponent<UIButtonScaleOnClick>();
+            gui.m_substitutionButton.gameObject.AddComponent<UIPingPongTweener>();
+
+            // A tap on the pause button toggles the pause menu (its NGUI button's click delegate).
+            UIPauseMenu pause = gui.m_pauseMenu = AddChild(root, "PauseMenu").AddComponent<UIPauseMenu>();
+            pause.m_pauseButton = AddChild(root, "PauseButton");
+            pause.m_pauseButton.AddComponent<UISprite>();
+            EventDelegate.Add(pause.m_pauseButton.AddComponent<UIButton>().onClick, pause.TogglePause);
+            pause.m_subsButton = gui.m_substitutionButton.gameObject;
+
+            // The score panel GameInformationMenu shows is the ScoreView (which hides itself until shown).
+            GameInformationMenu information = gui.m_gameInformationMenuScript = AddChild(root, "GameInformation").AddComponent<GameInformationMenu>();
+            information.m_currentScorePanel = AddChild(information.gameObject, "ScorePanel").AddComponent<UIPanel>();
+            information.m_scoreView = information.m_currentScorePanel.gameObject.AddComponent<ScoreView>();
+            information.m_pauseButtonCollider = pause.m_pauseButton.AddComponent<BoxCollider>();
+            gui.m_playerIndicatorScript = AddChild(root, "PlayerIndicators").AddComponent<UIPlayerIndicators>();
+            CreateTacticsScreen(root, board, subs);
 
             foreach (MonoBehaviour behaviour in root.GetComponentsInChildren<MonoBehaviour>(true))
             {
@@ -130,6 +155,25 @@ namespace Host
                 label.gameObject.AddComponent<LabelMatchSize>();
             }
             root.SetActive(true);
+        }
+
+        // The tactics screen the scoreboard's tactics button opens at a break (and its done button closes): the
+        // player's line-up on the pitch, the formations, the energy items and, on its second page, the substitutions.
+        private static void CreateTacticsScreen(GameObject root, ScoreBoardMenu board, SubstitutionUI subs)
+        {
+            GameObject go = AddChild(root, "TacticsScreen");
+            go.SetActive(false);
+            TacticsScreenMenu tactics = go.AddComponent<TacticsScreenMenu>();
+            tactics.m_tacticsButton = board.m_tacticsButton;
+            tactics.m_pitchPositions = AddChild(go, "PitchPositions").AddComponent<UIPitchPositions>();
+            tactics.m_pitchPositions.m_cardPrefab = AddChild(go, "PlayerCardPrefab").AddComponent<UIPlayerCard>();
+            tactics.m_pitchPositions.m_cardPrefab.gameObject.SetActive(false);
+            tactics.m_formationSelect = AddChild(go, "FormationSelection").AddComponent<FormationSelection>();
+            tactics.m_formationSelect.m_firstButton = AddChild(tactics.m_formationSelect.gameObject, "FormationButton").AddComponent<FormationButton>();
+            tactics.m_subsUI = subs;
+            tactics.m_swapButton = subs.m_swapButton;
+            EventDelegate.Add(board.m_tacticsButton.AddComponent<UIButton>().onClick, tactics.OnTacticsButtonPressed);
+            EventDelegate.Add(AddChild(go, "DoneButton").AddComponent<UIButton>().onClick, tactics.OnTacticsButtonPressed);
         }
     }
 }

@@ -7,7 +7,7 @@ namespace Game.Tests
     // The match run by GameManager's sequences in the Host's match scene, both teams under AI control.
     public class SequenceTests
     {
-        private static GameManager StartMatch(bool penaltyTest = false)
+        internal static GameManager StartMatch(bool penaltyTest = false)
         {
             TestGame.Reset();
             Host.Program.Start(Application.persistentDataPath);
@@ -21,13 +21,13 @@ namespace Game.Tests
             return Host.Program.StartMatch(teams.TeamInfos[0], teams.TeamInfos[1]);
         }
 
-        private static void RunToOpenPlay(GameManager game)
+        internal static void RunToOpenPlay(GameManager game)
         {
             Assert.True(Engine.RunUntil(() => !game.IsInTransitionStateOrEnded && !game.GetSequenceOverseer.IsRunningAnySequence, 20000));
         }
 
         // Calls GameManager's handler of a match event as the event would.
-        private static void Raise(GameManager game, string handler, params object[] args)
+        internal static void Raise(GameManager game, string handler, params object[] args)
         {
             typeof(GameManager).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(game, args);
         }
@@ -120,36 +120,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ARequestedSubstitutionHappensAtTheNextStoppage()
-        {
-            GameManager game = StartMatch();
-            RunToOpenPlay(game);
-            SequenceOverseer overseer = game.GetSequenceOverseer;
-            Team team = TeamManager.Instance.PlayerControlledTeam;
-            Player fieldPlayer = team.FieldPlayers[3];
-            Player benchPlayer = team.BenchedPlayers[0];
-            int index = team.FieldPlayers.IndexOf(fieldPlayer);
-            int subsLeft = SubstitutionManager.HomeTeamSubsLeft;
-
-            Assert.True(SubstitutionManager.RequestSubstitution());
-            Assert.False(overseer.IsRunningAnySequence);
-            Raise(game, "OnThrowIn", team, new Vector2(GameGlobals.Pitch.CenterPoint.x, GameGlobals.Pitch.Bounds.yMin));
-            Assert.IsType<SubstitutionSequence>(overseer.ActiveSequence);
-
-            SubstitutionManager.RegisterFieldPlayer(fieldPlayer);
-            SubstitutionManager.RegisterBenchedPlayer(benchPlayer);
-            Assert.True(SubstitutionManager.CheckForSubstitutionReady());
-            // The done button: MainGUI waits for the pending substitution to be made, then ends it.
-            Assert.True(Engine.RunUntil(() => SubstitutionManager.PendingSubstitutions.Count == 0, 20000));
-            SubstitutionManager.SubstitutionDone();
-            Assert.True(Engine.RunUntil(() => overseer.ActiveSequence is ThrowInSequence, 20000));
-
-            Assert.Same(benchPlayer, team.FieldPlayers[index]);
-            Assert.Contains(fieldPlayer, team.BenchedPlayers);
-            Assert.Equal(subsLeft - 1, SubstitutionManager.HomeTeamSubsLeft);
-        }
-
-        [Fact]
         public void PlayersTireKeepersAtHalfRateAndTheWeatherSetsBounceAndFriction()
         {
             WeatherManager.ForceWeatherOn = true;
@@ -178,22 +148,6 @@ namespace Game.Tests
             {
                 WeatherManager.ForceWeatherOn = false;
             }
-        }
-
-        [Fact]
-        public void PauseStopsTheGameTimeAndResumesIt()
-        {
-            GameManager game = StartMatch();
-            RunToOpenPlay(game);
-            Pause.PauseGame();
-            Assert.True(Pause.IsGamePaused());
-            float paused = game.GameTimeMinutes * 60f + game.GameTimeSeconds;
-            Engine.Run(120);
-            Assert.Equal(paused, game.GameTimeMinutes * 60f + game.GameTimeSeconds);
-
-            Pause.ResumeGame();
-            Engine.Run(120);
-            Assert.True(game.GameTimeMinutes * 60f + game.GameTimeSeconds > paused);
         }
     }
 }

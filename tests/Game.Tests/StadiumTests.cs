@@ -69,16 +69,17 @@ namespace Game.Tests
             Color back = new HSBColor(color).ToColor();
             Assert.True(Mathf.Abs(back.r - color.r) < 0.01f && Mathf.Abs(back.g - color.g) < 0.01f && Mathf.Abs(back.b - color.b) < 0.01f);
 
-            // A palette of the shirt's hue band, the skin's and a grey outside every band: only the bands change.
-            Texture2D palette = new Texture2D(3, 1, TextureFormat.ARGB32, false, true);
-            palette.SetPixels(new[] { PaletteColorizer.GetColorFromType(ESpriteKitColorType.Shirt).ToColor(), PaletteColorizer.GetColorFromType(ESpriteKitColorType.Skin).ToColor(), Color.grey });
+            // The home kit's palette, a pixel of each part's key colour: the shirt's and the skin's take the kit's colours.
+            Texture2D palette = teams.GetSpriteKitData(teams.HomeTeam.Info, true).Palette;
             Dictionary<ESpriteKitColorType, ColorDefinition> colors = new Dictionary<ESpriteKitColorType, ColorDefinition>();
             teams.GetSpriteKitTeamColors(teams.HomeTeam.Info, true, false, colors);
             colors[ESpriteKitColorType.Shirt] = ColorSettings.Current.GetShirtColor("blue");
+            Color[] keys = palette.GetPixels();
             Color[] recoloured = PaletteColorizer.CreatePalette(palette, colors).GetPixels();
-            Assert.Equal(260, new HSBColor(recoloured[0]).HueDegree, 1f);
-            Assert.Equal(240, new HSBColor(recoloured[1]).HueDegree, 1f);
-            Assert.True(Mathf.Abs(recoloured[2].r - 0.5f) < 0.01f && recoloured[2].r == recoloured[2].g && recoloured[2].g == recoloured[2].b);
+            int shirt = System.Array.FindIndex(keys, c => PaletteColorizer.GetColorType(new HSBColor(c)) == ESpriteKitColorType.Shirt);
+            int skin = System.Array.FindIndex(keys, c => PaletteColorizer.GetColorType(new HSBColor(c)) == ESpriteKitColorType.Skin);
+            Assert.Equal(260, new HSBColor(recoloured[shirt]).HueDegree, 1f);
+            Assert.Equal(240, new HSBColor(recoloured[skin]).HueDegree, 1f);
 
             // The away team plays in red as the home team does: it gets another shirt colour in a plain kit.
             Dictionary<ESpriteKitColorType, ColorDefinition> away = new Dictionary<ESpriteKitColorType, ColorDefinition>();

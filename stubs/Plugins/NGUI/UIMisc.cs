@@ -1,4 +1,6 @@
-// Stand-in for NGUI's UITexture, UIButton, UIAnchor and NGUIText: they keep their values and draw nothing.
+// Stand-in for NGUI's UITexture, UIButton, UIAnchor and NGUIText: they keep their values and draw nothing; an enabled
+// UIButton calls its onClick delegates on a tap (the OnClick message).
+using System.Collections.Generic;
 using UnityEngine;
 
 public class UITexture : UIWidget
@@ -8,6 +10,15 @@ public class UITexture : UIWidget
 
 public class UIButton : MonoBehaviour
 {
+    public List<EventDelegate> onClick = new List<EventDelegate>();
+
+    private void OnClick()
+    {
+        if (enabled)
+        {
+            EventDelegate.Execute(onClick);
+        }
+    }
 }
 
 public class UIAnchor : MonoBehaviour

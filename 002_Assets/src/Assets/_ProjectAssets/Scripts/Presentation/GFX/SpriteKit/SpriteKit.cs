@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -38,12 +39,31 @@ public class SpriteKit
 		}
 		if (m_palette == null)
 		{
-			m_palette = new Texture2D(1, 1);
+			m_palette = CreatePlaceholderPalette();
 		}
 		if (m_spriteCollection == null)
 		{
 			m_spriteCollection = tk2dSpriteCollectionData.CreateFromTexture(m_bodyTexture, tk2dSpriteCollectionSize.ForTk2dCamera(),
 				new string[] { uiSpriteName }, new Rect[] { new Rect(0f, 0f, m_bodyTexture.width, m_bodyTexture.height) }, new Vector2[] { Vector2.zero });
 		}
+	}
+
+	/// <summary>
+	/// A pixel of each coloured part's key colour (PaletteColorizer.GetColorFromType), so the kit colours recolour it.
+	/// </summary>
+	private static Texture2D CreatePlaceholderPalette()
+	{
+		List<Color> colors = new List<Color>();
+		foreach (ESpriteKitColorType type in System.Enum.GetValues(typeof(ESpriteKitColorType)))
+		{
+			if (type != ESpriteKitColorType.None && type != ESpriteKitColorType.Shirt2)
+			{
+				colors.Add(PaletteColorizer.GetColorFromType(type).ToColor());
+			}
+		}
+		Texture2D palette = new Texture2D(colors.Count, 1);
+		palette.SetPixels(colors.ToArray());
+		palette.Apply();
+		return palette;
 	}
 }
