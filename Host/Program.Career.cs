@@ -1,17 +1,21 @@
-// --career TEAM --rounds N: a new career started as CareerMenuNew does with the defaults a player leaves untouched,
-// then N rounds played as the career menu's next button does, the player's match simulated as
-// CareerMenu.SimulateSeasonMatch does; incidents are answered with their default (yes, or ok).
+// --career TEAM --rounds N: a new career started on the new-career screen with the team's name typed and the other
+// settings as the screen sets them up, then N rounds played through the career hub's buttons as a player taps them:
+// the match simulated (a cup match won, a league match's outcome at random), each popup answered with its default
+// (yes, ok or next).
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 namespace Host
 {
     public static partial class Program
     {
+        // The hub's simulation buttons: a win, a draw, a defeat.
+        private static readonly string[] s_simulateButtons = { "SimulateWinButton", "SimulateDrawButton", "SimulateLoseButton" };
+
         static partial void RunCareer(string teamName, int rounds)
         {
-            Engine.Step();
             StartNewCareer(teamName);
             List<Incident> raised = new List<Incident>();
             for (int i = 0; i < rounds; i++)
@@ -22,55 +26,70 @@ namespace Host
             PrintCareer(raised);
         }
 
-        // CareerMenuNew.GenerateNewCareer with the new-career screen untouched: the first country, its lowest division,
-        // the default name, avatar and colours; the new career gets a save slot of its own.
+        // From the main menu: career (with a saved career, the new-career screen beside it, as its menus lead there), the
+        // team's name typed, start; the hub shown, its news answered.
         public static void StartNewCareer(string teamName)
         {
-            if (GameSettings.Current == null)
+            MenuHandler menus = MenuHandler.Instance;
+            ShowMenu(menus.m_mainMenu);
+            if (DatabaseManager.Instance.GetLastLoadedGameSave() == null)
             {
-                new GameObject("GameSettings").AddComponent<GameSettings>().LoadSettings(ok => { });
+                Tap(menus.m_mainMenu, "CareerButton");
             }
-
-            GameSaveInfo lastLoadedGameSave = DatabaseManager.Instance.GetLastLoadedGameSave();
-            if (lastLoadedGameSave != null)
+            else
             {
-                DatabaseManager.Instance.SaveGameSaveDB(lastLoadedGameSave, false);
+                menus.GotoCareerMenuNew();
             }
-
-            CountryData country = DatabaseManager.Instance.GetAllCountries()[0];
-            CareerManager.NewCareer("Mr. Pixel", teamName, "manager_male_large", false, country, new UINewCareerSettings.ColorChoices(), -1);
-
-            GameSaveInfo saveInfo = new GameSaveInfo() { teamName = teamName, year = 1, week = 0, competitionName = CareerManager.PlayerLeague.ShortName };
-            DatabaseManager.Instance.AddGameSave(saveInfo);
-            DatabaseManager.Instance.MarkGameSaveAsLastLoaded(saveInfo);
+            ShowMenu(menus.m_careerMenuNew);
+            menus.m_careerMenuNew.m_careerSettings.m_teamNameLabel.text = teamName;   // as its input sets it
+            Tap(menus.m_careerMenuNew, "StartButton");
+            ShowMenu(menus.m_careerMenu);
         }
 
-        // The next button: the news first (answered with its default), then the player's match simulated
-        // (a cup match is won, a league match has a random outcome), the match end, injuries and the next round.
+        // The hub's simulate button until the round is over: the news it shows first, then the week's results, answered.
         public static void PlayRound(List<Incident> raised)
         {
-            CareerManager.GenerateInfoIncidents();
+            MenuHandler menus = MenuHandler.Instance;
+            int played = CareerManager.CompleteFixtures.Count;
+            for (int i = 0; i < 10 && CareerManager.CompleteFixtures.Count == played; i++)
+            {
+                raised.AddRange(AnswerIncidents());
+                if (menus.CurrentMenu == menus.m_careerFormationMenu)
+                {
+                    menus.m_careerFormationMenu.m_backButton.SendMessage("OnClick");   // an incident led to the squad
+                }
+                ShowMenu(menus.m_careerMenu);
+                MatchUp playerMatch = CareerManager.GetPlayerMatch();
+                bool isCup = CareerDataManager.GetCompetition(playerMatch.competitionId).competitionTypeId == CompetitionDefines.ECompetitionType.Cup;
+                Tap(menus.m_careerMenu, s_simulateButtons[isCup ? 0 : UnityEngine.Random.Range(0, 3)]);
+            }
             raised.AddRange(AnswerIncidents());
-
-            MatchUp playerMatch = CareerManager.GetPlayerMatch();
-            bool isCup = CareerDataManager.GetCompetition(playerMatch.competitionId).competitionTypeId == CompetitionDefines.ECompetitionType.Cup;
-            CareerManager.SkipMatch(true, isCup ? 1 : UnityEngine.Random.Range(1, 4));
-            CareerMatchEnd.Update(GameOutcomeCreator.LastPlayerStats, GameOutcomeCreator.LastOpponentStats);
-            CareerManager.RollForInjuries(true);
-            CareerManager.NextRound();
         }
 
-        // As CareerMenu's simulation resolves them: each incident set up and accepted.
+        // The popups the hub shows, answered as a player taps them: each incident's ok (or yes), the week's results'
+        // next; the incidents shown.
         public static List<Incident> AnswerIncidents()
         {
             List<Incident> answered = new List<Incident>();
-            Incident incident = CareerManager.GetNextIncident();
-            while (incident != null)
+            FieldInfo shown = typeof(UIIncidentPopup).GetField("m_incident", BindingFlags.Instance | BindingFlags.NonPublic);
+            for (int i = 0; i < 1000; i++)
             {
-                incident.Setup();
-                incident.GotResponse(incident.IncidentData.yesNoPrompt ? IncidentData.EIncidentResponse.YES : IncidentData.EIncidentResponse.POSITIVE);
-                answered.Add(incident);
-                incident = CareerManager.GetNextIncident();
+                Engine.Step();
+                UIIncidentPopup popup = UnityEngine.Object.FindObjectOfType<UIIncidentPopup>();
+                UIWeeklyStandings results = UnityEngine.Object.FindObjectOfType<UIWeeklyStandings>();
+                if (popup != null && shown.GetValue(popup) != null)
+                {
+                    answered.Add((Incident)shown.GetValue(popup));
+                    (popup.m_okButton.activeSelf ? popup.m_okButton : popup.m_yesButton).SendMessage("OnClick");
+                }
+                else if (results != null)
+                {
+                    results.m_nextButton.SendMessage("OnClick");
+                }
+                else if (popup == null && !MenuHandler.Instance.IsChangingMenu)
+                {
+                    break;
+                }
             }
             return answered;
         }

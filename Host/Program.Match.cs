@@ -1,5 +1,6 @@
-// --match [HOME AWAY]: the quick match's taps (TeamSelectMenu's two teams, FormationMenu's start) with the player's
-// team under AI control; the whole match is played, its result printed, then GameManager.EndGame goes back to the menu.
+// --match [HOME AWAY]: the quick match through its screens (the main menu's quick match, TeamSelectMenu's two teams and
+// next, FormationMenu's play) with the player's team under AI control; the whole match is played, its result printed,
+// then GameManager.EndGame goes back to the menu.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -37,17 +38,46 @@ namespace Host
             Engine.RunUntil(() => !GameManager.HasInstance && Engine.LoadedSceneName == Scenes.MenuSceneName, 600);
         }
 
-        // TeamSelectMenu's teams (the first the player's), FormationMenu's play: the match scene with the kick-off to come.
+        // From the main menu, as a player taps: quick match, the two teams (the first the player's), next, then
+        // FormationMenu's play (its default 4-4-2), the player's team under AI control: the match scene with the kick-off to come.
         public static GameManager StartMatch(TeamData home, TeamData away)
         {
-            TeamManager teams = TeamManager.Instance;
-            teams.Setup(home.GetFullTeamData(), away.GetFullTeamData(), true);
-            teams.PlayerTeamUnderAIControl = true;
-            // FormationMenu's default 4-4-2, the line-ups set from the players' start positions as the menu sets them.
-            teams.PrepareForGame(EFormationType.T442, true);
-            LoadingScene.LoadLevel(Scenes.GameSceneName);
+            MenuHandler menus = MenuHandler.Instance;
+            ShowMenu(menus.m_mainMenu);
+            Tap(menus.m_mainMenu, "QuickMatchButton");
+            TeamSelectMenu select = menus.m_teamSelectMenu;
+            ShowMenu(select);
+            // The screen picks the first two teams itself; each tap then picks the player's team or, next, the CPU's.
+            SelectTeamButton homeButton = Array.Find(select.m_selectTeamButtons, b => b.TeamName == home.name);
+            SelectTeamButton awayButton = Array.Find(select.m_selectTeamButtons, b => b.TeamName == away.name);
+            Engine.RunUntil(() => select.m_selectTeamButtons[1].IsSelected, 600);
+            for (int i = 0; i < 4 && !(homeButton.IsSelected && homeButton.IsPlayer && awayButton.IsSelected && !awayButton.IsPlayer); i++)
+            {
+                Engine.Run(120);   // the teams shown
+                (homeButton.IsSelected && homeButton.IsPlayer ? awayButton : homeButton).SendMessage("OnClick");
+            }
+            Engine.Run(120);
+            TeamManager.Instance.PlayerTeamUnderAIControl = true;
+            Tap(select, "NextButton");
+
+            FormationMenu formation = menus.m_formationMenu;
+            ShowMenu(formation);
+            Engine.RunUntil(() => formation.m_playerFirstRow.PlayerInfo != null, 600);   // the line-up listed
+            formation.m_playButton.SendMessage("OnClick");
             Engine.RunUntil(() => GameManager.HasInstance, 600);
             return GameManager.Instance;
+        }
+
+        // A tap on a screen's button.
+        private static void Tap(Component screen, string button)
+        {
+            screen.transform.Find(button).gameObject.SendMessage("OnClick");
+        }
+
+        // Frames until the menu is shown.
+        private static void ShowMenu(Menu menu)
+        {
+            Engine.RunUntil(() => MenuHandler.Instance.CurrentMenu == menu && !MenuHandler.Instance.IsChangingMenu, 600);
         }
 
         // The final score, the scorers and the statistics of both teams.

@@ -17,11 +17,11 @@ namespace Host
             CreateDatabaseManager();
             BuildMenuServices();
             CreateServices();
-            CreateMenus();
             if (!TeamManager.HasInstance)
             {
                 CreateTeamManager();   // persistent, with its two teams
             }
+            CreateMenus();   // after the TeamManager, which the quick match's screen asks for its teams
         }
 
         // The start's persistent objects: the language loader and, in the persistent handler group, the sound manager
@@ -65,7 +65,7 @@ namespace Host
         // The outside services (SceneBuilders.Services.cs).
         static partial void CreateServices();
 
-        // The MenuHandler and its main menu (SceneBuilders.Menus.cs).
+        // The MenuHandler and its screens (SceneBuilders.Menus.cs).
         static partial void CreateMenus();
 
         // Game_XPlatform: the match camera and the match objects.
@@ -89,57 +89,79 @@ namespace Host
         // Labels a HUD list holds (players and bench of a team).
         private const int ListLabels = 18;
 
-        // Gives a HUD behaviour the widgets its scene object holds: each unset object, component or list field gets
-        // a child of its own (lists of labels get ListLabels of them), so the code finds what it draws into.
-        private static void Wire(MonoBehaviour behaviour, int depth)
+        // Gives a behaviour the widgets its scene object holds: each unset object, component or list field gets a child
+        // of its own, so the code finds what it draws into. The HUD's lists of labels get ListLabels of them, its other
+        // lists and arrays none; a screen's (screen) private [SerializeField] fields are wired too, each empty list or
+        // array gets one item, and another screen (a Menu) is never one of its widgets.
+        private static void Wire(MonoBehaviour behaviour, int depth, bool screen = false)
         {
             for (Type type = behaviour.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
             {
-                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (field.GetValue(behaviour) != null || field.IsDefined(typeof(NonSerializedAttribute), false))
+                    object value = field.GetValue(behaviour);
+                    if (!field.IsPublic && !(screen && field.IsDefined(typeof(SerializeField), false)) || field.IsDefined(typeof(NonSerializedAttribute), false)
+                        || value != null && !(screen && value is IList && ((IList)value).Count == 0))
                     {
                         continue;
                     }
                     Type fieldType = field.FieldType;
-                    GameObject child;
-                    if (fieldType == typeof(GameObject))
+                    if (fieldType.IsArray || fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>))
                     {
-                        field.SetValue(behaviour, AddChild(behaviour.gameObject, field.Name));
-                    }
-                    else if (fieldType == typeof(Transform))
-                    {
-                        field.SetValue(behaviour, AddChild(behaviour.gameObject, field.Name).transform);
-                    }
-                    else if (typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && depth > 0)
-                    {
-                        child = AddChild(behaviour.gameObject, field.Name);
-                        Component component = child.AddComponent(fieldType);
-                        field.SetValue(behaviour, component);
-                        if (component is MonoBehaviour)
+                        Type item = fieldType.IsArray ? fieldType.GetElementType() : fieldType.GetGenericArguments()[0];
+                        List<object> items = new List<object>();
+                        for (int i = 0; !screen && item == typeof(UILabel) && !fieldType.IsArray && i < ListLabels; i++)
                         {
-                            Wire((MonoBehaviour)component, depth - 1);
+                            items.Add(AddChild(behaviour.gameObject, field.Name + i).AddComponent<UILabel>());
                         }
-                    }
-                    else if (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>))
-                    {
-                        IList list = (IList)Activator.CreateInstance(fieldType);
-                        Type item = fieldType.GetGenericArguments()[0];
-                        if (item == typeof(UILabel))
+                        object widget = screen ? Widget(behaviour, field.Name, item, depth, true) : null;
+                        if (widget != null)
                         {
-                            for (int i = 0; i < ListLabels; i++)
-                            {
-                                list.Add(AddChild(behaviour.gameObject, field.Name + i).AddComponent<UILabel>());
-                            }
+                            items.Add(widget);
+                        }
+                        IList list = fieldType.IsArray ? Array.CreateInstance(item, items.Count) : (IList)Activator.CreateInstance(fieldType);
+                        for (int i = 0; i < items.Count; i++)
+                        {
+                            if (fieldType.IsArray) list[i] = items[i]; else list.Add(items[i]);
                         }
                         field.SetValue(behaviour, list);
                     }
-                    else if (fieldType.IsArray)
+                    else
                     {
-                        field.SetValue(behaviour, Array.CreateInstance(fieldType.GetElementType(), 0));
+                        object widget = Widget(behaviour, field.Name, fieldType, depth, screen);
+                        if (widget != null)
+                        {
+                            field.SetValue(behaviour, widget);
+                        }
                     }
                 }
             }
+        }
+
+        // A child of the behaviour's object holding one widget of the type (an object, a transform, a component wired in
+        // turn while depth lasts), or null where the type is no widget.
+        private static object Widget(MonoBehaviour behaviour, string name, Type type, int depth, bool screen)
+        {
+            if (type != typeof(GameObject) && type != typeof(Transform)
+                && (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || depth <= 0 || screen && typeof(Menu).IsAssignableFrom(type)))
+            {
+                return null;
+            }
+            GameObject child = AddChild(behaviour.gameObject, name);
+            if (type == typeof(GameObject))
+            {
+                return child;
+            }
+            if (type == typeof(Transform))
+            {
+                return child.transform;
+            }
+            Component component = child.AddComponent(type);
+            if (component is MonoBehaviour)
+            {
+                Wire((MonoBehaviour)component, depth - 1, screen);
+            }
+            return component;
         }
     }
 }

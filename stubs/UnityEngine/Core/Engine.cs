@@ -379,6 +379,7 @@ namespace UnityEngine
             {
                 return;
             }
+            Disable(go);   // as Unity: the whole hierarchy is disabled before any of it is destroyed
             foreach (Transform child in go.transform.m_children.ToArray())
             {
                 DestroyGameObject(child.gameObject);
@@ -393,6 +394,23 @@ namespace UnityEngine
             }
             go.m_destroyed = true;
             s_objects.Remove(go);
+        }
+
+        private static void Disable(GameObject go)
+        {
+            foreach (Component c in go.m_components.ToArray())
+            {
+                MonoBehaviour mb = c as MonoBehaviour;
+                if (mb != null && mb.m_onEnableCalled && !mb.m_destroyed)
+                {
+                    mb.m_onEnableCalled = false;
+                    Call(mb, "OnDisable", null, false);
+                }
+            }
+            foreach (Transform child in go.transform.m_children.ToArray())
+            {
+                Disable(child.gameObject);
+            }
         }
 
         private static void DestroyComponent(Component component)
