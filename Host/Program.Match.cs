@@ -69,15 +69,15 @@ namespace Host
         }
 
         // A tap on a screen's button.
-        private static void Tap(Component screen, string button)
+        public static void Tap(Component screen, string button)
         {
             screen.transform.Find(button).gameObject.SendMessage("OnClick");
         }
 
-        // Frames until the menu is shown.
-        private static void ShowMenu(Menu menu)
+        // Frames until the menu is shown; false if it isn't.
+        public static bool ShowMenu(Menu menu)
         {
-            Engine.RunUntil(() => MenuHandler.Instance.CurrentMenu == menu && !MenuHandler.Instance.IsChangingMenu, 600);
+            return Engine.RunUntil(() => MenuHandler.Instance.CurrentMenu == menu && !MenuHandler.Instance.IsChangingMenu, 600);
         }
 
         // The final score, the scorers and the statistics of both teams.

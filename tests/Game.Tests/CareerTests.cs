@@ -19,8 +19,7 @@ namespace Game.Tests
         {
             CareerManager.LeaveCareer();
             TestGame.Reset();
-            Host.SceneBuilders.BuildMenus();
-            Engine.Step();
+            Host.Program.Start(Application.persistentDataPath);
             Host.Program.StartNewCareer("Test Rovers");
         }
 

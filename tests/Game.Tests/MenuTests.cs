@@ -1,189 +1,123 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Core.Career;
+using Host;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-    // The menus: quick match setup, new career settings, the squad screen, the career hub's incidents and the tables.
+    // The menu scene's screens, as Host builds them: quick match setup, new career settings, the career hub with its
+    // incidents and tables, the squad screen.
     public class MenuTests
     {
-        private static T Add<T>(GameObject parent, string name) where T : Component
-        {
-            GameObject go = new GameObject(name);
-            if (parent != null)
-            {
-                go.transform.parent = parent.transform;
-            }
-            return go.AddComponent<T>();
-        }
-
-        private static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-        }
-
-        // A screen as its scene holds it: each widget field left unset gets a child object with that widget, wired
-        // the same way to the given depth; widget arrays and lists get one; other screens are not its widgets.
-        private static T Wire<T>(T widget, int depth = 4) where T : Component
-        {
-            foreach (FieldInfo field in widget.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-            {
-                Type type = field.FieldType;
-                Type item = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : type;
-                System.Collections.IList items = type != item ? (System.Collections.IList)field.GetValue(widget) : null;
-                if (!field.IsPublic && !field.IsDefined(typeof(SerializeField)) || depth < 0 || (type == item ? field.GetValue(widget) != null : items != null && items.Count > 0)
-                    || item != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(item) || item.IsAbstract || typeof(Menu).IsAssignableFrom(item)))
-                {
-                    continue;
-                }
-                GameObject child = new GameObject(field.Name);
-                child.transform.parent = widget.transform;
-                object value = item == typeof(GameObject) ? child : item == typeof(Transform) ? child.transform : (object)Wire(child.AddComponent(item), depth - 1);
-                if (type == item)
-                {
-                    field.SetValue(widget, value);
-                }
-                else
-                {
-                    items = type.IsArray ? Array.CreateInstance(item, 1) : (System.Collections.IList)Activator.CreateInstance(type);
-                    if (type.IsArray) items[0] = value; else items.Add(value);
-                    field.SetValue(widget, items);
-                }
-            }
-            return widget;
-        }
-
-        // The menu scene as Host builds it: camera, databases, services, MenuHandler.
-        private static void BootMenus()
+        // The menu scene as Host builds it, the main menu shown.
+        private static MenuHandler BootMenus()
         {
             TestGame.Reset();
-            Host.Program.Start(Application.persistentDataPath);
-            Engine.Run(2);
+            Program.Start(Application.persistentDataPath);
+            Assert.True(Program.ShowMenu(MenuHandler.Instance.m_mainMenu));
+            return MenuHandler.Instance;
         }
 
         [Fact]
-        public void TeamSelectPicksThePlayersTeamThenTheCpusAndAClickOnTheCpuTeamSwapsThem()
+        public void QuickMatchPicksThePlayersTeamThenTheCpusATapOnTheCpuTeamSwapsThemAndPlayStartsTheMatch()
         {
-            BootMenus();
-            GameObject go = new GameObject("TeamSelectMenu");
-            go.SetActive(false);
-            TeamSelectMenu menu = go.AddComponent<TeamSelectMenu>();
-            menu.m_versusComponent = Add<MenuComponent>(go, "Versus");
-            menu.m_teamDisplayLeft = Add<MenuComponent>(go, "Left").gameObject.AddComponent<TeamDisplay>();
-            menu.m_teamDisplayRight = Add<MenuComponent>(go, "Right").gameObject.AddComponent<TeamDisplay>();
-            menu.m_teamDisplayLeft.m_nameLabel = Add<UILabel>(go, "LeftName");
-            menu.m_teamDisplayRight.m_nameLabel = Add<UILabel>(go, "RightName");
-            menu.m_selectTeamButtons = new SelectTeamButton[3];
-            List<TeamData> teams = new List<TeamData>();
-            for (int i = 0; i < 3; i++)
-            {
-                SelectTeamButton button = Add<SelectTeamButton>(go, "Team" + i);
-                button.m_nameLabel = Add<UILabel>(button.gameObject, "Name");
-                button.m_playerOrCPULabel = Add<UILabel>(button.gameObject, "PlayerOrCPU");
-                button.m_background = Add<UISprite>(button.gameObject, "Background");
-                menu.m_selectTeamButtons[i] = button;
-                teams.Add(new TeamData { id = i + 1, name = "Team " + i });
-            }
-            Set(menu, "m_teamInfos", teams);
-            go.SetActive(true);
-            Engine.Run(2);
+            MenuHandler menus = BootMenus();
+            Program.Tap(menus.m_mainMenu, "QuickMatchButton");
+            TeamSelectMenu menu = menus.m_teamSelectMenu;
+            Assert.True(Program.ShowMenu(menu));
+            SelectTeamButton[] buttons = menu.m_selectTeamButtons;
+            Assert.Equal(TeamManager.Instance.TeamInfos.ConvertAll(t => t.name), Array.ConvertAll(buttons, b => b.TeamName));
 
-            menu.m_selectTeamButtons[0].OnClick();
-            menu.m_selectTeamButtons[1].OnClick();
+            // The first two teams picked as it shows: the player's, then the CPU's; a tap on the CPU's swaps them.
+            Assert.True(Engine.RunUntil(() => buttons[1].IsSelected, 120));
             Engine.Run(60);
-            Assert.Equal("Team 0", TestGame.Field<TeamData>(menu, "m_selectedTeam").name);
-            Assert.Equal("Team 1", TestGame.Field<TeamData>(menu, "m_opponentTeam").name);
-
-            menu.m_selectTeamButtons[1].OnClick();
+            Assert.Equal("P", buttons[0].m_playerOrCPULabel.text);
+            Assert.Equal("C", buttons[1].m_playerOrCPULabel.text);
+            buttons[1].SendMessage("OnClick");
             Engine.Run(60);
-            Assert.Equal("Team 1", TestGame.Field<TeamData>(menu, "m_selectedTeam").name);
-            Assert.Equal("Team 0", TestGame.Field<TeamData>(menu, "m_opponentTeam").name);
-            Assert.Equal("P", menu.m_selectTeamButtons[1].m_playerOrCPULabel.text);
+            Assert.Equal("P", buttons[1].m_playerOrCPULabel.text);
+            Assert.Equal("C", buttons[0].m_playerOrCPULabel.text);
 
             // Next: the TeamManager gets the two teams, the player's first; the formation screen's play starts the match.
-            GameObject root = new GameObject("FormationMenu");
-            root.SetActive(false);
-            FormationMenu formation = Wire(Add<FormationMenu>(root, "FormationMenu"));
-            formation.m_playButton.AddComponent<UIButtonScaleOnClick>();
-            Add<UISprite>(formation.m_playButton, "Sprite");
-            Add<UILabel>(formation.m_playButton, "Label");
-            MenuHandler.Instance.m_formationMenu = formation;
-            root.SetActive(true);
-            menu.SendMessage("GotoNextMenu");
-            Assert.Equal(2, TeamManager.Instance.m_team1.Info.id);
-            Assert.Equal(1, TeamManager.Instance.m_team2.Info.id);
-            Assert.True(Engine.RunUntil(() => MenuHandler.Instance.CurrentMenu == formation && !MenuHandler.Instance.IsChangingMenu, 120));
+            Program.Tap(menu, "NextButton");
+            Assert.Equal(TeamManager.Instance.TeamInfos[1].id, TeamManager.Instance.m_team1.Info.id);
+            Assert.Equal(TeamManager.Instance.TeamInfos[0].id, TeamManager.Instance.m_team2.Info.id);
+            FormationMenu formation = menus.m_formationMenu;
+            Assert.True(Program.ShowMenu(formation));
             Assert.True(Engine.RunUntil(() => TestGame.Field<bool>(formation, "m_okToPlay"), 120));
-            formation.SendMessage("GotoGame");
+            formation.m_playButton.SendMessage("OnClick");
             Assert.True(Engine.RunUntil(() => GameManager.HasInstance, 600));
             Assert.Equal(Scenes.GameSceneName, Engine.LoadedSceneName);
             Assert.Equal(10, TeamManager.Instance.PlayerControlledTeam.FieldPlayers.Count);   // and the keeper
             Assert.NotNull(TeamManager.Instance.PlayerControlledTeam.GoalKeeper);
         }
 
-        // A new career and the career screens as the menu scene holds them, the hub and the squad handed to the MenuHandler;
-        // the hub shown.
-        private static CareerMenu BuildCareerMenus(out CareerFormationMenu squad)
+        [Fact]
+        public void CareerStartsANewCareerWithTheChosenCountryAvatarAndShirtColourThenLoadsTheSavedOne()
         {
-            Host.Program.StartNewCareer("MyTeam");
-            GameObject root = new GameObject("CareerMenus");
-            root.SetActive(false);
-            GameObject prefabs = new GameObject("Prefabs");   // inactive: templates out of play
-            prefabs.SetActive(false);
-            CareerMenu hub = Wire(Add<CareerMenu>(root, "CareerMenu"));
-            hub.m_managerButton.gameObject.AddComponent<BoxCollider>();
-            hub.m_shopButton.gameObject.AddComponent<BoxCollider>();
-            hub.m_nextButton.gameObject.AddComponent<UISprite>();
-            hub.m_standingsTable.m_tableRowObject = Wire(Add<UICompetitionTableRowLeague>(prefabs, "StandingsRow")).gameObject;
-            hub.m_fixturesTable.m_tableRowObject = Wire(Add<UILeagueFixturesTableEntry>(prefabs, "FixturesRow")).gameObject;
-            hub.m_incidentPrefab = Wire(Add<UIIncidentPopup>(prefabs, "IncidentPopup")).gameObject;
-            UIWeeklyStandings standings = Wire(Add<UIWeeklyStandings>(prefabs, "WeeklyStandings"));
-            standings.m_incidentsPopup = hub.m_incidentPrefab;
-            hub.m_newsPrefab = standings.gameObject;
-            squad = Wire(Add<CareerFormationMenu>(root, "CareerFormationMenu"));
-            MenuHandler.Instance.m_careerMenu = hub;
-            MenuHandler.Instance.m_careerFormationMenu = squad;
-            root.SetActive(true);
+            MenuHandler menus = BootMenus();
+            Program.Tap(menus.m_mainMenu, "CareerButton");
+            Assert.True(Program.ShowMenu(menus.m_careerMenuNew));
+            UINewCareerSettings settings = menus.m_careerMenuNew.m_careerSettings;
+            settings.m_leagueRightButton.SendMessage("OnClick");
+            settings.m_avatarSelector.m_avatars[1].m_button.SendMessage("OnClick");
+            settings.m_homeColorPicker.OnNext(null);
+            CountryData country = settings.SelectedCountry;
+            string homeColor = settings.PlayerColorChoices.homeShirtColor;
+            Assert.Equal(DatabaseManager.Instance.GetAllCountries()[1].id, country.id);
+            Assert.Equal("Ms. Pixel", settings.PlayerName);
+            Assert.Equal(settings.m_homeColorPicker.SelectedColor.name, homeColor);
 
-            Engine.RunUntil(() => MenuHandler.Instance.CurrentMenu != null && !MenuHandler.Instance.IsChangingMenu, 120);
-            MenuHandler.Instance.GotoCareerMenu();
-            Engine.RunUntil(() => MenuHandler.Instance.CurrentMenu == hub && !MenuHandler.Instance.IsChangingMenu, 120);
-            return hub;
+            Program.Tap(menus.m_careerMenuNew, "StartButton");
+            Assert.True(Program.ShowMenu(menus.m_careerMenu));
+            Assert.Equal(country.id, CareerManager.PlayerData.countryId);
+            Assert.Equal("Ms. Pixel", CareerManager.PlayerData.name);
+            Assert.Equal(homeColor, CareerManager.PlayerData.Team.homeKitShirt);
+
+            // Left for the main menu, career goes on with the saved career.
+            menus.GotoMainMenu();
+            Assert.True(Program.ShowMenu(menus.m_mainMenu));
+            CareerManager.LeaveCareer();
+            Program.Tap(menus.m_mainMenu, "CareerButton");
+            Assert.True(Program.ShowMenu(menus.m_careerMenu));
+            Assert.Equal("Ms. Pixel", CareerManager.PlayerData.name);
         }
 
         [Fact]
-        public void CareerHubsNextShowsTheQueuedIncidentsThenTheSquadAndAfterTheMatchEveryResultOfTheRound()
+        public void CareerHubsNextShowsTheQueuedIncidentsThenTheSquadAndASimulatedWinEveryResultOfTheRound()
         {
-            BootMenus();
-            CareerFormationMenu squad;
-            CareerMenu hub = BuildCareerMenus(out squad);
+            MenuHandler menus = BootMenus();
+            Program.StartNewCareer("MyTeam");
+            CareerMenu hub = menus.m_careerMenu;
 
             // The hub closes the training running behind the menus.
-            Assert.Same(hub, MenuHandler.Instance.CurrentMenu);
+            Assert.Same(hub, menus.CurrentMenu);
             Assert.False(TutorialGameManager.Instance.SequenceOverseer.IsRunningAnySequence);
 
-            // Next: the round's news first, answered one by one; then the squad.
-            hub.SendMessage("OnNextClick");
+            // Next: the round's news first, answered one by one (an offer refused); then the squad.
+            Program.AnswerIncidents();   // the season's opening news
+            Incident offer = Incident.CreateIncident(IncidentData.EIncidentType.GenericTextInfo, IncidentData.EVisualStyle.InternalTeamEmail, "Offer", "Body");
+            offer.IncidentData.yesNoPrompt = true;
+            CareerManager.AddInfoIncident(offer);
+            hub.m_nextButton.gameObject.SendMessage("OnClick");
             Assert.True(UIIncidentPopup.IsShowing);
-            UIIncidentPopup popup = UnityEngine.Object.FindObjectOfType<UIIncidentPopup>();
-            while (UIIncidentPopup.IsShowing)
+            for (UIIncidentPopup popup; (popup = UnityEngine.Object.FindObjectOfType<UIIncidentPopup>()) != null; )
             {
-                (popup.m_okButton.activeSelf ? popup.m_okButton : popup.m_yesButton).SendMessage("OnClick");
+                (popup.m_okButton.activeSelf ? popup.m_okButton : popup.m_noButton).SendMessage("OnClick");
                 Engine.Step();
             }
+            Assert.Equal(IncidentData.EIncidentResponse.No, offer.IncidentData.incidentResponse);
             Assert.False(CareerManager.HasIncidentQueued);
-            Engine.RunUntil(() => !MenuHandler.Instance.IsChangingMenu, 120);
-            Assert.Same(hub, MenuHandler.Instance.CurrentMenu);
-            hub.SendMessage("OnNextClick");
-            Assert.True(Engine.RunUntil(() => MenuHandler.Instance.CurrentMenu == squad && !MenuHandler.Instance.IsChangingMenu, 120));
+            Assert.True(Program.ShowMenu(hub));
+            hub.m_nextButton.gameObject.SendMessage("OnClick");
+            Assert.True(Program.ShowMenu(menus.m_careerFormationMenu));
 
-            // The match played, back at the hub: the week's standings, a row for every match of the round.
-            List<Incident> raised = new List<Incident>();
-            Host.Program.PlayRound(raised);
-            MenuHandler.Instance.GotoCareerMenu(true);
+            // Back at the hub, a simulated win: the week's standings, a row for every match of the round.
+            menus.m_careerFormationMenu.m_backButton.SendMessage("OnClick");
+            Assert.True(Program.ShowMenu(hub));
+            Program.Tap(hub, "SimulateWinButton");
             Assert.True(Engine.RunUntil(() => UIWeeklyStandings.IsShowing, 120));
             Engine.Step();
             UIWeeklyStandings shown = UnityEngine.Object.FindObjectOfType<UIWeeklyStandings>();
@@ -194,73 +128,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NewCareerGetsTheChosenCountryAvatarAndShirtColour()
-        {
-            BootMenus();
-            bool loaded = false;
-            new GameObject("ColorSettings").AddComponent<ColorSettings>().LoadSettings(ok => loaded = ok);
-            Assert.True(loaded);
-
-            GameObject go = new GameObject("CareerMenuNew");
-            go.SetActive(false);
-            CareerMenuNew menu = go.AddComponent<CareerMenuNew>();
-            menu.m_loadingOverlay = new GameObject("Overlay");
-            UINewCareerSettings settings = Add<UINewCareerSettings>(go, "Settings");
-            menu.m_careerSettings = settings;
-            menu.m_components = new MenuComponent[] { settings };
-            menu.m_extraHideComponents = new MenuComponent[0];
-            settings.m_playerNameLabel = Add<UILabel>(go, "PlayerName");
-            settings.m_teamNameLabel = Add<UILabel>(go, "TeamName");
-            settings.m_countryNameLabel = Add<UILabel>(go, "Country");
-            settings.m_playerNameInput = Add<BoxCollider>(go, "PlayerInput").gameObject.AddComponent<UIInput>();
-            settings.m_teamNameInput = Add<UIInput>(go, "TeamInput");
-            settings.m_leagueLeftButton = new GameObject("Left");
-            settings.m_leagueRightButton = new GameObject("Right");
-            settings.m_divisionStartSelect = Add<DevDivisionSelectSpin>(go, "Division");
-            settings.m_divisionStartSelect.m_parent = new GameObject("Divisions").transform;
-            settings.m_divisionStartSelect.m_prefab = Add<UILabel>(null, "DivisionItem");
-            UIColorSelectSpin[] pickers = new UIColorSelectSpin[2];
-            for (int i = 0; i < 2; i++)
-            {
-                pickers[i] = Add<UIColorSelectSpin>(go, "Colors" + i);
-                pickers[i].m_itemPrefab = new GameObject("ColorItem");
-            }
-            settings.m_homeColorPicker = pickers[0];
-            settings.m_awayColorPicker = pickers[1];
-            UIAvatarSelector avatars = Add<UIAvatarSelector>(go, "Avatars");
-            foreach (bool female in new[] { false, true })
-            {
-                avatars.m_avatars.Add(new UIAvatarSelector.AvatarMapping { m_button = new GameObject("Avatar"), m_selection = new GameObject("Selected"), m_largeSpriteName = female ? "manager_f" : "manager_m", m_isFemale = female });
-            }
-            settings.m_avatarSelector = avatars;
-            go.SetActive(true);
-            Engine.Run(2);
-
-            menu.Show(null);
-            settings.m_leagueRightButton.SendMessage("OnClick");
-            avatars.m_avatars[1].m_button.SendMessage("OnClick");
-            pickers[0].OnNext(null);
-            CountryData country = settings.SelectedCountry;
-            string homeColor = settings.PlayerColorChoices.homeShirtColor;
-            Assert.Equal(DatabaseManager.Instance.GetAllCountries()[1].id, country.id);
-            Assert.Equal("Ms. Pixel", settings.PlayerName);
-            Assert.Equal(pickers[0].SelectedColor.name, homeColor);
-
-            go.SendMessage("GotoCareerMenu");
-            Assert.True(Engine.RunUntil(() => CareerManager.InCareer, 600));
-            Assert.Equal(country.id, CareerManager.PlayerData.countryId);
-            Assert.Equal("Ms. Pixel", CareerManager.PlayerData.name);
-            Assert.Equal(homeColor, CareerManager.PlayerData.Team.homeKitShirt);
-        }
-
-        [Fact]
         public void SquadScreenPlacesTheFormationSavesASwapRefusesABannedPlayerAndAutoSortsTheAvailableBest()
         {
-            BootMenus();
-            CareerFormationMenu squad;
-            CareerMenu hub = BuildCareerMenus(out squad);
-            hub.SendMessage("OnSquadClick");
-            Assert.True(Engine.RunUntil(() => MenuHandler.Instance.CurrentMenu == squad && !MenuHandler.Instance.IsChangingMenu, 120));
+            MenuHandler menus = BootMenus();
+            Program.StartNewCareer("MyTeam");
+            CareerFormationMenu squad = menus.m_careerFormationMenu;
+            Program.Tap(menus.m_careerMenu, "SquadButton");
+            Assert.True(Program.ShowMenu(squad));
             FullTeamData team = TeamManager.Instance.PlayerControlledTeam.Info;
             Func<List<PlayerData>> starters = () => team.Players.FindAll(p => p.DynamicInfo.PitchIndex != EPitchIndex.Benched);
             Action<PlayerData> click = player => TestGame.Field<List<UIFormationRow>>(squad, "m_playerRows").Find(r => r.PlayerInfo == player).SendMessage("OnClick");
@@ -313,53 +187,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void IncidentPopupShowsTheQueuedIncidentsInTurnAndRecordsEachAnswer()
+        public void HubsStandingsSortByPointsGoalDifferenceAndGoalsWithTheMappingsLines()
         {
-            BootMenus();
-            Incident news = Incident.CreateIncident(IncidentData.EIncidentType.GenericTextInfo, IncidentData.EVisualStyle.Newspaper, "News", "Body");
-            Incident offer = Incident.CreateIncident(IncidentData.EIncidentType.GenericTextInfo, IncidentData.EVisualStyle.InternalTeamEmail, "Offer", "Body");
-            offer.IncidentData.yesNoPrompt = true;
-            CareerManager.AddInfoIncident(news);
-            CareerManager.AddInfoIncident(offer);
-
-            GameObject go = new GameObject("IncidentPopup");
-            go.SetActive(false);
-            UIIncidentPopup popup = go.AddComponent<UIIncidentPopup>();
-            popup.m_headerLabel = Add<UILabel>(popup.gameObject, "Header");
-            popup.m_descriptionLabel = Add<UILabel>(popup.gameObject, "Description");
-            popup.m_okButton = new GameObject("Ok");
-            popup.m_yesButton = new GameObject("Yes");
-            popup.m_noButton = new GameObject("No");
-            go.SetActive(true);
-            int shown = -1;
-            Incident last = null;
-            popup.SetOnDone((count, incident) => { shown = count; last = incident; });
-            Engine.Run(1);
-
-            Assert.True(UIIncidentPopup.IsShowing);
-            Assert.Equal("News", popup.m_headerLabel.text);
-            popup.m_okButton.SendMessage("OnClick");
-            Assert.Equal("Offer", popup.m_headerLabel.text);
-            Assert.True(popup.m_yesButton.activeSelf);
-            popup.m_noButton.SendMessage("OnClick");
-            Engine.Run(1);
-
-            Assert.Equal(2, shown);
-            Assert.Same(offer, last);
-            Assert.Equal(IncidentData.EIncidentResponse.POSITIVE, news.IncidentData.incidentResponse);
-            Assert.Equal(IncidentData.EIncidentResponse.No, offer.IncidentData.incidentResponse);
-            Assert.False(UIIncidentPopup.IsShowing);
-            Assert.True(popup == null);
-        }
-
-        [Fact]
-        public void CompetitionTableSortsByPointsGoalDifferenceAndGoalsWithTheMappingsLines()
-        {
-            BootMenus();
-            new GameObject("ColorSettings").AddComponent<ColorSettings>().LoadSettings(ok => { });
-            List<ColorDefinition> colors = ColorSettings.Current.CareerHomeColors;
-            UINewCareerSettings.ColorChoices choices = new UINewCareerSettings.ColorChoices { homeShirtColor = colors[0].name, awayShirtColor = colors[1].name };
-            CareerManager.NewCareer("Manager", "MyTeam", "manager_m", false, DatabaseManager.Instance.GetAllCountries()[0], choices, -1);
+            MenuHandler menus = BootMenus();
+            Program.StartNewCareer("MyTeam");
             Competition league = CareerManager.PlayerLeague;
             List<StandingsEntry> entries = league.TeamPools[0].Standings.GetSortedStandings();
             // Equal points: goal difference first, then goals.
@@ -373,24 +204,7 @@ namespace Game.Tests
             entries[6].goalsFor = 3;
             entries[6].goalsAgainst = 0;
 
-            UICompetitionTable table = Add<UICompetitionTable>(null, "Table");
-            table.m_leagueHeader = new GameObject("LeagueHeader");
-            table.m_cupHeader = new GameObject("CupHeader");
-            table.m_uiGrid = Add<UIGrid>(table.gameObject, "Grid");
-            table.m_scrollUpArrow = new GameObject("Up");
-            table.m_scrollDownArrow = new GameObject("Down");
-            UICompetitionTableRowLeague row = Add<UICompetitionTableRowLeague>(null, "Row");
-            foreach (string label in new[] { "m_rankLabel", "m_teamLabel", "m_playedLabel", "m_wonLabel", "m_drawnLabel", "m_lostLabel", "m_goalDifferenceLabel", "m_pointsLabel" })
-            {
-                Set(row, label, Add<UILabel>(row.gameObject, label));
-            }
-            row.m_background = Add<UISprite>(row.gameObject, "Background");
-            row.m_promotionLine = new GameObject("Promotion");
-            row.m_relegationLine = new GameObject("Relegation");
-            row.m_qualificationLine = new GameObject("Qualification");
-            row.m_promotionLine.transform.parent = row.m_relegationLine.transform.parent = row.m_qualificationLine.transform.parent = row.transform;
-            table.m_leagueTableRow = row;
-            table.SelectedCompetition = league;
+            UILeagueTable table = menus.m_careerMenu.m_standingsTable;
             table.RepopulateTable();
             Engine.Run(1);
 

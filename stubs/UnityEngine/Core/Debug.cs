@@ -83,7 +83,7 @@ namespace UnityEngine
             }
             else
             {
-                Console.Out.WriteLine(type + ": " + text + (type == LogType.Exception && Environment.GetEnvironmentVariable("STACK") != null ? stackTrace : ""));
+                Console.Out.WriteLine(type + ": " + text);
             }
             Application.RaiseLog(text, stackTrace ?? new System.Diagnostics.StackTrace(2, false).ToString(), type);
         }
