@@ -27,7 +27,7 @@ namespace Host
         }
 
         // From the main menu: career (with a saved career, the new-career screen beside it, as its menus lead there), the
-        // team's name typed, start; the hub shown, its news answered.
+        // team's name typed, start; the hub shown.
         public static void StartNewCareer(string teamName)
         {
             MenuHandler menus = MenuHandler.Instance;
@@ -44,6 +44,7 @@ namespace Host
             menus.m_careerMenuNew.m_careerSettings.m_teamNameLabel.text = teamName;   // as its input sets it
             Tap(menus.m_careerMenuNew, "StartButton");
             ShowMenu(menus.m_careerMenu);
+            Engine.RunSeconds(1f);   // the loading screen hides
         }
 
         // The hub's simulate button until the round is over: the news it shows first, then the week's results, answered.

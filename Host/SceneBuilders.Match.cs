@@ -94,7 +94,12 @@ namespace Host
 
             GameObject outro = AddChild(root, "OutroScreen");
             outro.AddComponent<UIPanel>();
-            outro.AddComponent<OutroScreenMenu>();
+            // In a career the outro's next shows the match's earnings in its place.
+            GameObject postCareer = AddChild(root, "PostCareerMatch");
+            postCareer.AddComponent<UIPanel>();
+            postCareer.AddComponent<UIPostCareerMatch>();
+            postCareer.SetActive(false);
+            outro.AddComponent<OutroScreenMenu>().m_postCareerPopup = postCareer;
             outro.SetActive(false);
             gui.m_outroScreenObject = outro;
 

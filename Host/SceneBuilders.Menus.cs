@@ -1,5 +1,5 @@
-// The menu scene's MenuHandler with its screens as children (its InitializeRoutine sets them up and hides them), the
-// main menu the one it starts at; each menu shown is logged. A screen holds the widgets its code looks up (Wire), the
+// The menu scene's MenuHandler with its screens as children (its InitializeRoutine sets them up and hides them); it
+// starts at the main menu, or at the hub back from a career's match; each menu shown is logged. A screen holds the widgets its code looks up (Wire), the
 // scene's buttons (an object with a collider; a UIButtonMessage calls the screen's method) and the row templates and
 // popups it copies, kept in an inactive holder out of play.
 using System.Collections.Generic;
@@ -26,11 +26,12 @@ namespace Host
             Caption(Button(AddChild(mainMenu.gameObject, "QuickMatchButton"), go, "GotoTeamSelectMenu"), "MenuFormation.QuickMatch");
             Button(AddChild(mainMenu.gameObject, "CareerButton"), mainMenu.gameObject, "GotoCareer");
             handler.m_mainMenu = mainMenu;
-            handler.m_startAtMenu = mainMenu;
             handler.m_teamSelectMenu = CreateTeamSelectMenu(go);
             handler.m_formationMenu = CreateFormationMenu(go);
             handler.m_careerMenuNew = CreateCareerMenuNew(go, templates);
             handler.m_careerMenu = CreateCareerMenu(go, templates);
+            // Back from a career's match, the hub.
+            handler.m_startAtMenu = CareerManager.InCareer ? (Menu)handler.m_careerMenu : mainMenu;
             handler.m_careerFormationMenu = CreateScreen<CareerFormationMenu>(go);
             handler.m_careerFormationMenu.m_loadingPopup = Template<UIShopLoadingPopup>(templates);
             Wire(handler.m_careerFormationMenu, ScreenDepth, true);

@@ -128,6 +128,43 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void CareerRoundPlayedInTheMatchSceneEndsBackAtTheHub()
+        {
+            MenuHandler menus = BootMenus();
+            Program.StartNewCareer("MyTeam");
+            CareerFormationMenu squad = menus.m_careerFormationMenu;
+            int played = CareerManager.CompleteFixtures.Count;
+            for (int i = 0; i < 3 && menus.CurrentMenu != squad; i++)
+            {
+                Program.AnswerIncidents();
+                menus.m_careerMenu.m_nextButton.gameObject.SendMessage("OnClick");
+                Program.AnswerIncidents();
+            }
+            Assert.True(Program.ShowMenu(squad));
+
+            // Play with the team under AI control (its popup: ok), the match, the outro's next, the match's earnings and
+            // their next: back at the hub, the round played.
+            TeamManager.Instance.PlayerTeamUnderAIControl = true;
+            for (int i = 0; i < 6 && !GameManager.HasInstance; i++)
+            {
+                UIShopLoadingPopup popup = UnityEngine.Object.FindObjectOfType<UIShopLoadingPopup>();
+                (popup != null ? popup.m_okButton : squad.m_playButton).SendMessage("OnClick");
+                Engine.RunUntil(() => GameManager.HasInstance || UnityEngine.Object.FindObjectOfType<UIShopLoadingPopup>() != null, 600);
+            }
+            GameManager game = GameManager.Instance;
+            Assert.True(Engine.RunUntil(() => game.State == GameManager.EGameState.GameOver && !game.GetSequenceOverseer.IsRunningAnySequence, Program.MatchFrames));
+            int goals = game.PlayerControlledTeamStatistics.Goals;
+            Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<OutroScreenMenu>() != null, 600));
+            UnityEngine.Object.FindObjectOfType<OutroScreenMenu>().m_nextButton.SendMessage("OnClick");
+            UIPostCareerMatch earnings = UnityEngine.Object.FindObjectOfType<UIPostCareerMatch>();
+            Assert.True(Engine.RunUntil(() => { if (earnings != null) earnings.m_nextButton.SendMessage("OnClick"); return Engine.LoadedSceneName == Scenes.MenuSceneName; }, 600));
+            Assert.True(Program.ShowMenu(MenuHandler.Instance.m_careerMenu));
+            Assert.Equal(played + 1, CareerManager.CompleteFixtures.Count);
+            MatchUp match = CareerManager.GetLastPlayedRound().PlayerMatch;
+            Assert.Equal(goals, match.HomeTeam.IsPlayerTeam ? match.homeTeamScore : match.awayTeamScore);
+        }
+
+        [Fact]
         public void SquadScreenPlacesTheFormationSavesASwapRefusesABannedPlayerAndAutoSortsTheAvailableBest()
         {
             MenuHandler menus = BootMenus();
