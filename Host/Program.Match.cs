@@ -37,12 +37,13 @@ namespace Host
             Engine.RunUntil(() => !GameManager.HasInstance && Engine.LoadedSceneName == Scenes.MenuSceneName, 600);
         }
 
-        // TeamSelectMenu's teams (the first the player's), FormationMenu's play: the match scene with the kick-off to come.
-        public static GameManager StartMatch(TeamData home, TeamData away)
+        // TeamSelectMenu's teams (the first the player's), FormationMenu's play: the match scene with the kick-off to come;
+        // the player's team under AI control unless the user plays it (as the screens leave it).
+        public static GameManager StartMatch(TeamData home, TeamData away, bool underAIControl = true)
         {
             TeamManager teams = TeamManager.Instance;
             teams.Setup(home.GetFullTeamData(), away.GetFullTeamData(), true);
-            teams.PlayerTeamUnderAIControl = true;
+            teams.PlayerTeamUnderAIControl = underAIControl;
             // FormationMenu's default 4-4-2, the line-ups set from the players' start positions as the menu sets them.
             teams.PrepareForGame(EFormationType.T442, true);
             LoadingScene.LoadLevel(Scenes.GameSceneName);

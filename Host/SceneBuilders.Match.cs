@@ -32,11 +32,6 @@ namespace Host
             // the scene (their Start listens to the ball's possession); the intro then stops them.
             TeamManager.Instance.m_inactivateAITeam = false;
             TeamManager.Instance.ActivateTeamAIs();
-            // Screen units per metre of the pitch (set by no game code).
-            if (GameGlobals.ToScreenXFactor == 0f)
-            {
-                GameGlobals.ToScreenXFactor = GameGlobals.ToScreenYFactor = 10f;
-            }
 
             // The game settings (from the static data) and the colour settings, unless the menus loaded them already.
             GameSettings settings = new GameObject("GameSettings").AddComponent<GameSettings>();
@@ -45,10 +40,9 @@ namespace Host
             {
                 settings.gameObject.AddComponent<ColorSettings>().LoadSettings(done => { });
             }
-            BuildArena(pitch.GetComponent<UIPitch>(), pitch.Bounds);
+            BuildArena(pitch.GetComponent<UIPitch>(), pitch.GetComponent<UIPitch>().PitchBounds);
 
-            Camera.main.gameObject.AddComponent<tk2dCamera>();
-            Camera.main.gameObject.AddComponent<CameraFollowTarget>();
+            CreateCameraFollower();
             Camera.main.gameObject.AddComponent<SubstitutionCamera>();
 
             GameObject game = new GameObject("GameManager");

@@ -12,12 +12,28 @@ namespace Host
         // The kits the static data's teams wear, and the hair.
         public static readonly string[] SpriteKitKeys = { "plain", "hair_plain" };
 
-        // The pitch (Pitch, and UIPitch for the camera).
+        // The pitch (Pitch, and UIPitch for the camera). The camera and the sprites work in screen units, ten to the metre
+        // with the origin at the pitch's centre, where CameraFollowTarget starts (set by no game code); UIPitch takes the
+        // pitch in them.
         public static Pitch CreatePitch()
         {
             GameObject go = new GameObject("Pitch");
-            go.AddComponent<UIPitch>();
-            return go.AddComponent<Pitch>();
+            UIPitch ui = go.AddComponent<UIPitch>();
+            Pitch pitch = go.AddComponent<Pitch>();
+            GameGlobals.ToScreenXFactor = GameGlobals.ToScreenYFactor = 10f;
+            GameGlobals.WorldOffset = pitch.CenterPoint;
+            GameGlobals.ScreenOffset = pitch.CenterPoint * 10f;
+            ui.SetPitchBounds(new Bounds(Vector3.zero, new Vector3(pitch.m_width, pitch.m_length) * 10f));
+            return pitch;
+        }
+
+        // The camera that follows play, turned a quarter so that the pitch's length (y) runs across the landscape screen,
+        // as CameraFollowTarget reads the view's width along y.
+        public static CameraFollowTarget CreateCameraFollower()
+        {
+            Camera.main.transform.rotation = Quaternion.Euler(0f, 0f, 90f);
+            Camera.main.gameObject.AddComponent<tk2dCamera>();
+            return Camera.main.gameObject.AddComponent<CameraFollowTarget>();
         }
 
         // The ball (slowing by 8 a second each second on the grass) with its out-of-play judge (BallOut sets

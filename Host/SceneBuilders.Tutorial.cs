@@ -27,11 +27,6 @@ namespace Host
             new GameObject("EasyTouch").AddComponent<EasyTouch>();
             new GameObject("InputWrapper").AddComponent<InputWrapper>();
             CreateMatchObjects();
-            // Screen units per metre of the pitch (set by no game code).
-            if (GameGlobals.ToScreenXFactor == 0f)
-            {
-                GameGlobals.ToScreenXFactor = GameGlobals.ToScreenYFactor = 10f;
-            }
             UIPlayer prefab = TeamManager.Instance.m_team1.m_playerPrefab.GetComponent<UIPlayer>();
             // The steps take the tapped player from the touch's picked object: a collider the size of the sprite.
             if (prefab.GetComponent<BoxCollider>() == null)
@@ -53,13 +48,13 @@ namespace Host
             manager.m_tutorialButton = AddChild(root, "TutorialButton");
             manager.m_tutorialButton.SetActive(false);
 
-            // The dribble's target and the tackle's goal, in screen units (ten to the metre).
+            // The dribble's target and the tackle's goal, in screen units.
             LearnDribble dribble = AddStep<LearnDribble>(root, "LearnDribble");
             dribble.m_targetPoint = AddChild(root, "DribbleTarget");
-            dribble.m_targetPoint.transform.localPosition = new Vector3(300f, 400f, 0f);
+            dribble.m_targetPoint.transform.localPosition = MathHelper.ConvertWorldPosToScreen(new Vector2(30f, 40f));
             LearnTackle tackle = AddStep<LearnTackle>(root, "LearnTackle");
             tackle.m_goalTarget = AddChild(root, "TackleTarget").transform;
-            tackle.m_goalTarget.localPosition = new Vector3(325f, 50f, 0f);
+            tackle.m_goalTarget.localPosition = MathHelper.ConvertWorldPosToScreen(new Vector2(32.5f, 5f));
             manager.m_steps = new TutorialSequenceBase[]
             {
                 AddStep<LearnTakeControl>(root, "LearnTakeControl"), dribble, AddStep<LearnPass>(root, "LearnPass"),
@@ -70,8 +65,7 @@ namespace Host
             manager.m_gameSettings.LoadSettings(done => { });
             if (Camera.main.GetComponent<CameraFollowTarget>() == null)
             {
-                Camera.main.gameObject.AddComponent<tk2dCamera>();
-                Camera.main.gameObject.AddComponent<CameraFollowTarget>();
+                CreateCameraFollower();
             }
             return manager;
         }

@@ -213,6 +213,36 @@ namespace Game.Tests
             Assert.Equal(receiver, ball.PlayerInPossession);
         }
 
+        // Under the user's control the kick-off waits for his tap on a teammate: a tap at the teammate's point on the
+        // screen passes to him.
+        [Fact]
+        public void TheUsersKickOffWaitsForATapOnATeammateAndPassesToHim()
+        {
+            TestGame.Reset();
+            Host.Program.Start(Application.persistentDataPath);
+            TeamManager teams = TeamManager.Instance;
+            Engine.RunUntil(() => teams.TeamInfos != null, 60);
+            GameManager game = Host.Program.StartMatch(teams.TeamInfos[0], teams.TeamInfos[1], false);
+            Ball ball = Ball.Instance;
+            Assert.True(Engine.RunUntil(() => game.GetSequenceOverseer.ActiveSequence is KickOffSequence && ball.PlayerInPossession != null &&
+                TestGame.Field<object>(game.GetSequenceOverseer.ActiveSequence, "m_state").ToString() == "WaitForPlayer", 20000));
+            Player kicker = ball.PlayerInPossession;
+            Assert.Same(teams.PlayerControlledTeam, kicker.Team);
+            Engine.Run(300);
+            Assert.Same(kicker, ball.PlayerInPossession);
+
+            Player mate = kicker.Team.FindClosestTeamMate(kicker);
+            Vector3 pixels = Camera.main.WorldToScreenPoint(MathHelper.ConvertWorldPosToScreen(mate.Physics.Position));
+            Assert.True(pixels.x > 0f && pixels.x < Screen.width && pixels.y > 0f && pixels.y < Screen.height);
+            Player receiver = null;
+            Ball.EventBallPassed += (from, to, point) => receiver = to;
+            EasyTouch.FeedTouchDown(0, pixels);
+            Engine.Step();
+            EasyTouch.FeedTouchUp(0);
+            Assert.True(Engine.RunUntil(() => receiver != null, 120));
+            Assert.Same(mate, receiver);
+        }
+
         // Job 5: a .TAC file (name, a junk byte, 35 ball cells for each of ten players, trailing bytes) read into its
         // formation: one player cell per ball cell, high nibble x, low nibble y.
         [Fact]
