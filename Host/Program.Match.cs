@@ -8,7 +8,9 @@ namespace Host
 {
     public static partial class Program
     {
-        // At most this many frames for a match (90 minutes at the game's time scale take some 15000).
+        // At most this many frames for a match. 90 minutes of running clock at the game's time scale (25) take 12,960
+        // frames; with the intro, half time, the restarts and the goals (some 900 frames each: celebration, kick-off)
+        // whole matches took 28,000 to 35,000.
         public const int MatchFrames = 200000;
 
         static partial void RunMatch(string homeTeam, string awayTeam)
