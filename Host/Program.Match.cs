@@ -9,7 +9,9 @@ namespace Host
 {
     public static partial class Program
     {
-        // At most this many frames for a match (90 minutes at the game's time scale take some 15000).
+        // At most this many frames for a match. 90 minutes of running clock at the game's time scale (25) take 12,960
+        // frames; with the intro, half time, the restarts and the goals (some 900 frames each: celebration, kick-off)
+        // whole matches took 28,000 to 35,000.
         public const int MatchFrames = 200000;
 
         static partial void RunMatch(string homeTeam, string awayTeam)
@@ -39,8 +41,9 @@ namespace Host
         }
 
         // From the main menu, as a player taps: quick match, the two teams (the first the player's), next, then
-        // FormationMenu's play (its default 4-4-2), the player's team under AI control: the match scene with the kick-off to come.
-        public static GameManager StartMatch(TeamData home, TeamData away)
+        // FormationMenu's play (its default 4-4-2): the match scene with the kick-off to come; the player's team under AI
+        // control unless the user plays it (as the screens leave it).
+        public static GameManager StartMatch(TeamData home, TeamData away, bool underAIControl = true)
         {
             MenuHandler menus = MenuHandler.Instance;
             ShowMenu(menus.m_mainMenu);
@@ -57,7 +60,7 @@ namespace Host
                 (homeButton.IsSelected && homeButton.IsPlayer ? awayButton : homeButton).SendMessage("OnClick");
             }
             Engine.Run(120);
-            TeamManager.Instance.PlayerTeamUnderAIControl = true;
+            TeamManager.Instance.PlayerTeamUnderAIControl = underAIControl;
             Tap(select, "NextButton");
 
             FormationMenu formation = menus.m_formationMenu;
