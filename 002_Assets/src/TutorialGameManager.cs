@@ -385,6 +385,7 @@ public class TutorialGameManager : MonoBehaviour
 	public void CloseTutorial ()
 	{
 		m_nextStep = m_steps.Length;
+		StopAllCoroutines();   // no runner reaches its point to start a step again
 
 		if (m_sequenceOverseer.IsRunningAnySequence)
 		{

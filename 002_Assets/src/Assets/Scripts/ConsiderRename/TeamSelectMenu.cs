@@ -71,6 +71,7 @@ public class TeamSelectMenu : Menu
     [ThisMethodNeedsFixing]
     protected override void OnPreShow()
     {
+        TutorialGameManager.Instance.CloseTutorial();
         m_topHeaderLabel.text = LanguageManager.Instance.GetTextValue( m_quickMatchKey );
         m_subHeaderLabel.text = LanguageManager.Instance.GetTextValue( m_selectTeamFriendlyKey );
 
