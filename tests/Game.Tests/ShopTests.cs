@@ -13,23 +13,18 @@ namespace Game.Tests
         {
             TestGame.Reset();
             Host.Program.Start(Application.persistentDataPath);
-            Engine.RunUntil(() => MenuHandler.Instance.CurrentMenu != null && !MenuHandler.Instance.IsChangingMenu, 120);
+            Host.Program.ShowMenu(MenuHandler.Instance.m_mainMenu);
             DatabaseManager db = DatabaseManager.Instance;
             CountryData country = db.GetAllCountries()[0];
             CareerManager.NewCareer("Mr. Pixel", "Test FC", "", false, country, default, db.GetLowestCompetition(country.id).id);
             CareerManager.PlayerData.ManagerData.money = money;
         }
 
-        private static void Shown(Menu menu)
-        {
-            Engine.RunUntil(() => MenuHandler.Instance.CurrentMenu == menu && !MenuHandler.Instance.IsChangingMenu, 120);
-        }
-
         // The shop shown at the page of the given index, as the hub's shop button and the incidents open it.
         private static T OpenShop<T>(int index) where T : MenuComponent
         {
             MenuHandler.Instance.GotoCareerShopMenu(index);
-            Shown(MenuHandler.Instance.m_careerShopMenu);
+            Host.Program.ShowMenu(MenuHandler.Instance.m_careerShopMenu);
             return MenuHandler.Instance.m_careerShopMenu.GetComponentInChildren<T>();
         }
 
@@ -150,7 +145,7 @@ namespace Game.Tests
             Boot(0);
             MenuHandler.Instance.GotoCareerManagerMenu();
             CareerManagerMenu menu = MenuHandler.Instance.m_careerManagerMenu;
-            Shown(menu);
+            Host.Program.ShowMenu(menu);
             UICompetitionTableRowLeague[] rows = menu.GetComponentsInChildren<UICompetitionTableRowLeague>();
             Assert.Equal(CareerManager.PlayerLeague.TeamPools[0].Standings.StandingsEntries.Count, rows.Length);
             Assert.Contains(rows, r => r.m_teamLabel.text == "Test FC");
