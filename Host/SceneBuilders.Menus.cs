@@ -34,6 +34,8 @@ namespace Host
             handler.m_startAtMenu = CareerManager.InCareer ? (Menu)handler.m_careerMenu : mainMenu;
             handler.m_careerFormationMenu = CreateScreen<CareerFormationMenu>(go);
             handler.m_careerFormationMenu.m_loadingPopup = Template<UIShopLoadingPopup>(templates);
+            GameObject auto = Button(AddChild(handler.m_careerFormationMenu.gameObject, "AutoButton"), handler.m_careerFormationMenu.gameObject, "OnAutoClicked");
+            handler.m_careerFormationMenu.m_autoButtonLabel = AddChild(auto, "Caption").AddComponent<UILabel>();
             Wire(handler.m_careerFormationMenu, ScreenDepth, true);
             // The shop's screens (SceneBuilders.Shop.cs); the shop is also the hub's.
             handler.m_careerMenu.shopMenu = handler.m_careerShopMenu = CreateCareerShopMenu(go);
@@ -109,7 +111,7 @@ namespace Host
         }
 
         // The career hub: overview, standings and fixtures with their tabs, next, the simulation's win/draw/lose, squad,
-        // shop and manager; the incident popup and the week's standings it shows.
+        // shop, manager and back; the incident popup and the week's standings it shows.
         private static CareerMenu CreateCareerMenu(GameObject handler, GameObject templates)
         {
             CareerMenu hub = CreateScreen<CareerMenu>(handler);
@@ -143,6 +145,7 @@ namespace Host
             hub.m_nextButtonLabel.gameObject.AddComponent<LocalizedUILabel>().m_localizedKey = "Career.Overview.Next";
             Button(hub.m_shopButton.gameObject, hub.gameObject, "OnShopClick");
             Button(hub.m_managerButton.gameObject, hub.gameObject, "OnManagerClick");
+            Button(AddChild(hub.gameObject, "BackButton"), hub.gameObject, "OnBackClick");   // leaves the career
             foreach (string button in new[] { "Squad", "SimulateWin", "SimulateDraw", "SimulateLose" })
             {
                 Button(AddChild(hub.gameObject, button + "Button"), hub.gameObject, "On" + button + (button == "Squad" ? "Click" : ""));

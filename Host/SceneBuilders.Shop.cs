@@ -9,7 +9,7 @@ namespace Host
     {
         // The shop: its Shop, the loading popup the pages share, the pages in the order of their tabs (the Goto
         // indices the game uses: cash 0, coach 1, energy 2, players 3) and the tab bar, each tab captioned with its
-        // page's title. The pages hide with the menu.
+        // page's title; its back button (to the hub). The pages hide with the menu.
         public static CareerShopMenu CreateCareerShopMenu(GameObject parent)
         {
             GameObject go = AddChild(parent, "CareerShopMenu");
@@ -57,6 +57,7 @@ namespace Host
             }
             Wire(menu.m_shopTabBar, 1);
             Wire(menu, 1);
+            Button(AddChild(go, "BackButton"), go, "OnBackClick");
             go.SetActive(true);
             return menu;
         }
@@ -83,7 +84,7 @@ namespace Host
         }
 
         // The manager's screen: a tab of the country's competitions (a spin through them and the selected one's
-        // table), a tab of the manager's statistics.
+        // table), a tab of the manager's statistics; its back button (to the hub).
         public static CareerManagerMenu CreateCareerManagerMenu(GameObject parent)
         {
             GameObject go = AddChild(parent, "CareerManagerMenu");
@@ -131,15 +132,17 @@ namespace Host
                 tab.AddComponent<UITabBase>().m_target = target;
             }
             Wire(menu, 1);
+            Button(AddChild(go, "BackButton"), go, "OnBackClick");
             go.SetActive(true);
             return menu;
         }
 
-        // The squad's screen holds no widget its code looks up.
+        // The squad's screen holds no widget its code looks up, only its back button.
         public static CareerSquadMenu CreateCareerSquadMenu(GameObject parent)
         {
             CareerSquadMenu menu = AddChild(parent, "CareerSquadMenu").AddComponent<CareerSquadMenu>();
             Wire(menu, 0);
+            Button(AddChild(menu.gameObject, "BackButton"), menu.gameObject, "OnBackClick");
             return menu;
         }
     }

@@ -55,7 +55,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CareerStartsANewCareerWithTheChosenCountryAvatarAndShirtColourThenLoadsTheSavedOne()
+        public void CareerStartsANewCareerWithTheChosenCountryAvatarAndShirtColourLeftByBackThenLoadsTheSavedOne()
         {
             MenuHandler menus = BootMenus();
             Program.Tap(menus.m_mainMenu, "CareerButton");
@@ -76,10 +76,11 @@ namespace Game.Tests
             Assert.Equal("Ms. Pixel", CareerManager.PlayerData.name);
             Assert.Equal(homeColor, CareerManager.PlayerData.Team.homeKitShirt);
 
-            // Left for the main menu, career goes on with the saved career.
-            menus.GotoMainMenu();
+            // The hub's back leaves the career for the main menu; career goes on with the saved career.
+            Engine.RunSeconds(1f);   // the loading screen hides
+            Program.Tap(menus.m_careerMenu, "BackButton");
             Assert.True(Program.ShowMenu(menus.m_mainMenu));
-            CareerManager.LeaveCareer();
+            Assert.False(CareerManager.InCareer);
             Program.Tap(menus.m_mainMenu, "CareerButton");
             Assert.True(Program.ShowMenu(menus.m_careerMenu));
             Assert.Equal("Ms. Pixel", CareerManager.PlayerData.name);
@@ -128,7 +129,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CareerRoundPlayedInTheMatchSceneEndsBackAtTheHub()
+        public void CareerRoundPlayedInTheMatchSceneEndsBackAtTheHubWhereMenuSoundsPlay()
         {
             MenuHandler menus = BootMenus();
             Program.StartNewCareer("MyTeam");
@@ -162,6 +163,18 @@ namespace Game.Tests
             Assert.Equal(played + 1, CareerManager.CompleteFixtures.Count);
             MatchUp match = CareerManager.GetLastPlayedRound().PlayerMatch;
             Assert.Equal(goals, match.HomeTeam.IsPlayerTeam ? match.homeTeamScore : match.awayTeamScore);
+
+            // A menu sound after the scene change plays: a coach row's click in the shop.
+            List<LogType> logs = new List<LogType>();
+            Application.logMessageReceived += (message, stack, type) => logs.Add(type);
+            CareerShopMenu shop = MenuHandler.Instance.m_careerShopMenu;
+            MenuHandler.Instance.m_careerMenu.m_shopButton.gameObject.SendMessage("OnClick");
+            Assert.True(Program.ShowMenu(shop));
+            shop.m_shopTabBar.m_shopButtons[1].gameObject.SendMessage("OnClick");
+            Assert.True(Engine.RunUntil(() => shop.GetComponentsInChildren<StaffItemRow>().Length > 0, 120));
+            shop.GetComponentsInChildren<StaffItemRow>()[0].gameObject.SendMessage("OnClick");
+            Assert.True(SoundManager.Instance.IsPlaying(UnityEngine.Object.FindObjectOfType<MenuSounds>().m_sounds[(int)MenuSounds.ESound.Click]));
+            Assert.DoesNotContain(LogType.Exception, logs);
         }
 
         [Fact]
@@ -216,7 +229,8 @@ namespace Game.Tests
             PlayerData injured = starters().Find(p => p.DynamicInfo.CurrentPosition != EFormationPosition.GK);
             injured.DynamicInfo.SetInjured(2, false);
             Assert.True(Engine.RunUntil(() => squad.m_playerRowPanel.alpha >= 1f, 120));
-            squad.OnAutoClicked();
+            Program.Tap(squad, "AutoButton");
+            Assert.Equal("Auto: best", squad.m_autoButtonLabel.text);
             Assert.Equal(EPitchIndex.Benched, injured.DynamicInfo.PitchIndex);
             Assert.Equal(11, starters().Count);
             Assert.All(starters(), p => Assert.False(p.DynamicInfo.IsInjured || p.DynamicInfo.IsBanned));

@@ -41,7 +41,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CoachIsHiredWithGameMoney()
+        public void CoachIsHiredWithGameMoneyAndBackGoesToTheHub()
         {
             Boot(20000);
             UICoachShopComponent page = OpenShop<UICoachShopComponent>(1);
@@ -74,6 +74,10 @@ namespace Game.Tests
             Tap(popup.m_okButton);
             Assert.Equal(3, career.SkillsCoach.CoachData.coachDBId);
             Assert.Equal(0, career.ManagerData.money);
+
+            // Back: the hub.
+            Host.Program.Tap(MenuHandler.Instance.m_careerShopMenu, "BackButton");
+            Assert.True(Host.Program.ShowMenu(MenuHandler.Instance.m_careerMenu));
         }
 
         [Fact]
@@ -140,7 +144,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ManagerScreenShowsThePlayersLeagueTable()
+        public void ManagerScreenShowsThePlayersLeagueTableAndGoesBackToTheHub()
         {
             Boot(0);
             MenuHandler.Instance.GotoCareerManagerMenu();
@@ -149,6 +153,9 @@ namespace Game.Tests
             UICompetitionTableRowLeague[] rows = menu.GetComponentsInChildren<UICompetitionTableRowLeague>();
             Assert.Equal(CareerManager.PlayerLeague.TeamPools[0].Standings.StandingsEntries.Count, rows.Length);
             Assert.Contains(rows, r => r.m_teamLabel.text == "Test FC");
+
+            Host.Program.Tap(menu, "BackButton");
+            Assert.True(Host.Program.ShowMenu(MenuHandler.Instance.m_careerMenu));
         }
     }
 }

@@ -100,19 +100,24 @@ namespace Game.Tests
                 {
                     return;
                 }
-                using (StreamReader reader = new StreamReader(context.Request.InputStream))
+                string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                string authorization = context.Request.Headers["Authorization"];
+                try
                 {
-                    string body = reader.ReadToEnd();
-                    lock (Bodies)
-                    {
-                        Authorizations.Add(context.Request.Headers["Authorization"]);
-                        Bodies.Add(body);
-                    }
+                    byte[] answer = Encoding.UTF8.GetBytes(Answer);
+                    context.Response.StatusCode = Status;
+                    context.Response.OutputStream.Write(answer, 0, answer.Length);
+                    context.Response.Close();
                 }
-                byte[] answer = Encoding.UTF8.GetBytes(Answer);
-                context.Response.StatusCode = Status;
-                context.Response.OutputStream.Write(answer, 0, answer.Length);
-                context.Response.Close();
+                catch (Exception)
+                {
+                    // a client that went first: the test sees its request all the same
+                }
+                lock (Bodies)   // recorded after the answer, so a test that has seen it may close the server
+                {
+                    Authorizations.Add(authorization);
+                    Bodies.Add(body);
+                }
             }
         }
 

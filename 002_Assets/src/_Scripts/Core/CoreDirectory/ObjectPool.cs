@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Copies of an original component's object, made ahead and reused: a fetched copy is active, a recycled one
-/// is inactive under the pool's parent.
+/// is inactive under the pool's parent. A given parent is kept across scene loads; a pool without one goes with its scene.
 /// </summary>
 public class ObjectPool<T> where T : Component {
 
@@ -15,6 +15,7 @@ public class ObjectPool<T> where T : Component {
     public ObjectPool(T original, int count, Transform parent) {
         m_original = original;
         m_parent = parent;
+        if (parent != null) Object.DontDestroyOnLoad(parent.gameObject);
         for (int i = 0; i < count; i++) {
             m_unused.Add(CreateObject());
         }
