@@ -94,7 +94,7 @@ namespace Velverix.Utilities {
 
 			debugBounds.bounds = collider.bounds;
 			debugBounds.bounds.size = collider.transform.lossyScale;
-			debugBounds.worldMatrix = collider.transform.localToWorldMatrix;
+			debugBounds.worldMatrix = collider.transform.localToWorldMatrix * Matrix4x4.TRS (collider.center, Quaternion.identity, collider.size);
 			debugBounds.rotation = collider.transform.rotation;
 
 			debugBounds.color = color;
