@@ -20,6 +20,7 @@ namespace Velverix.Utilities
                 if (s_instance == null)
                 {
                     s_instance = new GameObject("AskServer").AddComponent<AskServer>();
+                    DontDestroyOnLoad(s_instance.gameObject);
                 }
                 return s_instance;
             }
@@ -395,7 +396,11 @@ namespace Velverix.Utilities
         // Call for a Dictionary<string, object> result but send a T data object.
         public static void Request<T>(string targetUrl, T data, bool includeLogin, System.Action<Dictionary<string, object>> onResponse, System.Action<string> onError = null) where T : new()
         {
-            Request(targetUrl, CreateWWWForm<T>(data, onError), includeLogin, onResponse, onError);
+            WWWForm form = CreateWWWForm<T>(data, onError);
+            if (form != null)
+            {
+                Request(targetUrl, form, includeLogin, onResponse, onError);
+            }
         }
 
         // Call for a Dictionary<string, object> result but without sending data.
@@ -407,7 +412,11 @@ namespace Velverix.Utilities
         // Call for a List<Dictionary<string, object>> result but send a T data object.
         public static void Request<T>(string targetUrl, T data, bool includeLogin, System.Action<List<Dictionary<string, object>>> onResponse, System.Action<string> onError = null) where T : new()
         {
-            Request(targetUrl, CreateWWWForm<T>(data, onError), includeLogin, onResponse, onError);
+            WWWForm form = CreateWWWForm<T>(data, onError);
+            if (form != null)
+            {
+                Request(targetUrl, form, includeLogin, onResponse, onError);
+            }
         }
 
         // Call for a List<Dictionary<string, object>> result but without sending data.
@@ -419,13 +428,21 @@ namespace Velverix.Utilities
         // Call for a Dictionary<string, object> result, but send a List<T> data object.
         public static void Request<T>(string targetUrl, List<T> dataList, bool includeLogin, System.Action<Dictionary<string, object>> onResponse, System.Action<string> onError = null) where T : new()
         {
-            Request(targetUrl, CreateWWWForm<T>(dataList, onError), includeLogin, onResponse, onError);
+            WWWForm form = CreateWWWForm<T>(dataList, onError);
+            if (form != null)
+            {
+                Request(targetUrl, form, includeLogin, onResponse, onError);
+            }
         }
 
         // Call for a List<Dictionary<string, object>> result, but send a List<T> data object.
         public static void Request<T>(string targetUrl, List<T> dataList, bool includeLogin, System.Action<List<Dictionary<string, object>>> onResponse, System.Action<string> onError = null) where T : new()
         {
-            Request(targetUrl, CreateWWWForm<T>(dataList, onError), includeLogin, onResponse, onError);
+            WWWForm form = CreateWWWForm<T>(dataList, onError);
+            if (form != null)
+            {
+                Request(targetUrl, form, includeLogin, onResponse, onError);
+            }
         }
 
         // Call for a T output data object, and get the response as a table.
@@ -502,25 +519,41 @@ namespace Velverix.Utilities
         // Call for a R output data object, but send a T input data object.
         public static void Request<T, R>(string targetUrl, T data, bool includeLogin, System.Action<R> onResponse, System.Action<string> onError = null) where T : new() where R : new()
         {
-            Request<R>(targetUrl, CreateWWWForm(data, onError), includeLogin, onResponse, onError);
+            WWWForm form = CreateWWWForm(data, onError);
+            if (form != null)
+            {
+                Request<R>(targetUrl, form, includeLogin, onResponse, onError);
+            }
         }
 
         // Call for a List<R> output data object, but send a T input data object.
         public static void Request<T, R>(string targetUrl, T data, bool includeLogin, System.Action<List<R>> onResponse, System.Action<string> onError = null) where T : new() where R : new()
         {
-            Request<R>(targetUrl, CreateWWWForm(data, onError), includeLogin, onResponse, onError);
+            WWWForm form = CreateWWWForm(data, onError);
+            if (form != null)
+            {
+                Request<R>(targetUrl, form, includeLogin, onResponse, onError);
+            }
         }
 
         // Call for a R output data object, but send a List<T> input data object.
         public static void Request<T, R>(string targetUrl, List<T> data, bool includeLogin, System.Action<R> onResponse, System.Action<string> onError = null) where T : new() where R : new()
         {
-            Request<R>(targetUrl, CreateWWWForm(data, onError), includeLogin, onResponse, onError);
+            WWWForm form = CreateWWWForm(data, onError);
+            if (form != null)
+            {
+                Request<R>(targetUrl, form, includeLogin, onResponse, onError);
+            }
         }
 
         // Call for a List<R> output data object, but send a List T input data object.
         public static void Request<T, R>(string targetUrl, List<T> data, bool includeLogin, System.Action<List<R>> onResponse, System.Action<string> onError = null) where T : new() where R : new()
         {
-            Request<R>(targetUrl, CreateWWWForm(data, onError), includeLogin, onResponse, onError);
+            WWWForm form = CreateWWWForm(data, onError);
+            if (form != null)
+            {
+                Request<R>(targetUrl, form, includeLogin, onResponse, onError);
+            }
         }
     }
 }
