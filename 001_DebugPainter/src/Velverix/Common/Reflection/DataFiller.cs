@@ -239,8 +239,16 @@ namespace Velverix.Utilities
 					object subFields = info.GetValue(classObject, null);
 					if (subFields == null)
 					{
-						subFields = Activator.CreateInstance(info.Type);
-						info.SetValue(classObject, subFields, null);
+						try
+						{
+							subFields = Activator.CreateInstance(info.Type);
+							info.SetValue(classObject, subFields, null);
+						}
+						catch(Exception e)
+						{
+							Console.WriteLine("Failed to create list type: " + type.ToString() + ", message: " + e.Message);
+							continue;
+						}
 					}
                     if (list == null)
                     {
@@ -485,6 +493,11 @@ namespace Velverix.Utilities
 			for(int i=0; i<list.Count; i++)
 			{
 				o = list[i];
+				if (o == null)
+				{
+					destinationList.Add(null);
+					continue;
+				}
 				Type type = o.GetType();
 				
 				if(type.IsClass && !type.IsSealed && !type.IsAbstract)
