@@ -181,7 +181,7 @@ public class CollisionChecker : MonoBehaviour
 					player.CollisionWithPlayerInPossession( ball.PlayerInPossession );
 				}
 				// Against bounce rectangle
-				else if( ( pm.BounceRect != null ) && ball.PlayerInPossession != player && MathHelper.IsCollidingWithBounceRect( pm, ball ) )
+				else if( ( pm.BounceRect != null ) && ball.PlayerInPossession != player.Player && MathHelper.IsCollidingWithBounceRect( pm, ball ) )
 				{
 					player.CollisionWithBounceRectangle();
 				}
