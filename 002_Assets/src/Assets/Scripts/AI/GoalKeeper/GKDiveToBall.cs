@@ -59,11 +59,13 @@ public class GKDiveToBall : IState<GoalKeeperAI.EGoalKeeperState>
             {
                 // We caught the ball before diving
                 TriggerState(GoalKeeperAI.EGoalKeeperState.InBallPossession);
+                return;
             }
             else if( Ball.Instance.Velocity.sqrMagnitude == 0 )
             {
                 // No ball of interest, bail out
                 TriggerState(GoalKeeperAI.EGoalKeeperState.TendGoal);
+                return;
             }
             else if( PerformStrafe() )
             {
