@@ -409,7 +409,7 @@ public class CupCompetition : Competition
 						if (teamComps.Count == 0)
 						{
 							CompetitionData fromComp = CareerDataManager.GetCompetition(promoteFrom.promoteFromCompId);
-							teamsToAdd = CareerTeamDataManager.GetTeamsByLeagueRank(fromComp.countryId, fromComp.leagueRank);
+							teamsToAdd.AddRange(CareerTeamDataManager.GetTeamsByLeagueRank(fromComp.countryId, fromComp.leagueRank));
 						}
 						else
 						{
