@@ -105,7 +105,7 @@ public class Fixtures
 
     public void ClearMatchups()
     {
-        if (m_matchUps.Count > 0)
+        if (MatchUps.Count > 0)
         {
             DatabaseManager.Instance.DeleteObjects(m_matchUps);
             m_matchUps.Clear();
