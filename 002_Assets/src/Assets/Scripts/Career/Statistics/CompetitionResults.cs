@@ -47,7 +47,7 @@ public class CompetitionResults {
 			args[i] = competitionIds[i];
 		}
 		return DatabaseManager.Instance.m_dynamicDatabase.Query<CompetitionResults>(
-			string.Format("SELECT * FROM CompetitionResults WHERE isVisibleToUser=1 AND competitionId IN ({0}) GROUP BY competitionId ORDER BY position ASC", string.Join(",", placeholders)), args);
+			string.Format("SELECT *, MIN(position) AS bestPosition FROM CompetitionResults WHERE isVisibleToUser=1 AND competitionId IN ({0}) GROUP BY competitionId ORDER BY position ASC", string.Join(",", placeholders)), args);
 	}
 
 	public static List<CompetitionResults> GetAllCompetitionResults() {
