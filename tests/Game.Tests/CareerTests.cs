@@ -97,7 +97,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MatchEndPaysTheDivisionsEarningsAndLevelsUp()
+        public void MatchEndPaysTheDivisionsEarningsLevelsUpAndCountsTheUnbeatenRun()
         {
             StartCareer();
             CareerPlayerData data = CareerManager.PlayerData;
@@ -120,6 +120,15 @@ namespace Game.Tests
             data.ManagerData.IncreaseExperience(ManagerData.GetExperienceForLevel(2) - data.ManagerData.experience, out levelChanged);
             Assert.True(levelChanged);
             Assert.Equal(2, data.ManagerData.level);
+
+            // The unbeaten run: after the win a loss, then two draws: the longest run is the two draws.
+            GameStatistics home, away;
+            foreach (int outcome in new[] { 3, 2, 2 })
+            {
+                GameOutcomeCreator.Get(true, outcome, out home, out away);
+                CareerMatchEnd.Update(GameOutcomeCreator.LastPlayerStats, GameOutcomeCreator.LastOpponentStats);
+            }
+            Assert.Equal(2, data.SummaryData.undefeatedRunTotal);
         }
 
         [Fact]

@@ -78,10 +78,8 @@ public class SummaryData {
 		if (!lostLastMatch) {
 			currentUndefeatedRunWins += won ? 1 : 0;
 			currentUndefeatedRunDraws += draw ? 1 : 0;
-			if (currentUndefeatedRunWins > undefeatedRunWins) {
+			if (currentUndefeatedRunWins + currentUndefeatedRunDraws > undefeatedRunTotal) {
 				undefeatedRunWins = currentUndefeatedRunWins;
-			}
-			if (currentUndefeatedRunDraws > undefeatedRunDraws) {
 				undefeatedRunDraws = currentUndefeatedRunDraws;
 			}
 		} else {
