@@ -420,10 +420,10 @@ public partial class LeagueCompetition : Competition
       // no. of weeks = Season * 2
       // no. of rounds = no. of weeks * 1
       int groupCount = Mathf.Max(1, NumOfGroups);
-      int teamsPerGame = Mathf.CeilToInt(totalTeams / groupCount);
+      int teamsPerGame = Mathf.CeilToInt((float)totalTeams / groupCount);
       int teamsInHalfSeason = teamsPerGame % 2 == 0 ? teamsPerGame - 1 : teamsPerGame;
       int seasonTime = teamsInHalfSeason * 2;
-      int halfSeasonTime = (seasonTime + CompetitionData.startWeek) / 2;
+      int halfSeasonTime = CompetitionData.startWeek + seasonTime / 2;
 
       // Create placeholder Fixtures
       Fixtures fixtures = null;
