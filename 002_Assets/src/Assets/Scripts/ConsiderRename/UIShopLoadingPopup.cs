@@ -152,7 +152,7 @@ public class UIShopLoadingPopup : MonoBehaviour
 
 	private void Update()
 	{
-		if ( Input.GetKeyDown( KeyCode.Escape ) )
+		if ( Input.GetKeyDown( KeyCode.Escape ) && ( m_okButton.activeSelf || m_cancelButton.activeSelf || m_backArrowButton.activeSelf ) )
 		{
 			OnCancelButtonClicked( null );
 		}
