@@ -10,4 +10,10 @@ public class SkillsCoach : CoachViewModel
     public int ShootingModifier { get { return UnityEngine.Mathf.RoundToInt(Bonus * 0.01f * GameGlobals.SkillMax); } }
 
     public int TechniqueModifier { get { return UnityEngine.Mathf.RoundToInt(Bonus * 0.01f * GameGlobals.SkillMax); } }
+
+    public int TacklingModifier { get { return UnityEngine.Mathf.RoundToInt(Bonus * 0.01f * GameGlobals.SkillMax); } }
+
+    public int StrengthModifier { get { return UnityEngine.Mathf.RoundToInt(Bonus * 0.01f * GameGlobals.SkillMax); } }
+
+    public int SpeedModifier { get { return UnityEngine.Mathf.RoundToInt(Bonus * 0.01f * GameGlobals.SkillMax); } }
 }

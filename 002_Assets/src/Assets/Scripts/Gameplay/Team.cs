@@ -273,9 +273,9 @@ public class Team : MonoBehaviour
         m_passingModifier = m_skillsCoach.PassingModifier;
         m_shootingModifier = m_skillsCoach.ShootingModifier;
         m_techniqueModifier = m_skillsCoach.TechniqueModifier;
-        m_tacklingModifier = m_skillsCoach.PassingModifier;
-        m_strengthModifier = m_skillsCoach.ShootingModifier;
-        m_speedModifier = m_skillsCoach.TechniqueModifier;
+        m_tacklingModifier = m_skillsCoach.TacklingModifier;
+        m_strengthModifier = m_skillsCoach.StrengthModifier;
+        m_speedModifier = m_skillsCoach.SpeedModifier;
     }
     /// <summary>
     /// Assigns the dynamic infos to all the player data instances in the full team data.
@@ -1348,11 +1348,11 @@ public class Team : MonoBehaviour
         public ClosestPlayerComparer() { }
 
         public int Compare(Player x, Player y) {
-            if (x.FellOver || x.IsSliding) {
+            if ((x.FellOver || x.IsSliding) && !(y.FellOver || y.IsSliding)) {
                 return 1;
             }             
 
-            if (y.FellOver || y.IsSliding) {
+            if ((y.FellOver || y.IsSliding) && !(x.FellOver || x.IsSliding)) {
                 return -1;
             }
 
