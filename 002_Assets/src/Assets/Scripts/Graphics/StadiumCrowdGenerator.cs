@@ -71,10 +71,7 @@ public class StadiumCrowdGenerator : MonoBehaviour
         m_spritePrefab.GetComponent<Renderer>().material = m_crowdMaterial;
         m_spritePool = new ObjectPool<tk2dSprite>(m_spritePrefab, numRows * numColumns, null);
 
-        if (addSpectatorSeat)
-        {
-            m_seatSpritePool = new ObjectPool<tk2dSprite>(m_seatSpritePrefab, numRows * numColumns, null);
-        }
+        m_seatSpritePool = new ObjectPool<tk2dSprite>(m_seatSpritePrefab, numRows * numColumns, null);
 
         tk2dSprite spr = m_spritePool.FetchObject(null);
         spr.SetSprite(GetRandomSpriteName(true, 1));
