@@ -33,7 +33,7 @@ public class StadiumPavement : MonoBehaviour
                 else if (pavementSprite.pavementSprite.anchor == tk2dBaseSprite.Anchor.MiddleRight || pavementSprite.pavementSprite.anchor == tk2dBaseSprite.Anchor.UpperRight || pavementSprite.pavementSprite.anchor == tk2dBaseSprite.Anchor.LowerRight)
                 {
                     if (pavementSprite.pavementSprite.transform.rotation != Quaternion.identity)
-                        pavementSprite.pavementSprite.dimensions = new Vector2(Mathf.Abs(pavementSprite.pavementSprite.transform.position.y) - totalBounds.yMin, pavementSprite.pavementSprite.dimensions.y);
+                        pavementSprite.pavementSprite.dimensions = new Vector2(Mathf.Abs(pavementSprite.pavementSprite.transform.position.y - totalBounds.yMin), pavementSprite.pavementSprite.dimensions.y);
                     else
                         pavementSprite.pavementSprite.dimensions = new Vector2(Mathf.Abs(totalBounds.yMax - pavementSprite.pavementSprite.transform.position.y), pavementSprite.pavementSprite.dimensions.y);
                 }
