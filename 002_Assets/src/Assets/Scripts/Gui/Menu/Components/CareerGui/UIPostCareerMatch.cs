@@ -39,7 +39,7 @@ public class UIPostCareerMatch : UIClickableBackground
 		PanelTools.Fade(m_panel, 0,1,m_fadeInSpeed);
 		
 		UIEventListener.Get(m_nextButton).onClick += OnNextButtonClick;
-		m_startLevel = CareerManager.PlayerData.ManagerData.level;
+		m_startLevel = CareerManager.PlayerData.ManagerData != null ? CareerManager.PlayerData.ManagerData.level : 0;
 		UpdateStrings();
 		
 		m_animator.StartAnimations();
