@@ -80,7 +80,7 @@ public class CareerDataManager : MemoryCacher
 
     public static List<CompetitionData> GetAllCompetitions(bool isFirstSeason, bool onlyVisibleToUser = false, bool forceFromDB = false)
     {
-        if (Instance == null || forceFromDB)
+        if (Instance == null || forceFromDB || isFirstSeason)
         {
             return DatabaseManager.Instance.GetAllCompetitions(isFirstSeason, onlyVisibleToUser);
         }
