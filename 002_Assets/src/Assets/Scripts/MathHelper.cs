@@ -213,8 +213,8 @@ public static partial class MathHelper
 
     public static bool RectIntersection(Rect rect1, Rect rect2)
     {
-        return (Mathf.Abs(rect1.x - rect2.x) < (Mathf.Abs(rect1.width + rect2.width) / 2))
-                && (Mathf.Abs(rect1.y - rect2.y) < (Mathf.Abs(rect1.height + rect2.height) / 2));
+        return (Mathf.Abs(rect1.center.x - rect2.center.x) < (Mathf.Abs(rect1.width + rect2.width) / 2))
+                && (Mathf.Abs(rect1.center.y - rect2.center.y) < (Mathf.Abs(rect1.height + rect2.height) / 2));
     }
     
     /// <summary>
