@@ -33,6 +33,15 @@ public class UIEnergyRecoveryRow : AutoMemberConnector {
 				mb.enabled = false;
 			}
 		}
+		else
+		{
+			m_widget.alpha = 1f;
+			MonoBehaviour[] components = m_button.GetComponents<MonoBehaviour>();
+			foreach(MonoBehaviour mb in components)
+			{
+				mb.enabled = true;
+			}
+		}
 	}
 
 	void UseButtonClicked ()
