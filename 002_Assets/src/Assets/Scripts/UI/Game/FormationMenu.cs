@@ -611,6 +611,7 @@ public class FormationMenu : Menu
 		Team team = TeamManager.Instance.PlayerControlledTeam;
 		m_selectedFormation = formationType;   
 		FormationDataHandler formation = TeamManager.Instance.FormationMappings.CreateHandler(formationType);
+        UpdateTeamPlayers(team, formation);
         FullTeamData teamInfo = CareerTeamDataManager.GetFullTeamData(TeamManager.Instance.PlayerControlledTeam.Info.id);
         SpriteKit speicalSprite = TeamManager.Instance.GetSpriteKitData(teamInfo, TeamManager.Instance.HomeTeam == TeamManager.Instance.PlayerControlledTeam);
         FillPlayerRoster(team, formation, true, speicalSprite);
