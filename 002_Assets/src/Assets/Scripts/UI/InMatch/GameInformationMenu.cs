@@ -61,11 +61,11 @@ public class GameInformationMenu : MonoBehaviour
 			if(player != null && m_showControlledPlayer)
 			{
 				m_controlledUserLabel.text = player.PlayerNr + ". " + player.Info.GetFullName(true, true);
-				StopAllCoroutines();
+				StopCoroutine("ClearControlledPlayerTextRoutine");
 			}
 			else
 			{
-				StartCoroutine(ClearControlledPlayerTextRoutine(m_showControlledPlayerTime));
+				StartCoroutine("ClearControlledPlayerTextRoutine", m_showControlledPlayerTime);
 			}
 		}
 
