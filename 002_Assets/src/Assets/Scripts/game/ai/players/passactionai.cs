@@ -66,7 +66,7 @@ public class PassActionAI : TemporaryPlayerAI
 			float timeTapped = Time.realtimeSinceStartup;
 
 			StartCoroutine(DelayRoutine(0.1f, () => {
-					if(Time.realtimeSinceStartup - timeTapped <= 0.11f
+					if(Time.realtimeSinceStartup - timeTapped - Time.unscaledDeltaTime <= 0.11f
 						&& !Pause.IsGamePaused()) // not too long since started the tap
 					{
 						HandleTap(m_player.Physics.Position, m_player);
