@@ -118,6 +118,6 @@ public class CareerMenuNew : Menu
         m_loadingOverlay.gameObject.SetActive(false);
 
         if (m_overlayCollider != null)
-            m_overlayCollider.enabled = true;
+            m_overlayCollider.enabled = false;
     }
 }
