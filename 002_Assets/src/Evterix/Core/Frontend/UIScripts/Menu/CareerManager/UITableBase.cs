@@ -212,19 +212,24 @@ public abstract class UITableBase<T> : MenuComponent
     {
         if (m_draggablePanel == null)
         {
-            if (m_scrollUpArrow.activeSelf)
+            if (m_scrollUpArrow != null && m_scrollUpArrow.activeSelf)
                 m_scrollUpArrow.SetActive(false);
 
-            if (m_scrollDownArrow.activeSelf)
+            if (m_scrollDownArrow != null && m_scrollDownArrow.activeSelf)
                 m_scrollDownArrow.SetActive(false);
 
             return;
         }
 
 
+        if (m_scrollUpArrow == null || m_scrollDownArrow == null)
+        {
+            return;
+        }
+
         if (force == false)
         {
-            if (m_isShowing == false || m_scrollUpArrow == null || m_scrollDownArrow == null)
+            if (m_isShowing == false)
             {
                 return;
             }
