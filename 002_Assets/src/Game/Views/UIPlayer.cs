@@ -287,6 +287,16 @@ public class UIPlayer : AnimationController
 		m_shadowSprite.gameObject.SetActive(true);
 		m_animator.AnimationCompleted += OnAnimationCompleted;
 		OnOverrideDirection = null;
+		if (GameGlobals.FoulCheck != null)
+		{
+			GameGlobals.FoulCheck.EventFoulOccurred -= OnFoulOccurred;
+			GameGlobals.FoulCheck.EventFoulOccurred += OnFoulOccurred;
+		}
+		if (GameGlobals.OffsideCheck != null)
+		{
+			GameGlobals.OffsideCheck.EventOffsideOffense -= OnOffsideOffense;
+			GameGlobals.OffsideCheck.EventOffsideOffense += OnOffsideOffense;
+		}
 	}
 
 	void OnDisable()
@@ -324,10 +334,12 @@ public class UIPlayer : AnimationController
 		DisableMarkers();
 		if (GameGlobals.FoulCheck != null)
 		{
+			GameGlobals.FoulCheck.EventFoulOccurred -= OnFoulOccurred;
 			GameGlobals.FoulCheck.EventFoulOccurred += OnFoulOccurred;
 		}
 		if (GameGlobals.OffsideCheck != null)
 		{
+			GameGlobals.OffsideCheck.EventOffsideOffense -= OnOffsideOffense;
 			GameGlobals.OffsideCheck.EventOffsideOffense += OnOffsideOffense;
 		}
 	}
@@ -503,7 +515,7 @@ public class UIPlayer : AnimationController
 			{
 				diveState = EBallDiveState.Miss;
 			}
-			eAnim = GetBallDiveAnimation(diveState, dir, true);
+			eAnim = GetBallDiveAnimation(diveState, dir, dir != EDirection.West);
 		}
 	 	else
 		{
