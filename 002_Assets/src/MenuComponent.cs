@@ -174,7 +174,7 @@ public class MenuComponent : MonoBehaviour
 
 	public void HideInstant(Action onDone)
 	{
-		if (m_isVisible && m_animRun)
+		if (m_isVisible && m_animRun && !m_animShowing)
 		{
 			if (onDone != null)
 			{
@@ -211,7 +211,7 @@ public class MenuComponent : MonoBehaviour
 
 	public void Hide(Action onDone, float overrideDelay = -1)
 	{
-		if (m_isVisible && m_animRun)
+		if (m_isVisible && m_animRun && !m_animShowing)
 		{
 			if (onDone != null)
 			{
