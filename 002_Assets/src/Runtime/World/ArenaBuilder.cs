@@ -128,6 +128,7 @@ public class ArenaBuilder : MonoBehaviour {
 			RemoveBillboards(billboardSections);
 		}
 
+		if (m_uiPitch != null)
 		{
 			StretchPavements(pavementSections, m_uiPitch.CompleteBounds);
 		}
