@@ -42,6 +42,8 @@ public class UIAnimationScale : UIAnimationComponent
 
 	private Action m_onAnimationFinish;
 
+	private int m_playId;
+
 	protected bool IsLengthInError
 	{
 		get
@@ -157,6 +159,7 @@ public class UIAnimationScale : UIAnimationComponent
 		if (m_isPlaying)
 		{
 			StopAllCoroutines();
+			m_playId++;
 			m_isPlaying = false;
 			if (m_onAnimationFinish != null)
 			{
@@ -169,6 +172,7 @@ public class UIAnimationScale : UIAnimationComponent
 	private IEnumerator PlayAnimationSmoothRoutine()
 	{
 		m_isPlaying = true;
+		int playId = m_playId;
 		bool animationDone = false;
 		float current = ((!m_horizontal) ? ((float)m_sprite.height) : ((float)m_sprite.width));
 		while (!animationDone)
@@ -190,6 +194,10 @@ public class UIAnimationScale : UIAnimationComponent
 			if (!animationDone)
 			{
 				yield return new WaitForEndOfFrame();
+				if (playId != m_playId)
+				{
+					yield break;
+				}
 			}
 		}
 		m_isPlaying = false;
@@ -208,6 +216,7 @@ public class UIAnimationScale : UIAnimationComponent
 	private IEnumerator PlayAnimationChoppyRoutine()
 	{
 		m_isPlaying = true;
+		int playId = m_playId;
 		bool animationDone = false;
 		while (!animationDone)
 		{
@@ -232,6 +241,10 @@ public class UIAnimationScale : UIAnimationComponent
 			if (!animationDone)
 			{
 				yield return new WaitForSeconds(m_animStepTime);
+				if (playId != m_playId)
+				{
+					yield break;
+				}
 			}
 		}
 		m_isPlaying = false;
