@@ -79,7 +79,7 @@ public class UIAutoArranger : MonoBehaviourEx
 		}
 		int num3 = Mathf.Max(0, m_contentList.Count - 1) + 2;
 		int num4 = num2 / num3;
-		Vector2 vector = new Vector2(base.Transform.localPosition.x - (float)width * 0.5f, 0f);
+		Vector2 vector = new Vector2((float)(-width) * 0.5f, 0f);
 		for (int i = 0; i < m_contentList.Count; i++)
 		{
 			UIWidget uIWidget = m_contentList[i];
