@@ -57,7 +57,9 @@ public class UIButtonScaleOnClick : MonoBehaviour
 		{
 			m_tweenScale.value = m_scale;
 			m_tweenScale.enabled = false;
+			m_tweenScale = null;
 		}
+		m_reachedMid = false;
 		if (m_sendComponent != null)
 		{
 			m_sendComponent.Unregister(base.gameObject);
