@@ -15,10 +15,12 @@ public class tk2dOversizeSprite : MonoBehaviour
 		if (m_sprite == null)
 		{
 			Debug.LogError("No tk2dSprite!");
+			enabled = false;
 			Object.Destroy(this);
 		}
 		else if (!DeviceDefines.UseOversizedPlayerIndicators())
 		{
+			enabled = false;
 			Object.Destroy(this);
 		}
 	}
