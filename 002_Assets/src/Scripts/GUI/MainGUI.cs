@@ -109,6 +109,7 @@ public class MainGUI : MonoBehaviour
         // prevent any action from happening until the user has made a decision
 
         m_substitutionUIScript.Activate( );
+		SubstitutionManager.EventSubstitutionDone -= OnSubstitutionDone;
 		SubstitutionManager.EventSubstitutionDone += OnSubstitutionDone;
     }
 
