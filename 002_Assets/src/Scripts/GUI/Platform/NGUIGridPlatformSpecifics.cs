@@ -102,6 +102,11 @@ public class NGUIGridPlatformSpecifics : MonoBehaviour
 
 			if (!valid)
 			{
+				if (!Application.isPlaying)
+				{
+					return false;
+				}
+				
 				if (Application.isEditor)
 				{
 					DestroyImmediate(gameObject, true);
