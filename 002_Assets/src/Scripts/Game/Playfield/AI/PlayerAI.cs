@@ -371,7 +371,7 @@ public class PlayerAI : MonoBehaviour
 	private void OwnSideDecision (Boolean threatened, Boolean threatAhead)
 	{
 		if (threatened && (!m_player.IsGoalKeeper || GotPass)) {
-			Goal goal = m_player.IsOnLeftSide ? GameGlobals.Pitch.RightGoal : GameGlobals.Pitch.LeftGoal;
+			Goal goal = m_player.IsOnLeftSide ? GameGlobals.Pitch.LeftGoal : GameGlobals.Pitch.RightGoal;
 			
 			Boolean goalAreaNearby = goal.PenaltyArea.Contains (Ball.Instance.Position);
 			if (goalAreaNearby && (UnityEngine.Random.Range (1, GameGlobals.SkillMax + 1) < m_player.StrengthSkill)) {
