@@ -32,6 +32,12 @@ public class LoadingScene : MonoBehaviour
 
     private void Awake()
     {
+        if (s_instance != null && s_instance != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
+
         s_instance = this;
         DontDestroyOnLoad(gameObject);
 
