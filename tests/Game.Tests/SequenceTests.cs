@@ -109,7 +109,25 @@ namespace Game.Tests
             int breaks = 0;
             game.OnHalfTime += (a, b) => breaks++;
 
-            Assert.True(Engine.RunUntil(() => game.State == GameManager.EGameState.GameOver && !game.GetSequenceOverseer.IsRunningAnySequence, Host.Program.MatchFrames));
+            // The shootout's kicks counted from its start: with five or more each taken alike, a lead has won.
+            int[] start = null;
+            int[] taken = { 0, 0 };
+            bool kickedAfterTheWin = false;
+            Assert.True(Engine.RunUntil(() =>
+            {
+                GameStatistics player = game.PlayerControlledTeamStatistics, opponent = game.OpponentControlledTeamStatistics;
+                if (start == null && game.GetSequenceOverseer.ActiveSequence is PenaltyShootoutSequence)
+                {
+                    start = new[] { player.Attempts, opponent.Attempts };
+                }
+                if (start != null && (player.Attempts - start[0] != taken[0] || opponent.Attempts - start[1] != taken[1]))
+                {
+                    kickedAfterTheWin |= taken[0] == taken[1] && taken[0] >= 5 && player.PenaltyGoals != opponent.PenaltyGoals;
+                    taken = new[] { player.Attempts - start[0], opponent.Attempts - start[1] };
+                }
+                return game.State == GameManager.EGameState.GameOver && !game.GetSequenceOverseer.IsRunningAnySequence;
+            }, Host.Program.MatchFrames));
+            Assert.False(kickedAfterTheWin);
 
             GameStatistics pc = game.PlayerControlledTeamStatistics;
             GameStatistics ai = game.OpponentControlledTeamStatistics;

@@ -304,7 +304,9 @@ public class PenaltyShootoutSequence : PenaltyShotSequence
         int homeTeamGoals = m_homeTeam.IsPlayerControlled ? gameManager.PlayerControlledTeamGoals : gameManager.OpponentControlledTeamGoals;
         int awayTeamGoals = m_awayTeam.IsPlayerControlled ? gameManager.PlayerControlledTeamGoals : gameManager.OpponentControlledTeamGoals;
 
-		if(m_roundCount >= c_regularRoundsNum)
+        int completedRounds = m_roundCount + (m_homeTeamStarted != (m_kickingTeam == m_homeTeam) ? 1 : 0);
+
+		if(completedRounds >= c_regularRoundsNum)
         {
             if (homeTeamGoals == awayTeamGoals ||
                 m_homeTeamStarted && m_kickingTeam == m_homeTeam ||
@@ -316,7 +318,7 @@ public class PenaltyShootoutSequence : PenaltyShotSequence
             return homeTeamGoals > awayTeamGoals ? m_homeTeam : m_awayTeam;
         }
 
-        if(Mathf.Abs(homeTeamGoals - awayTeamGoals) > c_regularRoundsNum - m_roundCount)
+        if(Mathf.Abs(homeTeamGoals - awayTeamGoals) > c_regularRoundsNum - completedRounds)
         {
             return homeTeamGoals > awayTeamGoals ? m_homeTeam : m_awayTeam;
         }
