@@ -222,7 +222,7 @@ public static class SubstitutionManager
 
             int subsCount = (team == TeamManager.Instance.HomeTeam) ? m_homeTeamSubstitutions : m_awayTeamSubstitutions; 
 
-            if (subsCount >= c_substitutionLimit)
+            if (subsCount >= c_substitutionLimit && m_pendingSubstitutions.Count == 0)
             {
                 SubstitutionDone();
             }
