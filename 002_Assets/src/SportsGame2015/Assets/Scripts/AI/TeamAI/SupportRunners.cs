@@ -211,7 +211,7 @@ public class SupportRunners
             runner = eligibleRunners[UnityEngine.Random.Range(0, eligibleRunners.Count)];
         }
 
-        if (runner == null || StatCalculationsHelper.CalculateSupportRunProbability(playerBeingSupported.Mentality, settingsRef.supportRunSkillRollMin) < UnityEngine.Random.Range(0, 1))
+        if (runner == null || StatCalculationsHelper.CalculateSupportRunProbability(playerBeingSupported.Mentality, settingsRef.supportRunSkillRollMin) < UnityEngine.Random.Range(0f, 1f))
         {
             return false;
         }
