@@ -23,6 +23,12 @@ public static class PlayerPlacementParser
 
     public static bool Deserialize(string formationName, out PlayerPlacement playerPlacement)
     {
+        if (!File.Exists(formationName + ".dat"))
+        {
+            Debug.Log("Failed to deserialize. Reason: file not found: " + formationName + ".dat");
+            playerPlacement = new PlayerPlacement();
+            return false;
+        }
         using (FileStream fileStream = new FileStream(formationName + ".dat", FileMode.Open))
         {
             try
