@@ -129,7 +129,7 @@ public class SoundClip : MonoBehaviour {
                 }
             }
 
-            if (m_soundObject.m_fadeOut && !m_fadeOutDone) {
+            if (m_soundObject.m_fadeOut && !m_fadeOutDone && !m_forceFadeOut) {
                 if (m_audioSource.time > m_audioClipLength - m_soundObject.m_fadeTime) {
                     UpdateFadeOut();
                 }
