@@ -29,7 +29,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PostingTheResultLogsInTrimsTheTweetPostsItAndAnswersTheCaller()
+        public void PostingTheResultLogsInTrimsTheTweetPostsItAndAnswersTheCallerAlsoWhenCancelled()
         {
             TestGame.Reset();
             SceneBuilders.BuildServices();
@@ -44,6 +44,15 @@ namespace Game.Tests
 
             Assert.True(posted);
             Assert.Equal(new string('x', 140), Assert.Single(TwitterCombo.Posts));
+
+            // A cancelled tweet answers the caller no, and posts nothing.
+            posted = null;
+            StaticTwitterHandler.PostStatus("Cancelled", ok => posted = ok, screen.transform);
+            Engine.RunUntil(() => screen.GetComponentInChildren<UIShopLoadingPopup>() != null, 10);
+            screen.GetComponentInChildren<UIShopLoadingPopup>().m_cancelButton.SendMessage("OnClick");
+            Engine.RunUntil(() => posted != null, 10);
+            Assert.False(posted);
+            Assert.Single(TwitterCombo.Posts);
         }
 
         [Fact]

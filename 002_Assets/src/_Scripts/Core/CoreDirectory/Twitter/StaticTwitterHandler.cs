@@ -96,7 +96,7 @@ public class StaticTwitterHandler : MonoBehaviour {
                                 }
 
                                 Destroy(popupObject);
-                            }, true, () => { Destroy(popupObject); });
+                            }, true, () => { Destroy(popupObject); if (onDone != null) onDone(false); });
                         } else {
                             if (onDone != null) onDone(false);
                         }
