@@ -16,7 +16,7 @@ public class UITimer : MonoBehaviour
 
     public float TimeLeft
     {
-        get { return m_maxValue - m_countdown; }
+        get { return m_countdown; }
     }
 
     public void Setup(float maxTime)
