@@ -107,7 +107,7 @@ public class UIEnergyShopComponent : UIShopComponentBase<EnergyShopItem, EnergyI
         EnergyItemRow smallestSizeRow = m_energyRows[0];
         float currSize = smallestSizeRow.m_energyItemLabel.printedSize.y;
         
-        bool doSizing = false;
+        bool doSizing = m_energyRows.Count > 1;
 
         for (int i = 1; i < m_energyRows.Count; i++)
         {
