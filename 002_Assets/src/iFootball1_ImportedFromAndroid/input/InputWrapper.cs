@@ -339,7 +339,7 @@ public class InputWrapper : MonoBehaviour
     float CalculateSwipeCurveAngle(List<Vector2> swipePoints, out Vector2 swipeVector)
     {
         // 'a' is the point where the swipe curves the most
-        Vector2 a = Vector2.zero;
+        Vector2 a = (swipePoints[0] + swipePoints[swipePoints.Count - 1]) * 0.5f;
         Vector2 o = swipePoints[0];
         Vector2 b = swipePoints[swipePoints.Count - 1];
         float greatestCurveDistance = 0;
