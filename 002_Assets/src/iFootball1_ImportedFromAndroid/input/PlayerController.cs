@@ -280,7 +280,7 @@ public class PlayerController : MonoBehaviour
 		}
 		else if (Ball.Instance.IsLoose)
 		{
-			m_inputTimer.InputReceived(EInputType.Swipe, swipe.normalized, swipe.magnitude, curve);
+			m_inputTimer.InputReceived(EInputType.Swipe, swipe.normalized, swipe.magnitude / Mathf.Max(time, 0.01f), curve);
 		}
 	}
 
