@@ -116,15 +116,18 @@ public class OutroScreenMenu : UIClickableBackground
 
             eventParams.Add(EAnalyticsVariables.MATCHES_PLAYED.ToString(), DatabaseManager.Instance.GetTotalMatchesPlayed());
 
-            if (m_homeTeamStats.Goals < m_awayTeamStats.Goals)
+            GameStatistics playerStats = GameManager.Instance.PlayerControlledTeamStatistics;
+            GameStatistics opponentStats = GameManager.Instance.OpponentControlledTeamStatistics;
+
+            if (playerStats.Goals < opponentStats.Goals)
                 eventParams.Add(EAnalyticsVariables.LOSE_DRAW_WIN.ToString(), 0); // lose
-            else if (m_homeTeamStats.Goals == m_awayTeamStats.Goals)
+            else if (playerStats.Goals == opponentStats.Goals)
                 eventParams.Add(EAnalyticsVariables.LOSE_DRAW_WIN.ToString(), 1); // draw
             else
                 eventParams.Add(EAnalyticsVariables.LOSE_DRAW_WIN.ToString(), 2); // win
 
-            eventParams.Add(EAnalyticsVariables.GOALS_SCORED.ToString(), m_homeTeamStats.Goals);
-            eventParams.Add(EAnalyticsVariables.GOALS_CONCEDED.ToString(), m_awayTeamStats.Goals);
+            eventParams.Add(EAnalyticsVariables.GOALS_SCORED.ToString(), playerStats.Goals);
+            eventParams.Add(EAnalyticsVariables.GOALS_CONCEDED.ToString(), opponentStats.Goals);
 
             int playerLevel = 0;
             if (CareerManager.InCareer)
@@ -234,13 +237,16 @@ public class OutroScreenMenu : UIClickableBackground
             }
         }
 
+        GameStatistics playerStats = GameManager.Instance.PlayerControlledTeamStatistics;
+        GameStatistics opponentStats = GameManager.Instance.OpponentControlledTeamStatistics;
+
         // if the player lost or drew
-        if (m_homeTeamStats.Goals < m_awayTeamStats.Goals)
+        if (playerStats.Goals < opponentStats.Goals)
             wonLostOrDraw = LanguageManager.Instance.GetTextValue("Social.PostGameStats.Lost");
-        else if (m_homeTeamStats.Goals == m_awayTeamStats.Goals)
+        else if (playerStats.Goals == opponentStats.Goals)
             wonLostOrDraw = LanguageManager.Instance.GetTextValue("Social.PostGameStats.Drew");
 
-        string score = m_homeTeamStats.Goals + "-" + m_awayTeamStats.Goals;
+        string score = playerStats.Goals + "-" + opponentStats.Goals;
 
         string format = LanguageManager.Instance.GetTextValue("Social.PostGameStats.MessageBodyFormat");
 
