@@ -86,7 +86,7 @@ namespace Game.Tests
             ball.SetVelocity3D(velocity);
         }
 
-        // Job 1: a shot travels, rises and falls and slows, and bounces off a post; a ball over the goal line between
+        // A shot travels, rises and falls and slows, and bounces off a post; a ball over the goal line between
         // the posts is a goal for the attackers, wide of them a goal kick or a corner by who touched it last, over a
         // touch line a throw-in for the other side.
         [Fact]
@@ -122,7 +122,7 @@ namespace Game.Tests
             }
         }
     
-        // Job 2: a player reaching a loose ball takes it; a tackle takes it off the man on the ball; a slide into a man
+        // A player reaching a loose ball takes it; a tackle takes it off the man on the ball; a slide into a man
         // from behind is a foul: EventFoulOccurred with its card and a free kick (a penalty inside the area).
         [Fact]
         public void PossessionTacklesAndFouls()
@@ -155,7 +155,7 @@ namespace Game.Tests
             Assert.True(b.FellOver);
         }
     
-        // Job 3: without the ball the team's shape follows the ball's cell through the formation roles; with it, a
+        // Without the ball the team's shape follows the ball's cell through the formation roles; with it, a
         // forward before the goal shoots at it; the goalkeeper dives for a shot on target.
         [Fact]
         public void AIDecisions()
@@ -188,7 +188,7 @@ namespace Game.Tests
             Assert.True(keeper.IsDiving);
         }
     
-        // Job 4: a (ground) pass to a teammate beyond the second-last defender in the opponents' half is offside once he
+        // A (ground) pass to a teammate beyond the second-last defender in the opponents' half is offside once he
         // has the ball.
         [Fact]
         public void OffsideOnPass()
@@ -243,7 +243,7 @@ namespace Game.Tests
             Assert.Same(mate, receiver);
         }
 
-        // Job 5: a .TAC file (name, a junk byte, 35 ball cells for each of ten players, trailing bytes) read into its
+        // A .TAC file (name, a junk byte, 35 ball cells for each of ten players, trailing bytes) read into its
         // formation: one player cell per ball cell, high nibble x, low nibble y.
         [Fact]
         public void TacticFileIntoFormation()
