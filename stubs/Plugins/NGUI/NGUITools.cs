@@ -29,7 +29,7 @@ public static class NGUITools
     // A copy of the prefab under the parent, at the parent's origin and on its layer.
     public static GameObject AddChild(GameObject parent, GameObject prefab)
     {
-        GameObject go = (GameObject)Object.Instantiate(prefab);
+        GameObject go = Object.Instantiate(prefab);
         if (parent != null)
         {
             Transform t = go.transform;
