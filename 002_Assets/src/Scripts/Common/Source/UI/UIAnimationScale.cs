@@ -115,8 +115,8 @@ public class UIAnimationScale : UIAnimationComponent
 			m_animationGoal = m_fullLength;
 			m_sprite.SetDimensions(m_sprite.width, 0);
 		}
-		int num = Mathf.CeilToInt((float)m_animationGoal / (float)m_increaseSize);
-		m_animStepTime = m_animationTime / (float)num;
+		int steps = Mathf.CeilToInt((float)m_animationGoal / m_increaseSize);
+		m_animStepTime = m_animationTime / steps;
 	}
 
 	public override void Play(Action onAnimationFinish)
@@ -174,7 +174,7 @@ public class UIAnimationScale : UIAnimationComponent
 		m_isPlaying = true;
 		int playId = m_playId;
 		bool animationDone = false;
-		float current = ((!m_horizontal) ? ((float)m_sprite.height) : ((float)m_sprite.width));
+		float current = ((!m_horizontal) ? m_sprite.height : m_sprite.width);
 		while (!animationDone)
 		{
 			current = Mathf.MoveTowards(current, m_animationGoal, m_smoothAnimationSpeed * Time.deltaTime);
@@ -220,23 +220,23 @@ public class UIAnimationScale : UIAnimationComponent
 		bool animationDone = false;
 		while (!animationDone)
 		{
-			int num2 = ((!m_horizontal) ? m_sprite.height : m_sprite.width);
-			if (num2 + m_increaseSize >= m_animationGoal)
+			int length = ((!m_horizontal) ? m_sprite.height : m_sprite.width);
+			if (length + m_increaseSize >= m_animationGoal)
 			{
-				num2 = m_animationGoal;
+				length = m_animationGoal;
 				animationDone = true;
 			}
 			else
 			{
-				num2 += m_increaseSize;
+				length += m_increaseSize;
 			}
 			if (m_horizontal)
 			{
-				m_sprite.SetDimensions(num2, m_sprite.height);
+				m_sprite.SetDimensions(length, m_sprite.height);
 			}
 			else
 			{
-				m_sprite.SetDimensions(m_sprite.width, num2);
+				m_sprite.SetDimensions(m_sprite.width, length);
 			}
 			if (!animationDone)
 			{

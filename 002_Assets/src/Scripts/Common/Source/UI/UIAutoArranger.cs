@@ -27,12 +27,12 @@ public class UIAutoArranger : MonoBehaviourEx
 		}
 		if (m_contentList.Count == 0)
 		{
-			UIWidget[] componentsInChildren = GetComponentsInChildren<UIWidget>();
-			foreach (UIWidget uIWidget in componentsInChildren)
+			UIWidget[] widgets = GetComponentsInChildren<UIWidget>();
+			foreach (UIWidget widget in widgets)
 			{
-				if (uIWidget.transform.parent == base.Transform)
+				if (widget.transform.parent == base.Transform)
 				{
-					m_contentList.Add(uIWidget);
+					m_contentList.Add(widget);
 				}
 			}
 		}
@@ -41,9 +41,9 @@ public class UIAutoArranger : MonoBehaviourEx
 		{
 			if (hideWhileDelay)
 			{
-				foreach (UIWidget content3 in m_contentList)
+				foreach (UIWidget content in m_contentList)
 				{
-					content3.gameObject.SetActive(false);
+					content.gameObject.SetActive(false);
 				}
 			}
 			Delayer.Delay(frameDelay, delegate
@@ -51,9 +51,9 @@ public class UIAutoArranger : MonoBehaviourEx
 				PerformRearrange();
 				if (hideWhileDelay)
 				{
-					foreach (UIWidget content4 in m_contentList)
+					foreach (UIWidget content in m_contentList)
 					{
-						content4.gameObject.SetActive(true);
+						content.gameObject.SetActive(true);
 					}
 				}
 			});
@@ -67,26 +67,26 @@ public class UIAutoArranger : MonoBehaviourEx
 	private void PerformRearrange()
 	{
 		int width = m_widget.width;
-		int num = 0;
+		int contentWidth = 0;
 		foreach (UIWidget content in m_contentList)
 		{
-			num += content.width;
+			contentWidth += content.width;
 		}
-		int num2 = width - num;
-		if (num2 < 0)
+		int freeSpace = width - contentWidth;
+		if (freeSpace < 0)
 		{
 			Debug.LogWarning("No spacing available!");
 		}
-		int num3 = Mathf.Max(0, m_contentList.Count - 1) + 2;
-		int num4 = num2 / num3;
-		Vector2 vector = new Vector2((float)(-width) * 0.5f, 0f);
+		int gapCount = Mathf.Max(0, m_contentList.Count - 1) + 2;
+		int spacing = freeSpace / gapCount;
+		Vector2 position = new Vector2(-width * 0.5f, 0f);
 		for (int i = 0; i < m_contentList.Count; i++)
 		{
-			UIWidget uIWidget = m_contentList[i];
-			float num5 = (float)uIWidget.width * 0.5f;
-			vector.x += num5 + (float)num4;
-			uIWidget.transform.localPosition = vector;
-			vector.x += num5;
+			UIWidget content = m_contentList[i];
+			float halfWidth = content.width * 0.5f;
+			position.x += halfWidth + spacing;
+			content.transform.localPosition = position;
+			position.x += halfWidth;
 		}
 	}
 }

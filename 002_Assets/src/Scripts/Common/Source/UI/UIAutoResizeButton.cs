@@ -51,10 +51,10 @@ public class UIAutoResizeButton : MonoBehaviour
 		OnTextChanged();
 		foreach (Transform sourceWidget in m_sourceWidgets)
 		{
-			UILabel component = sourceWidget.GetComponent<UILabel>();
-			if (component != null)
+			UILabel label = sourceWidget.GetComponent<UILabel>();
+			if (label != null)
 			{
-				component.onTextChanged += OnTextChanged;
+				label.onTextChanged += OnTextChanged;
 			}
 		}
 	}
@@ -63,10 +63,10 @@ public class UIAutoResizeButton : MonoBehaviour
 	{
 		foreach (Transform sourceWidget in m_sourceWidgets)
 		{
-			UILabel component = sourceWidget.GetComponent<UILabel>();
-			if (component != null)
+			UILabel label = sourceWidget.GetComponent<UILabel>();
+			if (label != null)
 			{
-				component.onTextChanged -= OnTextChanged;
+				label.onTextChanged -= OnTextChanged;
 			}
 		}
 	}
@@ -96,37 +96,37 @@ public class UIAutoResizeButton : MonoBehaviour
 		}
 		if ((bool)m_collider && (bool)m_targetSprite)
 		{
-			Vector2 vector = Vector2.zero;
-			Transform transform = null;
+			Vector2 size = Vector2.zero;
+			Transform previous = null;
 			foreach (Transform sourceWidget in m_sourceWidgets)
 			{
-				if ((bool)transform)
+				if ((bool)previous)
 				{
-					sourceWidget.localPosition = new Vector3(0f - vector.x, sourceWidget.localPosition.y, sourceWidget.localPosition.z);
+					sourceWidget.localPosition = new Vector3(0f - size.x, sourceWidget.localPosition.y, sourceWidget.localPosition.z);
 				}
 				Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(sourceWidget);
-				float num = bounds.size.x * sourceWidget.transform.localScale.x;
-				vector.x += num + m_elementPadding;
-				vector.y = Mathf.Max(vector.y, bounds.size.y);
-				transform = sourceWidget;
+				float width = bounds.size.x * sourceWidget.transform.localScale.x;
+				size.x += width + m_elementPadding;
+				size.y = Mathf.Max(size.y, bounds.size.y);
+				previous = sourceWidget;
 			}
-			vector += m_targetPadding;
+			size += m_targetPadding;
 			if (m_updatePosition)
 			{
-				m_targetSprite.transform.localPosition = new Vector3(0f - vector.x * 0.5f, m_targetSprite.transform.localPosition.y);
+				m_targetSprite.transform.localPosition = new Vector3(0f - size.x * 0.5f, m_targetSprite.transform.localPosition.y);
 				m_collider.center = m_targetSprite.transform.localPosition;
 			}
 			else if (m_offsetPosition != 0f)
 			{
-				m_targetSprite.transform.localPosition = m_startPosition + new Vector3(Mathf.Max(0f, vector.x - (float)m_targetSprite.width) * m_offsetPosition, 0f);
+				m_targetSprite.transform.localPosition = m_startPosition + new Vector3(Mathf.Max(0f, size.x - m_targetSprite.width) * m_offsetPosition, 0f);
 			}
-			m_targetSprite.SetDimensions((int)vector.x, (int)vector.y);
-			m_collider.size = new Vector2(vector.x * m_colliderSizeScale.x, vector.y * m_colliderSizeScale.y);
+			m_targetSprite.SetDimensions((int)size.x, (int)size.y);
+			m_collider.size = new Vector2(size.x * m_colliderSizeScale.x, size.y * m_colliderSizeScale.y);
 		}
-		NGUISpritePlatformSpecifics component = GetComponent<NGUISpritePlatformSpecifics>();
-		if (component != null)
+		NGUISpritePlatformSpecifics platformSpecifics = GetComponent<NGUISpritePlatformSpecifics>();
+		if (platformSpecifics != null)
 		{
-			component.ApplyBoxColliderScaling(m_collider.size);
+			platformSpecifics.ApplyBoxColliderScaling(m_collider.size);
 		}
 		if (!m_skipFade)
 		{

@@ -23,10 +23,10 @@ public class WidgetDepthStepper : MonoBehaviour
 
 	private void StepWidgets(int steps)
 	{
-		UIWidget[] componentsInChildren = base.gameObject.GetComponentsInChildren<UIWidget>(true);
-		foreach (UIWidget uIWidget in componentsInChildren)
+		UIWidget[] widgets = base.gameObject.GetComponentsInChildren<UIWidget>(true);
+		foreach (UIWidget widget in widgets)
 		{
-			uIWidget.depth += steps;
+			widget.depth += steps;
 		}
 	}
 }
