@@ -41,6 +41,7 @@ namespace Game.Tests
             Assert.Contains(team.Players, p => p.StartPosition == EFormationPosition.GK && p.BestPosition == EFormationPosition.GK);
             FormationData formation = db.GetFormationData().Find(f => f.FormationType == team.defaultFormation);
             Assert.Equal(EFormationPosition.GK, formation.Indices[(int)EPitchIndex.GoalKeeper].positions[0]);
+            Assert.All(db.GetFormationData(), f => Assert.Equal(11, f.Indices.Count));
 
             CompetitionData second = db.GetLowestCompetition(1);
             Assert.Contains(db.GetPromotionsFromCompetition(second.id), p => p.promoteToCompId == leagues.Find(l => l.leagueRank == 1).id);

@@ -82,7 +82,7 @@ public class FormationData
     public bool ReadIndices()
     {
         this.m_indices = new List<IndexData>();
-        string[] split = (positions.Split(','));
+        string[] split = (positions.Split(';'));
         for (int i = 0; i < split.Length; i++)
         {
             string pitchIndex = split[i];

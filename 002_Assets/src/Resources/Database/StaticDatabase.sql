@@ -801,20 +801,20 @@ INSERT INTO "TeamNames" (competitionId,name) VALUES
 (6,'SD Sotillo');
 CREATE TABLE "FormationData" ("id" integer PRIMARY KEY, "name" varchar, "requiredLevel" integer, "positions" varchar);
 INSERT INTO "FormationData" (id,name,requiredLevel,positions) VALUES
-(1,'3-5-2',3,'LCB,CB,RCB,LM,LCM,CM,RCM,RM,LCF,RCF,GK'),
-(2,'3-4-3',7,'LCB,CB,RCB,LM,LCM,RCM,RM,LW,CF,RW,GK'),
-(3,'3-4-1-2',10,'LCB,CB,RCB,LM,LCM,RCM,RM,AM,LCF,RCF,GK'),
-(4,'4-4-2',0,'LB,LCB,RCB,RB,LM,LCM,RCM,RM,LCF,RCF,GK'),
-(5,'4-4-2(D)',4,'LB,LCB,RCB,RB,DM,LM,RM,AM,LCF,RCF,GK'),
-(6,'4-3-3',0,'LB,LCB,RCB,RB,LCM,CM,RCM,LW,CF,RW,GK'),
-(7,'4-5-1',2,'LB,LCB,RCB,RB,LM,LCM,CM,RCM,RM,CF,GK'),
-(8,'4-2-4',9,'LB,LCB,RCB,RB,LCM,RCM,LW,LCF,RCF,RW,GK'),
-(9,'4-2-3-1',6,'LB,LCB,RCB,RB,LDM,RDM,LAM,AM,RAM,CF,GK'),
-(10,'5-3-2',5,'LWB,LCB,CB,RCB,RWB,LCM,CM,RCM,LCF,RCF,GK'),
-(11,'5-2-3',11,'LWB,LCB,CB,RCB,RWB,LCM,RCM,LW,CF,RW,GK'),
-(12,'5-4-1',8,'LWB,LCB,CB,RCB,RWB,LM,LCM,RCM,RM,CF,GK'),
-(13,'1-5-3-1',12,'SW,LWB,LCB,CB,RCB,RWB,LCM,CM,RCM,CF,GK'),
-(14,'2-3-1-4',13,'LCB,RCB,LDM,DM,RDM,AM,LW,LCF,RCF,RW,GK');
+(1,'3-5-2',3,'LCB;CB;RCB;LM;LCM;CM;RCM;RM;LCF;RCF;GK'),
+(2,'3-4-3',7,'LCB;CB;RCB;LM;LCM;RCM;RM;LW;CF;RW;GK'),
+(3,'3-4-1-2',10,'LCB;CB;RCB;LM;LCM;RCM;RM;AM;LCF;RCF;GK'),
+(4,'4-4-2',0,'LB;LCB;RCB;RB;LM;LCM;RCM;RM;LCF;RCF;GK'),
+(5,'4-4-2(D)',4,'LB;LCB;RCB;RB;DM;LM;RM;AM;LCF;RCF;GK'),
+(6,'4-3-3',0,'LB;LCB;RCB;RB;LCM;CM;RCM;LW;CF;RW;GK'),
+(7,'4-5-1',2,'LB;LCB;RCB;RB;LM;LCM;CM;RCM;RM;CF;GK'),
+(8,'4-2-4',9,'LB;LCB;RCB;RB;LCM;RCM;LW;LCF;RCF;RW;GK'),
+(9,'4-2-3-1',6,'LB;LCB;RCB;RB;LDM;RDM;LAM;AM;RAM;CF;GK'),
+(10,'5-3-2',5,'LWB;LCB;CB;RCB;RWB;LCM;CM;RCM;LCF;RCF;GK'),
+(11,'5-2-3',11,'LWB;LCB;CB;RCB;RWB;LCM;RCM;LW;CF;RW;GK'),
+(12,'5-4-1',8,'LWB;LCB;CB;RCB;RWB;LM;LCM;RCM;RM;CF;GK'),
+(13,'1-5-3-1',12,'SW;LWB;LCB;CB;RCB;RWB;LCM;CM;RCM;CF;GK'),
+(14,'2-3-1-4',13,'LCB;RCB;LDM;DM;RDM;AM;LW;LCF;RCF;RW;GK');
 CREATE TABLE "IncidentData" ("id" integer PRIMARY KEY, "incidentType" integer, "visualStyle" integer, "levelPreReq" integer, "headerText" varchar, "description" varchar, "headerTranslationKey" varchar, "descTranslationKey" varchar, "yesNoPrompt" integer, "incidentResponse" integer, "incidentDuration" integer, "incidentNumValue1" float, "incidentNumValue2" float, "incidentTextValue" varchar, "chainIncidentType" integer, "chainIncidentChance" float, "chainIncidentMatchDelay" integer, "moveToFormationMenu" integer, "relevateCompetitionId" integer);
 INSERT INTO "IncidentData" (id,incidentType,visualStyle,levelPreReq,headerText,description,headerTranslationKey,descTranslationKey,yesNoPrompt,incidentResponse,incidentDuration,incidentNumValue1,incidentNumValue2,incidentTextValue,chainIncidentType,chainIncidentChance,chainIncidentMatchDelay,moveToFormationMenu,relevateCompetitionId) VALUES
 (1,1,1,0,'Sponsor wants a new name','A sponsor offers {1} if the club plays as {0} from now on. Accept?','','',1,-1,0,10000,0,'Sponsored FC',-1,0.0,0,0,0),
