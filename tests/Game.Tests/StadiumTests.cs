@@ -95,6 +95,12 @@ namespace Game.Tests
             BootMatch(1, 2);
             ArenaBuilder arena = Host.SceneBuilders.BuildArena(new GameObject("Pitch").AddComponent<UIPitch>(), PitchRect);
 
+            // The generator, before its destroy, with four sections a team: nine in three rows of three, five the home side's.
+            int[] layout = null;
+            arena.m_crowdGenerator.Generate(TeamManager.Instance.HomeTeam.Info, TeamManager.Instance.AwayTeam.Info, 4, 8, 15, true, 10, 0.5f, true, Color.white,
+                new int[] { 0, 2, 6, 8 }, (texture, rows, columns, homeSections) => layout = new[] { rows, columns, homeSections });
+            Assert.Equal(new[] { 3, 3, 5 }, layout);
+
             List<StadiumSection> seats = new List<StadiumSection>();
             arena.m_stadiumBuilders.ForEach(stand => seats.AddRange(stand.GetSeatSections()));
             Assert.Equal(seats.Count * 60, arena.NumSpectators);

@@ -92,7 +92,7 @@ public class StadiumCrowdGenerator : MonoBehaviour
         m_renderCamera.targetTexture = rt;
         m_renderCamera.aspect = 1f;
 
-        bool hasAwayExtraSection = numSectionsPerTeam >= 2 && numSectionsPerTeam <= 4;
+        bool hasAwayExtraSection = numSectionsPerTeam >= 2 && numSectionsPerTeam <= 3;
         int numSections = numSectionsPerTeam * 2 + 1 + (hasAwayExtraSection ? 1 : 0);
 
         int numTextureRows = 0, numTextureColumns = 0;
