@@ -60,7 +60,9 @@ public class SoundManager : MonoBehaviour {
 
         for (int i = m_soundClips.Count - 1; i >= 0; i--) {
             SoundClip clip = m_soundClips[i];
-            if (!clip.m_audioSource.isPlaying && !clip.IsPaused) {
+            if (clip == null) {
+                m_soundClips.RemoveAt(i); // destroyed with its sound object
+            } else if (!clip.m_audioSource.isPlaying && !clip.IsPaused) {
                 m_soundPool.RecycleObject(m_soundClips[i]);
                 m_soundClips.RemoveAt(i);
             }
